@@ -1,0 +1,7 @@
+using Pelsara.Framework.SubPrefab;
+using UnityEngine;
+
+namespace Pelsara.Mirage.Graphics
+{
+    public class StrengthIndicatorSubPrefab : SubPrefab<StrengthIndicator> {}
+}

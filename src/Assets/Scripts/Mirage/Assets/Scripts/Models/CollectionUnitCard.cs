@@ -1,0 +1,42 @@
+using Pelsara.Mirage.Configs.Collection;
+using Pelsara.Mirage.Configs.Cards;
+using System.Collections.Generic;
+using Pelsara.Mirage.Configs.Units;
+using Pelsara.Mirage.UI.Visualizers;
+
+namespace Pelsara.Mirage.Client.Cards
+{
+    public class CollectionUnitCard : CollectionCard, IVisualizableAsBuildingCard
+    {		
+		private UnitCardTemplate cardTemplate;
+
+		public CollectionUnitCard(UnitCardTemplate cardTemplate, int level) : base(cardTemplate, level)
+		{
+			this.cardTemplate = cardTemplate;
+		}
+
+		public int Movement
+		{
+			get
+			{
+				return cardTemplate.GetMovement(level);
+			}
+		}
+		
+		public List<UnitType> UnitTypes
+		{
+			get
+			{
+				return cardTemplate.UnitTypes;
+			}
+		}
+
+		public int Strength
+		{
+			get
+			{
+				return cardTemplate.GetStrength(level);
+			}
+		}
+	}
+}

@@ -1,0 +1,113 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+
+public class DistortedGroup : MonoBehaviour
+{
+	[SerializeField] private Image frontImage;
+	[SerializeField] private Image backImage;
+
+	private bool isShown;
+	private Color backColor;
+	private Color frontColor;
+
+	public bool IsShown
+	{
+		get {
+			return isShown;
+		}
+	}
+
+	public Color BackColor {
+		get
+		{
+			return backColor;
+		}
+	}
+
+	public Color FrontColor
+	{
+		get
+		{
+			return frontColor;
+		}
+	}
+
+	public void SetColors(Color frontColor, Color backColor) {
+		this.frontColor = frontColor;
+		this.backColor = backColor;
+	}
+
+	public void FadeIn(float duration)
+	{
+		StartCoroutine(FadeInRoutine(duration));
+	}
+
+	public void FadeOut(float duration)
+	{
+		Debug.Log("fade out");
+		StartCoroutine(FadeOutRoutine(duration));
+	}
+
+	private IEnumerator FadeInRoutine(float duration)
+	{
+		Show();
+
+		Color fadedColor = backColor;
+		fadedColor.a = 0;
+		frontImage.color = fadedColor;
+		backImage.color = fadedColor;
+
+		StartCoroutine(FadeImage(frontImage, fadedColor, backColor, duration / 2));
+
+		yield return new WaitForSeconds(duration / 2);
+
+		StartCoroutine(FadeImage(frontImage, backColor, frontColor, duration / 2));
+		StartCoroutine(FadeImage(backImage, fadedColor, backColor, duration / 2));
+	}
+
+	private IEnumerator FadeOutRoutine(float duration)
+	{
+		Color fadedColor = backColor;
+		fadedColor.a = 0;
+
+		StartCoroutine(FadeImage(frontImage, frontColor, backColor, duration / 2));
+		StartCoroutine(FadeImage(backImage, backColor, fadedColor, duration / 2));
+
+		yield return new WaitForSeconds(duration / 2);
+
+		StartCoroutine(FadeImage(frontImage, backColor, fadedColor, duration / 2));
+
+		yield return new WaitForSeconds(duration / 2);
+
+		Hide();
+	}
+
+	private IEnumerator FadeImage(Image image, Color fromColor, Color toColor, float duration)
+	{
+		float time = 0;
+		while (time < duration)
+		{
+			image.color = Color.Lerp(fromColor, toColor, time / duration);
+			time += Time.deltaTime;
+			yield return null;
+		}
+
+		image.color = toColor;
+	}
+
+	public void Show() {
+		isShown = true;
+		frontImage.gameObject.SetActive(true);
+		frontImage.color = frontColor;
+		backImage.gameObject.SetActive(true);
+		backImage.color = backColor;
+	}
+
+	public void Hide() {
+		isShown = false;
+		frontImage.gameObject.SetActive(false);
+		backImage.gameObject.SetActive(false);
+	}
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Pelsara.Framework.Core.ServiceLocator
+{
+	[ExecuteInEditMode]
+	public class EditorServiceReporter : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pelsara.Mirage.Configs.AbilityTriggers
+{
+    using Board;
+
+    public class AbilityTriggerTypeExtensions : EnumExtensions<AbilityTriggerType>
+    {
+    }
+}

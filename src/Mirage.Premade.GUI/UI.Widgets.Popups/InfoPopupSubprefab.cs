@@ -1,0 +1,7 @@
+using Pelsara.Framework.SubPrefab;
+using Pelsara.Mirage.UI.Widgets.Popups;
+
+public class InfoPopupSubprefab : SubPrefab<InfoPopup>
+{
+
+}

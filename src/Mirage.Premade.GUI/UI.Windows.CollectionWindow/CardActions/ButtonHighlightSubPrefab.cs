@@ -1,0 +1,6 @@
+namespace Pelsara.Mirage.UI.Windows
+{
+	using Pelsara.Framework.SubPrefab;
+	public class ButtonHighlightSubPrefab : SubPrefab<ButtonHighlight>
+	{ }
+}

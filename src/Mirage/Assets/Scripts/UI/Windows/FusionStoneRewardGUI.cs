@@ -1,0 +1,6 @@
+namespace Pelsara.Mirage.UI.Windows.RewardDisplay
+{
+	public class FusionStoneRewardGUI : CountableRewardGUI
+	{
+	}
+}

@@ -1,0 +1,31 @@
+using Pelsara.Mirage.Client.Board;
+using Pelsara.Mirage.Configs;
+
+namespace Pelsara.Mirage.Client.Results
+{
+    [GameResultTypeForSerializedType("TileObjectDefrozeResult")]
+    public class TileObjectDefroze : GameResult, ITileObjectResult, IUnitResult
+    {
+        private TileObject tileObject;
+
+        public TileObjectDefroze(string tileObjectId)
+        {
+            tileObject = ClientModel<TileObject>.FromId(tileObjectId);
+        }
+
+        public TileObject TileObject
+        {
+            get { return tileObject; }
+        }
+
+        public Unit Unit
+        {
+            get { return tileObject as Unit; }
+        }
+
+        public Hero Hero
+        {
+            get { return tileObject as Hero; }
+        }
+    }
+}

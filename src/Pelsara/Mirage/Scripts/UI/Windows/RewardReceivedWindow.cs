@@ -1,0 +1,17 @@
+using Pelsara.Framework.UserInterface;
+using Pelsara.Mirage.Rewards;
+using System;
+using System.Collections.Generic;
+using Pelsara.Framework.Core.ServiceLocator;
+
+public class RewardReceivedWindow : Window {
+	
+	private Action onFinished;
+
+	public static void Show(Action onFinished, List<Reward> rewards) {
+		ServiceLocator.ServiceReference<IWindowService> windowService = new ServiceLocator.ServiceReference<IWindowService>();
+		RewardReceivedWindow instance = windowService.Reference.GetWindow<RewardReceivedWindow>();
+		instance.onFinished = onFinished;
+	}
+
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Pelsara.Mirage.Configs.Units
+{
+    public class UnitTypeExtensions : EnumExtensions<UnitType>
+    {
+    }
+}

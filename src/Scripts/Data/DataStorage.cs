@@ -1,0 +1,49 @@
+using Pelsara.Framework.External;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Pelsara.Mirage.Data
+{
+    public class DataStorage<TKey>
+    {
+        static Dictionary<TKey, object> storage;
+        static string key;
+
+        protected static void Initialize(string dataStorageKey)
+        {
+            key = dataStorageKey;
+            string json = PlayerPrefs.GetString(key, string.Empty);
+            JsonWrapper.FromJson<Dictionary<TKey, object>>(json, ref storage);
+            if (storage == null)
+            {
+                storage = new Dictionary<TKey, object>();
+                SaveData();
+            }
+        }
+
+        static void SaveData()
+        {
+            string json = JsonWrapper.ToJson(storage, false);
+            PlayerPrefs.SetString(key, json);
+        }
+
+        public static void SetData<TData>(TKey key, TData value)
+        {
+            storage[key] = value;
+            SaveData();
+        }
+
+        public static TData GetData<TData>(TKey key, TData defaultValue = default(TData))
+        {
+            object target;
+            if(!storage.TryGetValue(key, out target))
+            {
+                return defaultValue;
+            }
+
+            var result = (new List<object> { target }).OfType<TData>().FirstOrDefault();
+            return result;
+        }
+    }
+}

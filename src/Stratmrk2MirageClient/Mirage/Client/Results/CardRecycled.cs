@@ -1,0 +1,28 @@
+using Pelsara.Framework.Core.ServiceLocator;
+using Pelsara.Mirage.Client.Board;
+using Pelsara.Mirage.Client.Cards;
+using Pelsara.Mirage.Configs.Cards;
+
+namespace Pelsara.Mirage.Client.Results
+{
+	[GameResultTypeForSerializedType("CardRecycledResult")]
+    public class CardRecycled : GameResult, ICardResult
+    {
+		private Card card;
+
+		public CardRecycled(string cardId)
+		{
+			card = ClientModel<Card>.FromId(cardId);
+		}
+
+		public Card Card
+		{
+			get { return card; }
+		}
+
+		public Player Owner
+		{
+			get { return card.Owner; }
+		}
+    }
+}

@@ -1,0 +1,9 @@
+namespace Pelsara.Mirage.Client.Results
+{
+    public class ResultQueueFinished : GameResult
+    {
+        public ResultQueueFinished()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Pelsara.Framework.SubPrefab;
+using UnityEngine;
+
+namespace Pelsara.Mirage.UI.Widgets.Buttons
+{
+    public class TrialsStartTextButtonSubPrefab : SubPrefab<TextButton>
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Pelsara.Mirage.UI.Widgets.Generic
+{
+    public class UICollider : Graphic
+    {
+        public override bool Raycast(Vector2 sp, Camera eventCamera)
+        {
+            return true;
+        }
+
+        protected override void OnPopulateMesh(VertexHelper vh)
+        {
+            vh.Clear();
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace Pelsara.Mirage.Client.Board
+{
+    public class BoardLayoutExtensions : EnumExtensions<BoardLayout>
+    { }
+}

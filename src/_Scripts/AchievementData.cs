@@ -1,0 +1,122 @@
+using System;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Pelsara.Framework.Core.ServiceLocator;
+
+namespace Pelsara.Mirage.GameActivities
+{
+    [Serializable]
+    public class AchievementData : IAchievement
+    {
+        static ServiceReference<MirageGameActivitiesService> gameActivitiesService = new ServiceReference<MirageGameActivitiesService>();
+
+        [SerializeField]
+        private int internalCount;
+        [SerializeField]
+        private string internalID;
+        [SerializeField]
+        private double internalPercentCompleted;
+        [SerializeField]
+        private bool internalComplete;
+        [SerializeField]
+        private bool internalHidden;
+        [SerializeField]
+        private DateTime internalLastReportedDate;
+
+        public AchievementData(string achievementID)
+        {
+            id = achievementID;
+            percentCompleted = 0.0;
+            completed = false;
+        }
+        public void ReportProgress(Action<bool> callback)
+        {
+            gameActivitiesService.Reference.Provider.ReportAchievementProgress(id, (float)percentCompleted, successfull => 
+            {
+                if(successfull)
+                {
+                    lastReportedDate = DateTime.Now;
+                }
+                callback.Dispatch(successfull);
+            });
+        }
+
+        public int Count
+        {
+            get
+            { 
+                return internalCount; 
+            }
+
+            set 
+            { 
+                internalCount = value; 
+            }
+        }
+
+        public string id
+        {
+            get
+            {
+                return internalID;
+            }
+
+            set
+            {
+                internalID = value;
+            }
+        }
+
+        public double percentCompleted
+        {
+            get
+            {
+                return internalPercentCompleted;
+            }
+
+            set
+            {
+                internalPercentCompleted = value;
+            }
+        }
+
+        public bool completed
+        {
+            get
+            {
+                return internalComplete;
+            }
+
+            private set
+            {
+                internalComplete = value;
+            }
+        }
+
+        public bool hidden
+        {
+            get
+            {
+                return internalHidden;
+            }
+
+            private set
+            {
+                internalHidden = value;
+            }
+        }
+
+        public DateTime lastReportedDate
+        {
+            get
+            {
+                return internalLastReportedDate;
+            }
+
+            set
+            {
+                internalLastReportedDate = value;
+            }
+        }
+    }
+}
