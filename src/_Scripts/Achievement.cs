@@ -40,7 +40,7 @@ namespace Pelsara.Mirage.GameActivities
             var dataString = PlayerPrefs.GetString(saveKey,string.Empty);
             if (!string.IsNullOrEmpty(dataString))
             {
-                deserializeSuccess = JsonWrapper.FromJson<AchievementData>(dataString, ref data);
+                deserializeSuccess = JsonWrapperExt.FromJson<AchievementData>(dataString, ref data);
             }
 
             if (data == null || !deserializeSuccess)
@@ -74,7 +74,7 @@ namespace Pelsara.Mirage.GameActivities
 
         protected virtual void Save()
         {
-            var json = JsonWrapper.ToJson(data, true);
+            var json = JsonWrapperExt.ToJson(data, true);
             PlayerPrefs.SetString(saveKey, json);
 
             data.ReportProgress((bool _) => { });

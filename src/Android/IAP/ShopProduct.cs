@@ -1,7 +1,6 @@
 using System;
 using Promises;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Logging;
 using Pelsara.Mirage.Rewards;
 using Pelsara.Mirage.Multiplayer.Socket.MessageData;
 using Pelsara.Mirage.Multiplayer;

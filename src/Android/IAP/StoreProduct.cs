@@ -1,6 +1,5 @@
 using Promises;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Logging;
 using Pelsara.Mirage.Rewards;
 using Pelsara.Mirage.Multiplayer.Socket.MessageData;
 using Pelsara.Mirage.Multiplayer;

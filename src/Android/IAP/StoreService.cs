@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Pelsara.Framework.Logging;
 using Pelsara.Mirage.Shop;
 using UnityEngine.Purchasing.Extension;
 using UnityEngine.Purchasing;
@@ -217,7 +216,7 @@ namespace Pelsara.Mirage.IAP
         {
             ReceiptData receipt = null;
             UnityReceiptData receiptData = null;
-            if(JsonWrapper.FromJson(product.IAPProduct.receipt, ref receiptData))
+            if(JsonWrapperExt.FromJson(product.IAPProduct.receipt, ref receiptData))
             {
                 receipt = receiptData.GetReceiptData(product.ProductId.ToLower());
             }

@@ -8,7 +8,7 @@ namespace Pelsara.Mirage.Client.Tasks
     using Graphics.AbilityGraphics;
     using Mirage.Configs.Players;
     using Mirage.Pooling;
-    using Pooling;
+    using Pelsara.Pooling;
     using UI.Windows.Gameplay;
     using UnityEngine;
     using Framework.Routines;
@@ -50,7 +50,7 @@ namespace Pelsara.Mirage.Client.Tasks
             
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                targetPositions[i] = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 
                 SpawnEffectAtPosition(targetPositions[i], VisualEffectsPoolType.FloodingGatesAffected, 0.05f);
             }

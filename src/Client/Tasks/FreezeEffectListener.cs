@@ -29,7 +29,7 @@ namespace Pelsara.Mirage.Client.Tasks
                 for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
                 {
                     Vector3 position = grid.Reference.CoordinatesToWorldPosition(gameResult.AffectedTiles[i].Coordinates);
-                    var poolEffect = Pooling.SimplePool.SpawnType(VisualEffectsPoolType.FreezeEffect, position, Quaternion.identity, 2f);
+                    var poolEffect = Pelsara.Pooling.SimplePool.SpawnType(VisualEffectsPoolType.FreezeEffect, position, Quaternion.identity, 2f);
                     poolEffect.GetComponent<ParticleSystem>().Play();
                 }
                 

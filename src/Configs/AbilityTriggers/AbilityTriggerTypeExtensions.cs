@@ -1,5 +1,6 @@
 namespace Pelsara.Mirage.Configs.AbilityTriggers
 {
+    using System;
     using Board;
 
     public class AbilityTriggerTypeExtensions : EnumExtensions<AbilityTriggerType>

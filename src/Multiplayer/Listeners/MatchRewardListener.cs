@@ -4,6 +4,7 @@ using System.Linq;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.Multiplayer.Socket.Messages;
 using Pelsara.Mirage.Multiplayer.Socket.MessageData;
+using Pelsara.Mirage.Models;
 
 namespace Pelsara.Mirage.Multiplayer
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Promises;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Logging;
 using Pelsara.Mirage.Exceptions;
 using Pelsara.Mirage.Multiplayer.Socket;
 using Pelsara.Primus;

@@ -1,15 +1,11 @@
 using DG.Tweening;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Core.Services;
 using Pelsara.Framework.Localization.UI;
-using Pelsara.Framework.Logging;
 using Pelsara.Framework.Routines;
 using Pelsara.Framework.UserInterface;
-using Pelsara.Mirage.Configs.Tutorial;
 using Pelsara.Mirage.Multiplayer.Socket;
 using Pelsara.Mirage.SceneManagement;
 using Pelsara.Mirage.UI.Widgets.Popups;
-using Pelsara.Mirage.UI.Windows.Menus;
 using Pelsara.Primus;
 using Primus;
 using UnityEngine;

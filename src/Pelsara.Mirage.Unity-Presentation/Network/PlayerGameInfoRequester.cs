@@ -1,9 +1,8 @@
 using System;
 using System.Collections;
+using Pelsara.Framework.Routines;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Localization;
-using Pelsara.Framework.Logging;
-using Pelsara.Framework.Networking.Primus;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.Multiplayer;
 using Pelsara.Mirage.UI.Widgets.Buttons;

@@ -118,7 +118,7 @@ namespace Pelsara.Mirage.Analytics
             PurchaseUnsuccessful(product.IAPProduct, reason);
         }
 
-        public void PurchaseUnsuccessful(Product product, string reason = "")
+        public void PurchaseUnsuccessful(UnityEngine.Purchasing.Product product, string reason = "")
         {
             Dictionary<string, object> statistics = new Dictionary<string, object>()
             {

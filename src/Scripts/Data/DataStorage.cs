@@ -14,7 +14,7 @@ namespace Pelsara.Mirage.Data
         {
             key = dataStorageKey;
             string json = PlayerPrefs.GetString(key, string.Empty);
-            JsonWrapper.FromJson<Dictionary<TKey, object>>(json, ref storage);
+            JsonWrapperExt.FromJson<Dictionary<TKey, object>>(json, ref storage);
             if (storage == null)
             {
                 storage = new Dictionary<TKey, object>();
@@ -24,7 +24,7 @@ namespace Pelsara.Mirage.Data
 
         static void SaveData()
         {
-            string json = JsonWrapper.ToJson(storage, false);
+            string json = JsonWrapperExt.ToJson(storage, false);
             PlayerPrefs.SetString(key, json);
         }
 

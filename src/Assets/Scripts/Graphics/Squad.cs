@@ -2,17 +2,14 @@ using System.Collections;
 using System.Collections.Generic;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.Routines.Time;
 using Pelsara.Mirage.EditorTools.Formations;
 using UnityEngine;
 using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Configs.Players;
-using Pelsara.Framework.Routines.Animations;
 using Pelsara.Pooling;
 using System.Linq;
 using System;
 using DG.Tweening;
-using Pelsara.Framework.Routines.Math;
 
 namespace Pelsara.Mirage.Graphics
 {

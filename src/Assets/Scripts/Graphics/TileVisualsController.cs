@@ -3,7 +3,6 @@ using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Pooling;
-using Pelsara.Framework.Routines.Time;
 
 namespace Pelsara.Mirage.Graphics
 {

@@ -75,7 +75,7 @@ namespace Pelsara.Mirage.Client.Tasks
                 Tile tile = gameResult.AffectedTiles[i];
                 int amount = gameResult.AffectedTileData[i].amount;
 
-                Vector3 position = visualsManager.Reference.GetTileVisuals(tile).transform.position;
+                Vector3 position = visualsService.Reference.GetTileVisuals(tile).transform.position;
                 
                 ShowIconPopup(EffectIconPoolType.Damage, position, amount);                
             }

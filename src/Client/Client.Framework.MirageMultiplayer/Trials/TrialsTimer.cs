@@ -3,7 +3,6 @@ namespace Pelsara.Mirage.UI.Widgets.Trials
 	using Framework.Core.ServiceLocator;
 	using Framework.Routines;
 	using Framework.UserInterface;
-	using Framework.Utility;
 	using Multiplayer.Trials;
 	using UnityEngine;
 	using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections;
 using DG.Tweening;
 using Pelsara.Framework.Animations;
 using Pelsara.Framework.Audio;
-using Pelsara.Framework.Extensions;
 using Pelsara.Framework.Routines;
 using Pelsara.Mirage.Client.Tasks;
 using Pelsara.Mirage.Pooling;

@@ -65,7 +65,7 @@ public class HeroVisualizationController : MonoBehaviour
 				// Spawn effect
 				PoolMember particle = SimplePool.SpawnType(VisualEffectsPoolType.GenericPoisonStatusEffect, position);
 				PlayStatusEffect tilePoison = particle.GetComponent<PlayStatusEffect>();
-				tilePoison.TriggerStartEffectRoutine(heroes[i].LastTile);
+				tilePoison.StartCoroutine(tilePoison.TriggerStartEffectRoutine(heroes[i].LastTile, 0f));
 			}
 		}
 	}

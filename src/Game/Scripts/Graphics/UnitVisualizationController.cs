@@ -65,7 +65,7 @@ public class UnitVisualizationController : MonoBehaviour
 				// Spawn effect
 				PoolMember particle = SimplePool.SpawnType(VisualEffectsPoolType.GenericPoisonStatusEffect, position);
 				PlayStatusEffect tilePoison = particle.GetComponent<PlayStatusEffect>();
-				tilePoison.TriggerStartEffectRoutine(units[i].LastTile);
+				tilePoison.StartCoroutine(tilePoison.TriggerStartEffectRoutine(units[i].LastTile, 0f));
 			}
 		}
 	}

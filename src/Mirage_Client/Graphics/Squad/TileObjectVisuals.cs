@@ -6,7 +6,6 @@ using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.UI.Visualizers;
 using Pelsara.Mirage.Configs.Players;
-using Pelsara.Framework.Utilities.Math;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Framework.Routines;
 

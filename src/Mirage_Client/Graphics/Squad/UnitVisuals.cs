@@ -8,7 +8,6 @@ using Pelsara.Mirage.UI.Visualizers;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Configs.Units;
 using System;
-using Pelsara.Framework.Utilities.Math;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Framework.Routines;
 using Pelsara.Mirage.Configs.Cards;
@@ -158,7 +157,7 @@ namespace Pelsara.Mirage.Graphics
 
         public Pawn SpawnNewPawn(Vector3 pos = default(Vector3), Quaternion rot = default(Quaternion))
         {
-            Pooling.PoolMember unitObject = Pooling.SimplePool.SpawnType(unitType, pos, rot);
+            Pelsara.Pooling.PoolMember unitObject = Pelsara.Pooling.SimplePool.SpawnType(unitType, pos, rot);
             Pawn pawn = unitObject.GetComponent<Pawn>();
             pawn.SetPlayerColor(playerType);
 

@@ -62,7 +62,7 @@ namespace Pelsara.Mirage.UI.Visualizers
             Vector3 targetScale = animationVisuals.transform.localScale;
             animationVisuals.transform.localScale = originalCardLocalScale;
 
-            animationVisuals.AnimateTo(0.2f, localPosition: targetPosition, localScale: targetScale);
+            animationVisuals.AnimateTo(0.2f, offset: targetPosition, scale: targetScale);
             inDeckSign.DOFade(0f, 0.2f).OnComplete(() => {
                 inDeckSign.gameObject.SetActive(false);
             });
@@ -119,7 +119,7 @@ namespace Pelsara.Mirage.UI.Visualizers
             cardVisuals.gameObject.SetActive(true);
             cardVisuals.SetAvailableGraphics(false);
 
-            cardVisuals.AnimateTo(0.2f, isLocal: true).OnComplete(() => {
+            cardVisuals.AnimateTo(0.2f).OnComplete(() => {
                 background.gameObject.SetActive(false);
             });
 

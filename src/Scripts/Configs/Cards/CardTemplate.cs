@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelsara.Mirage.Client.Cards;
+using Pelsara.Mirage.Configs.Decks;
 using Pelsara.Mirage.UI.CardVisualization;
 using Pelsara.Mirage.UI.Visualizers;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Pelsara.Mirage.Client.Cards;
+using Pelsara.Mirage.Configs.Decks;
 using Pelsara.Mirage.UI.CardVisualization;
 using Pelsara.Mirage.UI.Visualizers;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Pelsara.Mirage.Client.Cards;
+using Pelsara.Mirage.Configs.Decks;
 using Pelsara.Mirage.Configs.Units;
 using Pelsara.Mirage.UI.CardVisualization;
 using Pelsara.Mirage.UI.Visualizers;

@@ -4,7 +4,7 @@ namespace System
 {
   public static class DateTimeExtensions
   {
-    public static DateTime FromUnixTimestamp(ulong timestamp)
+    public static DateTime FromUnixTimestamp(this ulong timestamp)
     {
       return new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(timestamp * 0.001);
     }

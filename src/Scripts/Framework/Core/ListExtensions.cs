@@ -21,6 +21,11 @@ namespace System.Collections.Generic
       }
     }
 
+    public static T Random<T>(this IList<T> list)
+    {
+      return list[rng.Next(list.Count)];
+    }
+
     public static bool IsIndexInRange<T>(this IList<T> list, int index)
     {
       return index >= 0 && index < list.Count;

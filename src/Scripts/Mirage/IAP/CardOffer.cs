@@ -4,7 +4,6 @@ using Promises;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Localization;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.Sound;
 using Pelsara.Mirage.Analytics;
 using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Exceptions;

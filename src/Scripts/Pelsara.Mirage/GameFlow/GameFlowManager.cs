@@ -4,7 +4,6 @@ namespace Pelsara.Mirage.GameFlow
     using Pelsara.Framework.Localization;
     using Pelsara.Framework.Localization.UI;
     using Pelsara.Framework.Routines;
-    using Pelsara.Framework.Serialization;
     using Pelsara.Framework.UserInterface;
     using Pelsara.Mirage.Campaign;
     using Pelsara.Mirage.Client;

@@ -9,7 +9,7 @@ namespace Pelsara.Mirage.Client.Tasks
     using Graphics;
     using Graphics.AbilityGraphics;
     using Mirage.Pooling;
-    using Pooling;
+    using Pelsara.Pooling;
     using UI.Windows.Gameplay;
     using UnityEngine;
     using Framework.Routines;
@@ -34,9 +34,9 @@ namespace Pelsara.Mirage.Client.Tasks
 
         private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished)
         {
-            Vector3 targetPosition = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            Vector3 targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
             PlayerType playerType = gameResult.Player.GetPlayerType();
-            Vector3 basePosition = gameplayService.Reference.GetPlayerBasePosition(playerType);
+            Vector3 basePosition = abilityService.Reference.GetPlayerBasePosition(playerType);
 
             // First move Wind effect PoolMember to Target x value and Base Player z value
             Vector3 windPosition = new Vector3();
@@ -79,11 +79,11 @@ namespace Pelsara.Mirage.Client.Tasks
 
                 if (pushedTiles.ContainsKey(tile))
                 {
-                    targetPositions[i] = visualsManager.Reference.GetTileVisuals(pushedTiles[tile]).transform.position;
+                    targetPositions[i] = visualsService.Reference.GetTileVisuals(pushedTiles[tile]).transform.position;
                 }
                 else
                 {
-                    targetPositions[i] = visualsManager.Reference.GetTileVisuals(tile).transform.position;
+                    targetPositions[i] = visualsService.Reference.GetTileVisuals(tile).transform.position;
                 }
                 
                 SpawnEffectAtPosition(targetPositions[i], VisualEffectsPoolType.FlamingCycloneAffected);

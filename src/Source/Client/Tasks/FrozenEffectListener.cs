@@ -8,7 +8,7 @@ namespace Pelsara.Mirage.Client.Tasks
     using Graphics.AbilityGraphics;
     using Client;
     using Mirage.Pooling;
-    using Pooling;
+    using Pelsara.Pooling;
     using UI.Windows.Gameplay;
     using Client.Results;
     using UnityEngine;

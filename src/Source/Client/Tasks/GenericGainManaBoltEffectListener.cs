@@ -6,7 +6,7 @@ namespace Pelsara.Mirage.Client.Tasks
     using Client.Results;
     using Configs.Players;
     using Graphics.AbilityGraphics;
-    using Pooling;
+    using Pelsara.Pooling;
     using Mirage.Pooling;  
     using Framework.Audio;
     using Framework.Core.ServiceLocator;
@@ -70,7 +70,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
         private IEnumerator ShowEffectToBolt(GenericAbilityEffectResult gameResult, Vector3 offset)
         {
-            Vector3 position = visualsManager.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            Vector3 position = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
             
             PoolMember spawnedObject;
             SpawnEffectAtPosition(out spawnedObject, position + offset, VisualEffectsPoolType.GenericGainManaEffect);
@@ -81,11 +81,11 @@ namespace Pelsara.Mirage.Client.Tasks
             PlayerType playerType = gameResult.Player.GetPlayerType();
 
             Vector3 playerPosition = GetWorldPositionFromUI(playerType);
-            ManaDisplayController manaDisplayController = gameplayService.Reference.LocalManaDisplayController;
+            ManaDisplayController manaDisplayController = abilityService.Reference.LocalManaDisplayController;
 
             if (playerType == PlayerType.RemotePlayer)
             {
-                manaDisplayController = gameplayService.Reference.RemoteManaDisplayController;
+                manaDisplayController = abilityService.Reference.RemoteManaDisplayController;
             }
 
             manaDisplayController.AddPendingMana();

@@ -35,7 +35,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
             yield return new WaitForSeconds(effectToPopupTime);
 
-            var targetPosition = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
             ShowIconPopup(EffectIconPoolType.Damage, targetPosition, gameResult.AffectedTileDataAmount);
 
             yield return new WaitForSeconds(popUpToFinishTime);

@@ -1,13 +1,10 @@
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Core.Utils;
 using Pelsara.Mirage.Analytics;
 using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Client.Data;
 using Pelsara.Mirage.Configs.Decks;
-using Pelsara.Mirage.Cosmetic;
 using Pelsara.Mirage.Data;
 using Pelsara.Mirage.Multiplayer;
-using Pelsara.Mirage.Multiplayer.Packets;
 using Pelsara.Mirage.Multiplayer.Socket;
 using Pelsara.Mirage.Multiplayer.Socket.MessageData;
 using Pelsara.Mirage.StateMachine.Game;

@@ -1,4 +1,3 @@
-using Pelsara.Mirage.Cosmetic;
 using Pelsara.Mirage.Multiplayer.Socket.MessageData;
 using Pelsara.Mirage.Rewards;
 

@@ -8,13 +8,8 @@ namespace Pelsara.Mirage.UI.Windows
 	using Mirage.Audio;
 	using Mirage.Campaign;
 	using Mirage.Configs.General;
-	using Mirage.Configs.Heroes;
 	using Mirage.Data;
-	using Mirage.Debugging;
-	using Mirage.Game.Animations;
 	using Mirage.Client;
-	using Mirage.Console;
-	using Mirage.Data.ClientFiles;
 	using Mirage.GameFlow;
 	using Mirage.Multiplayer;
 	using Mirage.Multiplayer.Ranking;
@@ -207,7 +202,7 @@ namespace Pelsara.Mirage.UI.Windows
 			switch(exception.ErrorCode)
 			{
 				case ErrorCode.OBSOLETE_BUILD:
-					infoPopup.Instance.Display(new InfoPopup.Data(
+					infoPopup.Instance.Display(new Widgets.Popups.InfoPopup.Data(
 						"OBSOLETE VERSION",
                         localizationService.GetString("obsolete-client-version-message"),
 						new Widgets.Buttons.ButtonData("generic_accept", delegate { StorePage.OpenGamePage(); })
@@ -221,7 +216,7 @@ namespace Pelsara.Mirage.UI.Windows
 					switch (exception.Type)
 					{
 						case StatusCode.UNRESOLVED_HOST:
-							infoPopup.Instance.Display(new InfoPopup.Data(
+							infoPopup.Instance.Display(new Widgets.Popups.InfoPopup.Data(
 								"NO CONNECTION",
 								 localizationService.GetString("no-internet-connection-message"),
 								new Widgets.Buttons.ButtonData("reconnect-button", retryConnection)
@@ -230,7 +225,7 @@ namespace Pelsara.Mirage.UI.Windows
 							break;
 
 						case StatusCode.SERVICE_UNAVAILABLE:
-							infoPopup.Instance.Display(new InfoPopup.Data(
+							infoPopup.Instance.Display(new Widgets.Popups.InfoPopup.Data(
 								"MAINTENENCE MODE",
                                 localizationService.GetString("maintenance-mode-message"),
                                 new Widgets.Buttons.ButtonData("generic_confirm", delegate { Application.Quit(); }
@@ -241,7 +236,7 @@ namespace Pelsara.Mirage.UI.Windows
 
 						case StatusCode.REFUSED_CONNECTION:
 						default:
-							infoPopup.Instance.Display(new InfoPopup.Data(
+							infoPopup.Instance.Display(new Widgets.Popups.InfoPopup.Data(
 								"UNKNOWN ERROR",
                                 localizationService.GetString("unknown-connection-error-message"),
 								new Widgets.Buttons.ButtonData("reconnect-button", retryConnection)
@@ -272,7 +267,7 @@ namespace Pelsara.Mirage.UI.Windows
 					var localizationService = ServiceLocator.Instance.GetService<ILocalizationService>(true);
 
 					infoPopup.Instance.Display(
-						new InfoPopup.Data(
+						new Widgets.Popups.InfoPopup.Data(
 							"MAINTENENCE MODE",
                             localizationService.GetString("maintenance-mode-message"),
                             new Widgets.Buttons.ButtonData("generic_confirm", delegate { Application.Quit(); })
@@ -325,7 +320,7 @@ namespace Pelsara.Mirage.UI.Windows
 				                               serverStartupData.MaintenanceWindow.StartTime + (serverStartupData.MaintenanceWindow.EndTime - serverStartupData.MaintenanceWindow.StartTime));
 
 				infoPopup.Instance.Display(
-					new InfoPopup.Data
+					new Widgets.Popups.InfoPopup.Data
 					(
 						"MAINTENENCE WINDOW",
 						message,

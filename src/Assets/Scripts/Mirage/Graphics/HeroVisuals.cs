@@ -9,7 +9,6 @@ using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Mirage.UI.Visualizers;
-using Pelsara.Mirage.UI.Visualizers.Indicators;
 using Pelsara.Mirage.UI.Windows;
 using Pelsara.Pooling;
 using Pelsara.Mirage.Client.Board;

@@ -10,7 +10,6 @@ using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.Client.Data;
 using Pelsara.Mirage.Configs;
-using Pelsara.Mirage.Configs.Equipment;
 using Pelsara.Mirage.EditorTools;
 using Pelsara.Mirage.GameActivities;
 using Pelsara.Mirage.IAP;

@@ -1,7 +1,6 @@
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.Configs;
-using Pelsara.Mirage.Configs.Buildings;
 using Pelsara.Mirage.Configs.Cards;
 
 namespace Pelsara.Mirage.Client.Results

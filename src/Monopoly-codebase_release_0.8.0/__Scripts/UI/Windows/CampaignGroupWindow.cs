@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Pelsara.Framework.Core.DependancyInjection;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.Camera;
@@ -27,7 +26,7 @@ namespace Pelsara.Mirage.UI.Windows
 		private RectTransform stageParent;
 
 		[SerializeField]
-		private Background background;
+		private Camera.Background background;
 		
 		[SerializeField]
 		private TextButtonSubPrefab tutorialButton;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using Pelsara.Framework.Core.DependancyInjection;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Localization;
 using Pelsara.Framework.UserInterface;
@@ -26,7 +25,7 @@ namespace Pelsara.Mirage.UI.Windows
 	{
 		public string databaseId;
 		public string nameKey;
-		public Background bg;
+		public Camera.Background bg;
 		public Sprite icon;
 		public Sprite bgVisuals;
 		public string descriptionKey;
@@ -104,7 +103,7 @@ namespace Pelsara.Mirage.UI.Windows
 		private void Populate()
 		{
 			buttons =
-				buttonLayoutGroup.Populate(campaignService.Reference.SelectedGroup.Stages,
+				buttonLayoutGroup.Populate<CampaignStage, CampaignButtonVisualizer>(campaignService.Reference.SelectedGroup.Stages,
 				                           campaignButtonVisualizerPrefab, OnCampaignButtonCreated);
 		}
 

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Pelsara.Framework.Localization;
-using Pelsara.Framework.Core.DependancyInjection;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.Campaign;

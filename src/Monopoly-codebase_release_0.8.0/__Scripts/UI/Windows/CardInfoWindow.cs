@@ -1,5 +1,4 @@
 using Pelsara.Framework.Localization;
-using Pelsara.Framework.Core.DependancyInjection;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage;

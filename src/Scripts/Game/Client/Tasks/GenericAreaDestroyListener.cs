@@ -40,7 +40,7 @@ namespace Pelsara.Mirage.Client.Tasks
         private IEnumerator ShowArea(GenericAbilityEffectResult gameResult, Action onFinished)
         {
             Vector3 startPosition = Vector3.zero;
-            startPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
             PoolMember damageEffect = SimplePool.SpawnType(VisualEffectsPoolType.GenericDamageArea, startPosition + Vector3.up * 0.1f, Quaternion.identity);
             var abilityEffect = damageEffect.GetComponent<PlayAbilityEffect>();
             Routine.Start(abilityEffect.TriggerStartEffectRoutine(0, 1));
@@ -56,7 +56,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                var targetPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 var effectIcon = SimplePool
                     .SpawnType(EffectIconPoolType.Destroy, targetPosition,
                         Quaternion.identity).GetComponent<EffectIcon>();

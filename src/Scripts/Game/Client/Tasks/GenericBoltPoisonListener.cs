@@ -3,7 +3,6 @@ using System.Collections;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.Extensions;
 using Pelsara.Mirage.Client.Board;
 using UnityEngine;
 

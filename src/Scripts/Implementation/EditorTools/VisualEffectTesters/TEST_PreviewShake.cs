@@ -14,7 +14,7 @@ namespace Pelsara.Mirage.EditorTools
         {
             if (Input.GetKeyDown(keyCode))
             {
-                cameraEffects.Reference.Shake(duration: shakeDuration, randomness: Vector3.one * shakeAmount, fadeoutTime: 15, vibrato: 40, snapping: false, fadeOut: true);
+                cameraEffects.Reference.Shake(duration: shakeDuration, strength: Vector3.one * shakeAmount, randomness: 15, vibrato: 40, snapping: false, fadeOut: true);
             }
         }
     }

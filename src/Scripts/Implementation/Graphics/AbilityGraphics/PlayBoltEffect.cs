@@ -2,7 +2,6 @@ using System.Collections;
 using DG.Tweening;
 using Pelsara.Framework.Routines;
 using Pelsara.Mirage.Client.Tasks;
-using Pelsara.Mirage.Configs.Tweakables;
 using UnityEngine;
 using Image = UnityEngine.UI.Image;
 

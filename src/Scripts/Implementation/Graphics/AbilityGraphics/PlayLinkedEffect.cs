@@ -3,7 +3,6 @@ using DG.Tweening;
 using Pelsara.Framework.Routines;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Tasks;
-using Pelsara.Mirage.Configs.Tweakables;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using UnityEngine;

@@ -166,6 +166,6 @@ public class PlayStatusEffect : MonoBehaviour, IOnPool, IOnDespawn
 
     public void StartShakeAnimationParameter()
     {
-        cameraEffects.Reference.Shake(duration: shakeDuration, randomness: Vector3.one * shakeAmount, fadeoutTime: 15, vibrato: 40, snapping: false, fadeOut: true);
+        cameraEffects.Reference.Shake(duration: shakeDuration, strength: Vector3.one * shakeAmount, randomness: 15, vibrato: 40, snapping: false, fadeOut: true);
     }
 }

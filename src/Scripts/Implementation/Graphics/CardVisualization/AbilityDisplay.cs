@@ -1,7 +1,6 @@
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Localization;
 using Pelsara.Mirage.Configs.Cards;
-using Pelsara.Mirage.Configs.Tweakables;
 using Pelsara.Mirage.UI.Visualizers;
 using Scripts.Implementation.Graphics.CardVisualization;
 using TMPro;

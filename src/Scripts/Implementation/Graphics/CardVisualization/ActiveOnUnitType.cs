@@ -1,5 +1,4 @@
 using Pelsara.Mirage.Configs.Cards;
-using Pelsara.Mirage.Configs.Tweakables;
 using Pelsara.Mirage.UI.CardVisualization;
 using Pelsara.Mirage.UI.Visualizers;
 using UnityEngine;

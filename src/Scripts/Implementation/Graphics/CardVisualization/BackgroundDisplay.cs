@@ -3,7 +3,6 @@ using Pelsara.Framework.Localization;
 using Pelsara.Mirage.Configs;
 using Pelsara.Mirage.Configs.Cards;
 using Pelsara.Mirage.Configs.Decks;
-using Pelsara.Mirage.Configs.Tweakables;
 using Pelsara.Mirage.UI.CardVisualization;
 using Pelsara.Mirage.UI.DeckVisualization;
 using Pelsara.Mirage.UI.Visualizers;

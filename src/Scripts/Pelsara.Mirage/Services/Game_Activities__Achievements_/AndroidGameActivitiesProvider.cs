@@ -75,6 +75,11 @@ namespace Pelsara.Mirage.GameActivities
             ReportAchievementProgress(achievementID, progress, null);
         }
 
+        public void ReportAchievementProgress(string achievementID, float progress, Action<bool> callback)
+        {
+            GooglePlayGames.PlayGamesPlatform.Instance.ReportProgress(achievementID, progress * 100, callback);
+        }
+
         private void OnAuthentication(bool valid)
         {
             LoginCallback.Dispatch(valid);

@@ -5,7 +5,6 @@ using UnityEngine;
 
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.UI;
 using Pelsara.Framework.Audio;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;

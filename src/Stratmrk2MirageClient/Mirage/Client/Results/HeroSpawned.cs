@@ -2,7 +2,6 @@ using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.Configs;
 using Pelsara.Mirage.Configs.Cards;
-using Pelsara.Mirage.Configs.Heroes;
 
 namespace Pelsara.Mirage.Client.Results
 {

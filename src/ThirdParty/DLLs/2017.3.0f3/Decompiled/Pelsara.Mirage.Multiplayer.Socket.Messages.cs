@@ -217,7 +217,7 @@ namespace Pelsara.Mirage.Multiplayer.Socket.Messages
 	{
 		public int[] level;
 
-		public FusedCardData card;
+		public CollectionData card;
 
 		public Dictionary<string, RewardData> resources = new Dictionary<string, RewardData>();
 	}
@@ -553,7 +553,7 @@ namespace Pelsara.Mirage.Multiplayer.Socket.Messages
 
 		public MessageSendStorePurchase(Pelsara.Mirage.IAP.ReceiptData receipt)
 		{
-			data = JSONObject.Create(JsonWrapper.ToJson(receipt, false));
+			data = JSONObject.Create(JsonWrapperExt.ToJson(receipt, false));
 		}
 	}
 	public class MessageSendUserProductsRequest : BaseSocketMessage

@@ -4,7 +4,6 @@ using DG.Tweening;
 using Pelsara.Framework.Animations;
 using Pelsara.Framework.Audio;
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.Client.Graphics;
 using Pelsara.Mirage.Client.Tasks;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Pooling;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.Client.Graphics;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs;
 using Pelsara.Mirage.Pooling;
@@ -44,9 +43,9 @@ namespace Pelsara.Mirage.Client.Tasks
 
         private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished)
         {
-            Vector3 startPosition = visualsManager.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            Vector3 startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
             startPosition.y += startHeightOffset;
-            Vector3 targetPosition = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            Vector3 targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
             targetPosition.y += endHeightOffset;
             yield return RotateBuildingAimingPart(gameResult.SourceTile, targetPosition);
             

@@ -6,6 +6,7 @@ using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Timers;
+using Pelsara.UI.Widgets.Generic;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

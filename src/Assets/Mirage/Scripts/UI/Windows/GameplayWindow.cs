@@ -16,10 +16,8 @@ using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs.Cards;
 using Pelsara.Mirage.StateMachine.Game;
-using Pelsara.Mirage.StateMachine.UserInterface.States;
 using Pelsara.Mirage.UI.Widgets.Buttons;
 using Pelsara.Mirage.UI.Widgets.Popups;
-using Pelsara.Mirage.UI.Widgets.MainMenu;
 
 using System;
 using Pelsara.Mirage.UI.Windows;

@@ -75,7 +75,7 @@ namespace Pelsara.Mirage.UI.Windows
 					ToggleParticles(healthParticleSystems, true);
 					break;
 
-				case CardType.Creature:
+				case CardType.Unit:
 				default:
 					healthSpeedGameObject.SetActive(true);
 					ToggleParticles(healthParticleSystems, true);

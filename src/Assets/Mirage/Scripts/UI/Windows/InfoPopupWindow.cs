@@ -6,10 +6,11 @@ using Pelsara.Framework.Routines;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.UI.Widgets.Buttons;
 using System;
-using Pelsara.Mirage.UI.Widgets.Popups.InfoPopup;
 
 namespace Pelsara.Mirage.UI.Windows
 {
+	using Data = Pelsara.Mirage.UI.Widgets.Popups.InfoPopup.Data;
+
 	public class InfoPopupWindow : Window, IOnWindowHidden
 	{
 		#region Variables

@@ -4,8 +4,6 @@ using Pelsara.Framework.SubPrefab;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Client.Results;
-using Pelsara.Mirage.Configs.UserInterface;
-using Pelsara.Mirage.UI.Widgets.RoundIndicators;
 using Pelsara.Mirage.UI.Widgets.Buttons;
 using UnityEngine;
 

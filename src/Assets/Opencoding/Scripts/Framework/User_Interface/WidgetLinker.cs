@@ -59,7 +59,7 @@ namespace Pelsara.Framework.UserInterface
             for (var i = 0; i < eventListeners.Length; i++)
             {
                 var listener = eventListeners[i];
-                listener.RegisterEvents(window);
+                listener.UnregisterEvents();
             }
         }
     }

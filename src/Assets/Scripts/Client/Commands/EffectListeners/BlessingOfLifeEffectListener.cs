@@ -1,11 +1,8 @@
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.AbilityEffects;
-using Pelsara.Mirage.Client.AbilitySystem;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Players;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using Promises;
@@ -42,10 +39,10 @@ namespace Pelsara.Mirage.Client.Tasks
 			List<IPromise> promises = new List<IPromise>();
 			for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
 			{
-				Vector3 position = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				Vector3 position = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 				if (gameResult.AffectedTiles[i].Base != null)
 				{
-					position = CoreBaseVisualsManager.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+					position = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
 				}
 
 				int healAmount = gameResult.AffectedTileData[i].amount;

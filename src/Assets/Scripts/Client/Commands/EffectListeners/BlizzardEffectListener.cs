@@ -1,11 +1,8 @@
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.AbilityEffects;
-using Pelsara.Mirage.Client.AbilitySystem;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Players;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using System;
@@ -36,7 +33,7 @@ namespace Pelsara.Mirage.Client.Tasks
 			yield return new WaitForSeconds(effectToPopupTime);
 			for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
 			{
-				Vector3 position = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;			
+				Vector3 position = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;			
 				ShowIconPopup(EffectIconPoolType.Damage, position, gameResult.AffectedTileData[i].amount);
 			}
 

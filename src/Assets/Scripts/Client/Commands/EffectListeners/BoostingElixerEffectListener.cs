@@ -1,11 +1,8 @@
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.AbilityEffects;
-using Pelsara.Mirage.Client.AbilitySystem;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Players;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using System;
@@ -38,13 +35,13 @@ namespace Pelsara.Mirage.Client.Tasks
 		private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished)
 		{
 			Vector3[] positions = new Vector3[gameResult.AffectedTiles.Length];
-			positions[0] = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[0]).transform.position;
+			positions[0] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[0]).transform.position;
 			SpawnEffectAtPosition(positions[0], VisualEffectsPoolType.BoostingElixer, 0.1f, 0f, 2.5f);
 
 			yield return new WaitForSeconds(effectToChainTime);
 			for (int i = 1; i < gameResult.AffectedTiles.Length; i++)
 			{
-				positions[i] = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				positions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 				float duration = chainsDuration;
 				SpawnChains(positions[0], positions[i], VisualEffectsPoolType.KindredsGraceChain, 0.2f, 0.2f, 0f, duration);
 			}

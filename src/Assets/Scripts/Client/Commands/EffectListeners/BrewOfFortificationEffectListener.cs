@@ -1,11 +1,8 @@
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.AbilityEffects;
-using Pelsara.Mirage.Client.AbilitySystem;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Players;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using System;
@@ -76,7 +73,7 @@ namespace Pelsara.Mirage.Client.Tasks
 			yield return new WaitForSeconds(healToPopupTime);
 			for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
 			{
-				Vector3 position = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				Vector3 position = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 				ShowIconPopup(EffectIconPoolType.Heal, position, gameResult.AffectedTileData[i].amount);
 			}
 
@@ -86,11 +83,11 @@ namespace Pelsara.Mirage.Client.Tasks
 
 		private IEnumerator ShowLink(Pelsara.Mirage.Client.Board.Tile buildingTile, GenericAbilityEffectResult gameResult)
 		{
-			Vector3 startPosition = TileVisualManager.Reference.GetTileVisuals(buildingTile).transform.position;
+			Vector3 startPosition = visualsService.Reference.GetTileVisuals(buildingTile).transform.position;
 			Vector3[] targetPositions = new Vector3[gameResult.AffectedTiles.Length];
 			for (int i = 0; i < targetPositions.Length; i++)
 			{
-				targetPositions[i] = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 
 				Vector3 r = targetPositions[i] - startPosition;
 				if (r.magnitude > 1.5f)

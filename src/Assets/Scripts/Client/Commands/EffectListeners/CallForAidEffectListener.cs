@@ -1,11 +1,8 @@
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.AbilityEffects;
-using Pelsara.Mirage.Client.AbilitySystem;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Players;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using System;
@@ -30,7 +27,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
 		private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished)
 		{
-			Vector3 targetPosition = TileVisualManager.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+			Vector3 targetPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
 			SpawnEffectAtPosition(targetPosition, VisualEffectsPoolType.CallForAidSource, 0.1f);
 
 			yield return new WaitForSeconds(effectToAreaTime);
@@ -38,7 +35,7 @@ namespace Pelsara.Mirage.Client.Tasks
 			Vector3[] targetPositions = new Vector3[gameResult.AffectedTiles.Length];
 			for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
 			{
-				targetPositions[i] = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 				SpawnEffectAtPosition(targetPositions[i], VisualEffectsPoolType.GenericSpawnShape, 0.05f);
 			}
 

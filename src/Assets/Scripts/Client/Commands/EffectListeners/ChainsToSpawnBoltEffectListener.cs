@@ -1,11 +1,8 @@
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.AbilityEffects;
-using Pelsara.Mirage.Client.AbilitySystem;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Players;
 using Pelsara.Mirage.Pooling;
 using System;
 using System.Collections;
@@ -37,12 +34,12 @@ namespace Pelsara.Mirage.Client.Tasks
 
 		private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished)
 		{
-			Vector3 startPosition = TileVisualManager.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+			Vector3 startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
 
 			Routine[] chainsRoutines = new Routine[gameResult.SourceTiles.Length];
 			for (int i = 1; i < gameResult.SourceTiles.Length; i++)
 			{
-				Vector3 chainsPosition = TileVisualManager.Reference.GetTileVisuals(gameResult.SourceTiles[i]).transform.position;
+				Vector3 chainsPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTiles[i]).transform.position;
 				float duration = chainsDuration;
 				chainsRoutines[i] = SpawnChains(chainsPosition, startPosition, VisualEffectsPoolType.GenericSpawnChains, 0.2f, 0.2f, 0f, duration);
 			}
@@ -53,7 +50,7 @@ namespace Pelsara.Mirage.Client.Tasks
 			Vector3[] targetPositions = new Vector3[gameResult.AffectedTiles.Length];
 			for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
 			{
-				targetPositions[i] = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 				float duration = boltDuration;
 				routines[i] = FireBolt(startPosition, targetPositions[i], VisualEffectsPoolType.GenericSpawnBolt, 0.5f, 0.1f, 0f, duration, 2f);  						
 			}

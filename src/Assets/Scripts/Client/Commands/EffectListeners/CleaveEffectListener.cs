@@ -1,17 +1,9 @@
-using Pelsara.Framework.Calendar;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.AbilityEffects;
-using Pelsara.Mirage.Board.Pathfinding;
-using Pelsara.Mirage.Client.AbilitySystem;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
-using Pelsara.Mirage.Configurations.Cards;
 using Pelsara.Mirage.Graphics;
-using Pelsara.Mirage.Graphics.ActionGraphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Graphics.UI;
-using Pelsara.Mirage.Players;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using Promises;

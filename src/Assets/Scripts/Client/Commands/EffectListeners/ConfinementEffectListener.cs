@@ -1,11 +1,8 @@
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.AbilityEffects;
-using Pelsara.Mirage.Client.AbilitySystem;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Players;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using System;
@@ -47,13 +44,13 @@ namespace Pelsara.Mirage.Client.Tasks
 			Routine[] routines = new Routine[gameResult.AffectedTiles.Length];
 			for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
 			{
-				Vector3 startPosition = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				Vector3 startPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 
 				PoolMember effect = SimplePool.SpawnType(VisualEffectsPoolType.Confinement, startPosition + Vector3.up * 0.1f, Quaternion.identity);
 				List<Transform> pawnTransforms = new List<Transform>();
 				if (gameResult.AffectedTiles[i].Unit != null)
 				{
-					Squad squad = UnitVisualManager.Reference.GetUnitVisuals(gameResult.AffectedTiles[i].Unit).Squad;
+					Squad squad = visualsService.Reference.GetUnitVisuals(gameResult.AffectedTiles[i].Unit).Squad;
 					for (int j = 0; j< squad.PawnList.Count; j++)
 					{
 						pawnTransforms.Add(squad.PawnList[j].transform);
@@ -61,7 +58,7 @@ namespace Pelsara.Mirage.Client.Tasks
 				}
 				else if (gameResult.AffectedTiles[i].Hero != null)
 				{
-                    pawnTransforms.Add(HeroVisualManager.Reference.GetHeroVisuals(gameResult.AffectedTiles[i].Hero).SpawnedPawn.transform);
+                    pawnTransforms.Add(visualsService.Reference.GetHeroVisuals(gameResult.AffectedTiles[i].Hero).SpawnedPawn.transform);
                 }
 				
 				effect.GetComponent<ConvertRotator>().SetParentForRotationAnimation(pawnTransforms);

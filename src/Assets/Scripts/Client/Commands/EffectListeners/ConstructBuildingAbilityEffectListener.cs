@@ -1,24 +1,15 @@
-using UI;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.PieMenus;
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.AbilityEffects;
-using Pelsara.Mirage.Board.Pathfinding;
-using Pelsara.Mirage.Client.AbilitySystem;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
-using Pelsara.Mirage.Configurations.Cards;
 using Pelsara.Mirage.Graphics;
-using Pelsara.Mirage.Graphics.ActionGraphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Players;
 using Pelsara.Mirage.Pooling;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Pelsara.Pooling;
-using Pelsara.Mirage.Configurations;
 
 namespace Pelsara.Mirage.Client.Tasks
 {
@@ -53,7 +44,7 @@ namespace Pelsara.Mirage.Client.Tasks
 			Vector3[] targetPositions = new Vector3[gameResult.AffectedTiles.Length]; ;
 			for (int i = 0; i < targetPositions.Length; i++)
 			{
-				targetPositions[i] = TileVisualManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 				float duration = chainsDuration;
 				SpawnChains(startPosition, targetPositions[i], VisualEffectsPoolType.ConstructBuildingChain, 0.2f, 0.2f, 0f, duration);
 			}

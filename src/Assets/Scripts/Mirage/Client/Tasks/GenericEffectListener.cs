@@ -1,5 +1,4 @@
 using System;
-using Pelsara.Framework.Core.PawnManager;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
 using Pelsara.Mirage.Client.Board;
@@ -12,7 +11,6 @@ using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using Promises;
 using UnityEngine;
-using Pelsara.Framework.Globalization;
 using Pelsara.Mirage.Camera;
 using Pelsara.Framework.UserInterface;
 

@@ -2,7 +2,6 @@ using Pelsara.Framework.Audio;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
 using Pelsara.Mirage.Client.Board;
-using Pelsara.Mirage.Configs.Items;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Graphics;
 using System;

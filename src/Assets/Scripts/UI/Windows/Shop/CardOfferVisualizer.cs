@@ -12,18 +12,17 @@ using Pelsara.Mirage.UI.Windows;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Pelsara.Mirage.Cards;
 using Pelsara.Mirage.Graphics;
 
 namespace Pelsara.Mirage.UI.Windows.Shop
 {
     public class CardOfferVisualizer : DataVisualizer<CardOffer>, IPointerClickHandler
     {
-        private ServiceLocator.ServiceReference<IWindowService> windowService = new ServiceLocator.ServiceReference<IWindowService>();
-        private ServiceLocator.ServiceReference<ILocalizationService> localization = new ServiceLocator.ServiceReference<ILocalizationService>();
-        private ServiceLocator.ServiceReference<ICardCollectionManager> collection = new ServiceLocator.ServiceReference<ICardCollectionManager>();
-        private ServiceLocator.ServiceReference<ICardConfigManager> cardConfigManager = new ServiceLocator.ServiceReference<ICardConfigManager>();
-        private ServiceLocator.ServiceReference<IResourceService> resourceService = new ServiceLocator.ServiceReference<IResourceService>();
+        private ServiceReference<IWindowService> windowService = new ServiceReference<IWindowService>();
+        private ServiceReference<ILocalizationService> localization = new ServiceReference<ILocalizationService>();
+        private ServiceReference<ICardCollectionManager> collection = new ServiceReference<ICardCollectionManager>();
+        private ServiceReference<ICardConfigManager> cardConfigManager = new ServiceReference<ICardConfigManager>();
+        private ServiceReference<IResourceService> resourceService = new ServiceReference<IResourceService>();
 
         [SerializeField] private BuyButtonSubPrefab button;
         [SerializeField] private Transform cardAnchor;
@@ -88,7 +87,7 @@ namespace Pelsara.Mirage.UI.Windows.Shop
         {
             button.Instance.SetProduct(Item);
 
-            var visualsManager = ServiceLocator.ServiceLocator.Instance.GetService<VisualsManager>();
+            var visualsManager = ServiceLocator.Instance.GetService<VisualsManager>();
             cardVisuals = visualsManager.GetCardVisuals(cardConfigManager.Reference.GetCardTemplate(Item.ProductId), CardVisuals.Size.Small);
             cardVisuals.transform.SetParent(cardAnchor, false);
             cardVisuals.transform.localScale = Vector3.one;
@@ -130,7 +129,7 @@ namespace Pelsara.Mirage.UI.Windows.Shop
             cardVisuals.OnEndDragEvent -= OnEndCardDrag;
             cardVisuals.OnPointerClickEvent -= OnPointerClick;
 
-            var visualsManager = ServiceLocator.ServiceLocator.Instance.GetService<VisualsManager>();
+            var visualsManager = ServiceLocator.Instance.GetService<VisualsManager>();
             visualsManager.ReleaseCardVisuals(cardVisuals);
             cardVisuals = null;
         }

@@ -1,5 +1,4 @@
 using System;
-using Pelsara.Framework.Core.Delegates;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Localization;
 using Pelsara.Framework.Routines;
@@ -19,7 +18,7 @@ using UnityEngine.UI;
 namespace Pelsara.Mirage.UI.Windows.Shop
 {
 	public class ProductVisualizer : DataVisualizer<IProduct> {
-		private ServiceLocator.ServiceReference<IWindowService> windowService = new ServiceLocator.ServiceReference<IWindowService> ();
+		private ServiceReference<IWindowService> windowService = new ServiceReference<IWindowService> ();
 		
 		[SerializeField] private TextMeshProUGUI title;
 		[SerializeField] private TextMeshProUGUI description;
@@ -28,8 +27,8 @@ namespace Pelsara.Mirage.UI.Windows.Shop
 		[SerializeField] private TimerDisplay timer;
 		[SerializeField] private RewardVisualizer resourceVisualizer;
 		
-		private ServiceLocator.ServiceReference<TimerService> timerService = new ServiceLocator.ServiceReference<TimerService> ();
-		private ServiceLocator.ServiceReference<ILocalizationService> localization = new ServiceLocator.ServiceReference<ILocalizationService>();
+		private ServiceReference<TimerService> timerService = new ServiceReference<TimerService> ();
+		private ServiceReference<ILocalizationService> localization = new ServiceReference<ILocalizationService>();
 
 		private void Awake () {
 			button.Instance.Button.onClick.AddListener (OnBuyClicked);
@@ -147,7 +146,7 @@ namespace Pelsara.Mirage.UI.Windows.Shop
 				resource = test.Resource;
 				cost = test.Cost;
 
-				IResourceService resourceService = ServiceLocator.ServiceLocator.Instance.GetService<IResourceService> ();
+				IResourceService resourceService = ServiceLocator.Instance.GetService<IResourceService> ();
 				int amount = resourceService.GetAmount (resource);
 
 				return amount >= cost;

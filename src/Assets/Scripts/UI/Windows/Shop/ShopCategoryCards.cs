@@ -18,7 +18,7 @@ namespace Pelsara.Mirage.UI.Windows.Shop {
 		[SerializeField] private ProductVisualizer packOfferVisualizer;
 		[SerializeField] private LayoutGroup packOfferLayoutGroup;
 
-		private ServiceLocator.ServiceReference<IShopService> shopService = new ServiceLocator.ServiceReference<IShopService>();
+		private ServiceReference<IShopService> shopService = new ServiceReference<IShopService>();
 
 		protected override void OnDisplay() {
 			base.OnDisplay ();

@@ -10,7 +10,7 @@ using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using UnityEngine;
 using Pelsara.Framework.Audio;
-using AnimatorExtensions = Pelsara.Framework.Extensions.AnimatorExtensions;
+using Pelsara.Framework.Animations;
 
 namespace Pelsara.Mirage.Client.Tasks
 {

@@ -1,5 +1,3 @@
-using Pelsara.Mirage.Client.BoardElements;
-using Pelsara.Mirage.Client.Measurements;
 using UnityEngine;
 
 public class GiftOfTheWiseAbilityEffect : MonoBehaviour

@@ -1,22 +1,18 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ahj;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Mirage.Client.Queue;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Pooling;
 using Pelsara.Mirage.Pooling;
-using ahk;
 using UnityEngine;
 using UnityEngine.UI;
 using Pelsara.Mirage.UI.Visualizers;
 using Pelsara.Mirage.UI.Windows.Gameplay;
 using DG.Tweening;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.Extensions;
 
 namespace Pelsara.Mirage.Client.Tasks
 {
@@ -85,9 +81,9 @@ namespace Pelsara.Mirage.Client.Tasks
         {
             Vector3 endPosition = GetWorldPositionFromUI(gameResult.Player.GetPlayerType());
 
-            ManaDisplayController display = Services.Get<MirageUIController>().LocalManaDisplayController;
+            ManaDisplayController display = abilityService.Reference.LocalManaDisplayController;
             if (gameResult.Player.GetPlayerType() == PlayerType.RemotePlayer)
-                display = Services.Get<MirageUIController>().RemoteManaDisplayController;
+                display = abilityService.Reference.RemoteManaDisplayController;
 
             display.AddPendingMana();
 
@@ -99,7 +95,7 @@ namespace Pelsara.Mirage.Client.Tasks
             Vector3 uiPosition = (Vector3)windowService.Reference.RectTransform.ConvertToUIPosition(cameraController.Reference.ActiveCamera, worldPosition);
 
             visuals.ShowAt(windowService.Reference.RectTransform, uiPosition, 0.05f);
-            visuals.AnimateTo(0.7f, endPosition: uiPosition, endScale: Vector3.one*0.8f, size: CardVisuals.Size.Big, ease: Ease.OutBack);
+            visuals.AnimateTo(0.7f, offset: uiPosition, scale: Vector3.one*0.8f, graphicsSize: CardVisuals.Size.Big, ease: Ease.OutBack);
 
             yield return new WaitForSeconds(1.2f); //Wait for the cast to finish
 
@@ -121,8 +117,8 @@ namespace Pelsara.Mirage.Client.Tasks
 
         private IEnumerator RemotePlayerCardExit(CardVisuals visuals)
         {
-            yield return visuals.AnimateTo(0.5f, endPosition: new Vector3(0f, 1300f), endScale: Vector3.one * 0.4f, ease: Ease.InQuad).WaitForCompletion();
-            Services.Get<HandVisualsManager>().ReleaseCardVisuals(visuals);
+            yield return visuals.AnimateTo(0.5f, offset: new Vector3(0f, 1300f), scale: Vector3.one * 0.4f, ease: Ease.InQuad).WaitForCompletion();
+            visualsService.Reference.ReleaseCardVisuals(visuals);
         }
     }
 }

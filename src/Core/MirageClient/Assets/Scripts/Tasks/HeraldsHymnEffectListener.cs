@@ -4,19 +4,14 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Pelsara.Framework.Audio;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Extensions;
 using Pelsara.Framework.Routines;
 using Pelsara.Mirage.Audio;
 using Pelsara.Mirage.Client.Board;
-using Pelsara.Mirage.Client.Queue;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
-using ahj;
-using ahk;
 using UnityEngine;
-using UnityEngine.Extension;
 using Pelsara.Mirage.Graphics;
 
 namespace Pelsara.Mirage.Client.Tasks
@@ -58,7 +53,7 @@ namespace Pelsara.Mirage.Client.Tasks
                 Vector3 rightMiddle = gameResult.AffectedTiles[middle + 1].GetTileVisuals().transform.position;
 
                 PlayerType playerType = gameResult.Player.GetPlayerType();
-                Vector3 basePosition = Services.Get<MirageUIController>().GetPlayerBasePosition(playerType);
+                Vector3 basePosition = abilityService.Reference.GetPlayerBasePosition(playerType);
                 if (Vector3.Distance(leftMiddle, basePosition) > Vector3.Distance(rightMiddle, basePosition))
                     targetPosition = rightMiddle;
                 else

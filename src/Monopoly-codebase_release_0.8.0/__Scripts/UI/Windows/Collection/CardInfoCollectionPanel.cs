@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pelsara.Framework.Core.DependancyInjection;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Client.Cards;

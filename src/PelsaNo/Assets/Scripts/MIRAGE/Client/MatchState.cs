@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Pelsara.Framework.Core;
+using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.Network;
@@ -19,7 +19,7 @@ namespace Pelsara.Mirage.Client
         private Player startingPlayer;
         private Player activePlayer;
 
-        private ServiceLocator.ServiceReference<UserDataService> userDataService;
+        private ServiceReference<UserDataService> userDataService;
     
         public MatchState(string matchId, BoardLayout boardLayout, GameBoard gameBoard, List<Player> players, Player startingPlayer, Player activePlayer)
         {

@@ -24,7 +24,7 @@ namespace Pelsara.Mirage.UI.Windows
 
         public static void Show(Action callback, List<Reward> rewards)
         {
-            ServiceLocator.ServiceReference<IWindowService> windowService = new ServiceLocator.ServiceReference<IWindowService>();
+            ServiceReference<IWindowService> windowService = new ServiceReference<IWindowService>();
             RewardPopupWindow instance = windowService.Reference.GetWindow<RewardPopupWindow>();
             instance.callback = callback;
             instance.rewards = rewards;

@@ -9,7 +9,7 @@ public class RewardReceivedWindow : Window {
 	private Action onFinished;
 
 	public static void Show(Action onFinished, List<Reward> rewards) {
-		ServiceLocator.ServiceReference<IWindowService> windowService = new ServiceLocator.ServiceReference<IWindowService>();
+		ServiceReference<IWindowService> windowService = new ServiceReference<IWindowService>();
 		RewardReceivedWindow instance = windowService.Reference.GetWindow<RewardReceivedWindow>();
 		instance.onFinished = onFinished;
 	}

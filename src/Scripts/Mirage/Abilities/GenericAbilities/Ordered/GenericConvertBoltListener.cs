@@ -10,7 +10,6 @@ using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Configs.Players;
-using Pelsara.Framework.Contracts;
 using DG.Tweening;
 using Pelsara.Mirage.UI.Visualizers;
 
@@ -46,7 +45,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                Vector3 targetPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                Vector3 targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 PoolMember effect = SimplePool.SpawnType<VisualEffectsPoolType>(
                     VisualEffectsPoolType.GenericConvert, targetPosition + Vector3.up * 0.1f
                 );
@@ -57,7 +56,7 @@ namespace Pelsara.Mirage.Client.Tasks
                 List<Transform> pawnTransforms = new List<Transform>();
                 if (gameResult.AffectedTiles[i].Unit != null)
                 {
-                    Squad squad = BoardVisualsLocator.Reference.GetUnitVisuals(gameResult.AffectedTiles[i].Unit).Squad;
+                    Squad squad = visualsService.Reference.GetUnitVisuals(gameResult.AffectedTiles[i].Unit).Squad;
                     for (int j = 0; j < squad.PawnList.Count; j++)
                     {
                         pawnTransforms.Add(squad.PawnList[j].transform);
@@ -65,7 +64,7 @@ namespace Pelsara.Mirage.Client.Tasks
                 }
                 else if (gameResult.AffectedTiles[i].Hero != null)
                 {
-                    pawnTransforms.Add(BoardVisualsLocator.Reference.GetHeroVisuals(gameResult.AffectedTiles[i].Hero).SpawnedPawn.transform);
+                    pawnTransforms.Add(visualsService.Reference.GetHeroVisuals(gameResult.AffectedTiles[i].Hero).SpawnedPawn.transform);
                 }
 
                 effect.GetComponent<ConvertRotator>().SetParentForRotationAnimation(pawnTransforms);

@@ -34,20 +34,20 @@ namespace Pelsara.Mirage.Client.Tasks
             switch(gameResult.AbilityTriggerType)
             {
                 case AbilityTriggerType.OnPlay:
-                    startPosition = PlayerBaseLocator.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+                    startPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
                     break;
                 default:
-                    startPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+                    startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
                     break;
             }
 
             List<IPromise> fireBoltPromises = new List<IPromise>();
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                Vector3 targetPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                Vector3 targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 if (gameResult.AffectedTiles[i].Base != null)
                 {
-                    targetPosition = PlayerBaseLocator.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+                    targetPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
                 }
 
                 Vector3 bolStartPosition = startPosition + Vector3.up * 0.5f;

@@ -4,11 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pelsara.Mirage.Configs.Abilities;
 using Pelsara.Mirage.Configs.AbilityTriggers;
-using Pelsara.Mirage.Configs.Tiles;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Graphics.Animation;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Pooling;
 using UnityEngine.UI;
@@ -16,12 +13,7 @@ using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.UI.Visualizers;
 using TMPro;
 using DG.Tweening;
-using Pelsara.Mirage.Client.Models.Abilities;
 using Pelsara.Mirage.Configs.Players;
-using DG.Tweening.Plugins.Options;
-using Pelsara.Mirage.Configs.Codex;
-using Pelsara.Pooling.UI;
-using Pelsara.Framework.DependencyInjection;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.UI.Windows.Gameplay;
 
@@ -63,7 +55,7 @@ namespace Pelsara.Mirage.Client.Tasks
         private IEnumerator ShowLocalPlayerEffect(Results.GenericAbilityEffectResult gameResult, Action onFinished)
         {
             Card card = ClientModel<Card>.FromId(gameResult.GenericValue);
-            CardVisuals visuals = BoardVisualsLocator.Reference.GetPersistentCardVisuals(card, CardVisuals.Size.Small);
+            CardVisuals visuals = visualsService.Reference.GetPersistentCardVisuals(card, CardVisuals.Size.Small);
             float duration = abilityToShowTime + showToDiscardTime + hideToFinishTime;
 
             SpawnEffectAtTile(gameResult.SourceTile, VisualEffectsPoolType.GenericCardEffect, 0.1f, 0, duration);
@@ -78,7 +70,7 @@ namespace Pelsara.Mirage.Client.Tasks
                 discardToHideTime,
                 playerCardVisuals.Reference.BinController.CardAnchor,
                 scale: Vector3.one * 0.7f,
-                size: CardVisuals.Size.None,
+                graphicsSize: CardVisuals.Size.None,
                 ease: Ease.OutExpo
             ).WaitForCompletion();
 

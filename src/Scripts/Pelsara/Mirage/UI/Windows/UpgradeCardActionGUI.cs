@@ -3,7 +3,6 @@ using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Localization;
 using Pelsara.Framework.Routines;
 using Pelsara.Framework.UserInterface;
-using Pelsara.Mirage.Client.Data.CardCollection;
 using Pelsara.Mirage.Configs.General;
 using Pelsara.Mirage.Multiplayer;
 using Pelsara.Mirage.Resources;

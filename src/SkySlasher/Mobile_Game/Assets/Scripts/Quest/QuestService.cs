@@ -207,7 +207,7 @@ namespace Pelsara.Mirage.Quest
             questCompletedCallback = (userDataUpdate) =>
             {
                 multiplayerService.Reference.GetListener<QuestRewardListener>().RemoveCallback(questCompletedCallback);
-                KongAnalyticsService analyticsService = ServiceLocator.Instance.GetService<KongAnalyticsService>(throwError: true);
+                KongAnalyticsService analyticsService = ServiceLocator.Instance.GetService<KongAnalyticsService>(required: true);
                 analyticsService.EconomyTransaction(
                     "Quest Completion",
                     questTitle,

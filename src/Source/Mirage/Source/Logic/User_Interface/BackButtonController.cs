@@ -1,4 +1,3 @@
-using Pelsara.DesignPatterns.Base;
 using UnityEngine;
 using System;
 using System.Linq;

@@ -5,7 +5,6 @@ namespace Pelsara.Mirage.Client.Tasks {
     using Pelsara.Framework.Routines;
     using Pelsara.Mirage.Client.Results;
     using Pelsara.Mirage.Configs.Players;
-    using Pelsara.Mirage.Configs.Tiles;
     using Pelsara.Mirage.Graphics;
     using Pelsara.Mirage.Pooling;
     using UnityEngine;
@@ -50,7 +49,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
             yield return new WaitForSeconds(effectToPopupTime);
 
-            var target = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile);
+            var target = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile);
 
             Vector3 targetPosition = target.transform.position;
 

@@ -24,7 +24,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
         private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished) {
 
-            var affectedTile = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile);
+            var affectedTile = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile);
 
             Vector3 targetPosition = affectedTile.transform.position;
 

@@ -6,7 +6,6 @@ namespace Pelsara.Mirage.Client.Tasks {
     using Pelsara.Mirage.Client.Results;
     using Pelsara.Mirage.Configs.Cards;
     using Pelsara.Mirage.Configs.Players;
-    using Pelsara.Mirage.Cards;
     using Pelsara.Mirage.UI.Visualizers;
     using Pelsara.Mirage.UI.Windows.Gameplay;
     using UnityEngine;
@@ -52,7 +51,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
             cardConfigManager.Reference.AddCardTemplate(newTemplate);
 
-            CardVisuals visuals = visualsManager.Reference.GetCardVisuals(newTemplate, CardVisuals.Size.Small);
+            CardVisuals visuals = visualsService.Reference.GetCardVisuals(newTemplate, CardVisuals.Size.Small);
 
             Routine.Start(ShowEffect(gameResult, visuals, onFinished));
 
@@ -99,7 +98,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
             yield return new WaitForSeconds(deckToFinishTime);
 
-            visualsManager.Reference.ReleaseCardVisuals(visuals);
+            visualsService.Reference.ReleaseCardVisuals(visuals);
         }
 
         private IEnumerator RemotePlayerCardExit(CardVisuals visuals) {
@@ -107,7 +106,7 @@ namespace Pelsara.Mirage.Client.Tasks {
             yield return visuals.AnimateTo(enemyCardToDeckTime, null, new Vector3(-600f, 1300f),
                 Vector3.one * 0.4f, true, CardVisuals.Size.None, 1f, Ease.InQuad).WaitForCompletion();
 
-            visualsManager.Reference.ReleaseCardVisuals(visuals);
+            visualsService.Reference.ReleaseCardVisuals(visuals);
 
         }
 

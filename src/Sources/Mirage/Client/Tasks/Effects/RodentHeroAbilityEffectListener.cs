@@ -29,7 +29,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
         private IEnumerator ShowAbility(GenericAbilityEffectResult gameResult, Action onFinished) {
 
-            var heroPawn = visualsManager.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
+            var heroPawn = visualsService.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
 
             heroPawn.StartAbilityLoop(new[] { 3, 4 });
 

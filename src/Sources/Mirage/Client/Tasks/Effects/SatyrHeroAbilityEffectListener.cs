@@ -45,7 +45,7 @@ namespace Pelsara.Mirage.Client.Tasks {
             }
 
             string[] splitValue = gameResult.GenericValue.Split(',');
-            CardVisuals vis = visualsManager.Reference.GetPersistentCardVisuals(ClientModel<Cards.Card>.FromId(splitValue[0]));
+            CardVisuals vis = visualsService.Reference.GetPersistentCardVisuals(ClientModel<Cards.Card>.FromId(splitValue[0]));
             
             Routine.Start(ShowEffect(gameResult, vis, onFinished));
 
@@ -93,7 +93,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
             yield return visuals.AnimateTo(opponentCardMoveDuration, null, new Vector3(0f, 1300f), Vector3.one * 0.4f, true, CardVisuals.Size.None, 1f, Ease.InQuad).WaitForCompletion();
 
-            visualsManager.Reference.ReleaseCardVisuals(visuals);
+            visualsService.Reference.ReleaseCardVisuals(visuals);
 
         }
 

@@ -2,7 +2,6 @@ namespace Pelsara.Mirage.Client.Tasks {
     using System.Collections;
     using Pelsara.Framework.Audio;
     using Pelsara.Framework.Routines;
-    using Pelsara.Mirage.AssetTracking;
     using Pelsara.Mirage.Configs.Cards;
     using Pelsara.Mirage.Client.Results;
     using Pelsara.Mirage.Pooling;
@@ -42,7 +41,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
             yield return new WaitForSeconds(animationToEffectTime);
 
-            var target = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile);
+            var target = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile);
 
             Vector3 targetPosition = target.transform.position;
 

@@ -37,7 +37,7 @@ namespace Pelsara.Mirage.Client.Tasks {
         private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished) {
 
             // find card visuals
-            HeroPawn heroPawn = visualsManager.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
+            HeroPawn heroPawn = visualsService.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
             heroPawn.StartAbilityLoop(new[] { 2, 3, 4 });
 
             if (abilityAudio != null) {
@@ -88,7 +88,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
             template.Level = gameResult.GenericAmount;
 
-            CardVisuals visuals = visualsManager.Reference.GetCardVisuals(template, CardVisuals.Size.Small);
+            CardVisuals visuals = visualsService.Reference.GetCardVisuals(template, CardVisuals.Size.Small);
 
             playerCardVisuals.Reference.BinController.ShowExtractCard();
 
@@ -103,7 +103,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
             yield return new WaitForSeconds(1f);
 
-            visualsManager.Reference.ReleaseCardVisuals(visuals);
+            visualsService.Reference.ReleaseCardVisuals(visuals);
         }
     }
 }

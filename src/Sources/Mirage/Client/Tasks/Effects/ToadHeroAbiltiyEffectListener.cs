@@ -3,7 +3,6 @@ namespace Pelsara.Mirage.Client.Tasks {
     using Pelsara.Framework.Audio;
     using DG.Tweening;
     using Pelsara.Framework.Routines;
-    using Pelsara.Mirage.AssetTracking;
     using Pelsara.Mirage.Client.Results;
     using Pelsara.Mirage.Graphics;
     using Pelsara.Mirage.Pooling;
@@ -54,7 +53,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
         private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished) {
 
-            var previousTile = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile);
+            var previousTile = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile);
 
             targetPosition = previousTile.transform.position;
 
@@ -62,7 +61,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
             if (gameResult.AffectedTiles.Length > 1) {
 
-                var currentTile = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTiles[1]);
+                var currentTile = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[1]);
 
                 targetPosition = currentTile.transform.position;
 
@@ -87,7 +86,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
         private IEnumerator DoJump(GenericAbilityEffectResult gameResult) {
 
-            HeroVisuals hero = visualsManager.Reference.GetHeroVisuals(gameResult.SourceTile.Hero);
+            HeroVisuals hero = visualsService.Reference.GetHeroVisuals(gameResult.SourceTile.Hero);
 
             hero.SpawnedPawn.LookAtTarget(targetPosition, lookAtDuration);
 

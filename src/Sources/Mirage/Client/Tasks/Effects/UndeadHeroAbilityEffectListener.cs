@@ -43,7 +43,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
         private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished) {
 
-            HeroPawn heroPawn = visualsManager.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
+            HeroPawn heroPawn = visualsService.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
             heroPawn.StartAbilityLoop(new[] { 2 });
 
             yield return new WaitForSeconds(animationToEffectTime);
@@ -71,7 +71,7 @@ namespace Pelsara.Mirage.Client.Tasks {
 
             Card card = ClientModel<Card>.FromId(gameResult.GenericValue);
 
-            CardVisuals cardVisuals = visualsManager.Reference.GetPersistentCardVisuals(card);
+            CardVisuals cardVisuals = visualsService.Reference.GetPersistentCardVisuals(card);
 
             cardVisuals.AnimateTo(playerCardPopupDuration, null, cardVisuals.transform.position + (playerCardPopupHeight * Vector3.up),
                 Vector3.one * 0.7f, true, CardVisuals.Size.Big, 1, Ease.OutQuad);

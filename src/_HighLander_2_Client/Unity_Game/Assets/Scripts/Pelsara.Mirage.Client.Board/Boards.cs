@@ -1,3 +1,5 @@
+using System;
+
 namespace Pelsara.Mirage.Client.Board
 {
     public class BoardLayoutExtensions : EnumExtensions<BoardLayout>

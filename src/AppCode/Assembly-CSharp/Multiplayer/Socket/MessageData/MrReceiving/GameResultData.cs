@@ -362,7 +362,7 @@ namespace Pelsara.Mirage.Multiplayer.Socket.Messages
             for (int i = 1; i <= 5; ++i)
             {
                 CardLevelData levelData = (CardLevelData)typeof(CardTemplateData).GetField("level" + i).GetValue(cardTemplateData);
-                Ability ability = new Ability(cardId, i, cardVisualsDataItem.AbilityTriggerType, Primus.JSONObject.Create(levelData.ability));
+                Ability ability = new Ability(cardId, i, cardVisualsDataItem.AbilityTriggerType, global::Primus.JSONObject.Create(levelData.ability));
 
                 CardLevel level = null;
                 switch (((CardType)cardTemplateData.cardType))

@@ -5,7 +5,6 @@ using System.Text;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Localization;
 using Pelsara.Framework.UserInterface;
-using Pelsara.Mirage.Client.Rank;
 using Pelsara.Mirage.Multiplayer;
 
 namespace Pelsara.Mirage.UI.Windows.MainMenu

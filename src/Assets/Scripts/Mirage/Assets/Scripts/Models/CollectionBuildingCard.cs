@@ -1,4 +1,3 @@
-using Pelsara.Mirage.Configs.Collection;
 using Pelsara.Mirage.Configs.Cards;
 using Pelsara.Mirage.UI.Visualizers;
 

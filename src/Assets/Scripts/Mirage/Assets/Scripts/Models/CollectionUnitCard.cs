@@ -1,4 +1,3 @@
-using Pelsara.Mirage.Configs.Collection;
 using Pelsara.Mirage.Configs.Cards;
 using System.Collections.Generic;
 using Pelsara.Mirage.Configs.Units;

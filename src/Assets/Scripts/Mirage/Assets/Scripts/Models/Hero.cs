@@ -1,4 +1,4 @@
-using Pelsara.Framework.Core;
+using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs;
 using Pelsara.Mirage.UI.CardVisualization;
@@ -17,7 +17,7 @@ namespace Pelsara.Mirage.Client.Board
 
         public Hero(string id, string templateId, int level, Player controller, Tile tile, int strength = -1, StatusEffect statusEffect = StatusEffect.None) : base(id, templateId, tile)
         {
-            this.cardTemplate = ServiceLocator.ServiceLocator.Instance.GetService<ICardConfigManager>(true).GetCardTemplate(templateId) as HeroCardTemplate;
+            this.cardTemplate = ServiceLocator.Instance.GetService<ICardConfigManager>(true).GetCardTemplate(templateId) as HeroCardTemplate;
 
             GameResultQueue gameResultQueue = this.gameService.Reference.GameResultQueue;          
             gameResultQueue.AddResultListener<HeroSpawned>(new InstantResultHandler<HeroSpawned>(this.OnHeroSpawned), new ResultValidator<HeroSpawned>(this.IsTileObjectMe));

@@ -1,4 +1,4 @@
-using Pelsara.Framework.Core;
+using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.Client.Results;
 namespace Pelsara.Mirage.Client.Board
 {
@@ -7,7 +7,7 @@ namespace Pelsara.Mirage.Client.Board
         private IntVector2 coordinates;
         private TileObject tileObject;
 
-        protected ServiceLocator.ServiceReference<IGameService> gameService;
+        protected ServiceReference<IGameService> gameService;
 
         public Tile(string id, IntVector2 coordinates) : base(id)
         {
@@ -18,6 +18,7 @@ namespace Pelsara.Mirage.Client.Board
             gameResultQueue.AddResultListener<BuildingSpawned>(new InstantResultHandler<BuildingSpawned>(this.OnTileObjectSpawned), new ResultValidator<BuildingSpawned>(this.IsTileMe));
             gameResultQueue.AddResultListener<TileObjectDestroyed>(new InstantResultHandler<TileObjectDestroyed>(this.OnTileObjectDestroyed), new ResultValidator<TileObjectDestroyed>(this.IsTileObjectMine));
             gameResultQueue.AddResultListener<TileObjectAdvanced>(new InstantResultHandler<TileObjectAdvanced>(this.OnTileObjectAdvanced), new ResultValidator<TileObjectAdvanced>(this.IsTileObjectMine));
+            gameResultQueue.AddResultListener<TileObjectPushed>(new InstantResultHandler<TileObjectPushed>(this.OnTileObjectPushed), new ResultValidator<TileObjectPushed>(this.IsTileObjectMine));
         }
 
         public IntVector2 Coordinates
@@ -79,6 +80,12 @@ namespace Pelsara.Mirage.Client.Board
         }
 
         private void OnTileObjectAdvanced(TileObjectAdvanced gameResult)
+        {
+            RemoveTileObject();
+            gameResult.Tile.PlaceTileObject(gameResult.TileObject);
+        }
+
+        private void OnTileObjectPushed(TileObjectPushed gameResult)
         {
             RemoveTileObject();
             gameResult.Tile.PlaceTileObject(gameResult.TileObject);

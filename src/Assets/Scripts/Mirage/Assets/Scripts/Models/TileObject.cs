@@ -1,4 +1,4 @@
-using Pelsara.Framework.Core;
+using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs;
 using Pelsara.Mirage.Configs.Cards;
@@ -78,13 +78,13 @@ namespace Pelsara.Mirage.Client.Board
 
     public abstract class TileObject<T> : TileObject where T : ClientModel
     {
-        protected ServiceLocator.ServiceReference<IGameService> gameService;
+        protected ServiceReference<IGameService> gameService;
 
         public TileObject(string id, string templateId, Tile tile) : base(id)
         {
             if (!string.IsNullOrEmpty(templateId))
             {
-                var cardDataManager = ServiceLocator.ServiceLocator.Instance.GetService<ICardConfigManager>(true);
+                var cardDataManager = ServiceLocator.Instance.GetService<ICardConfigManager>(true);
                 cardTemplate = cardDataManager.GetCardTemplate(templateId);
             }
 

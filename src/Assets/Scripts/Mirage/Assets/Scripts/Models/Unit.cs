@@ -1,4 +1,4 @@
-using Pelsara.Framework.Core;
+using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs;
 using Pelsara.Mirage.Configs.Cards;
@@ -17,7 +17,7 @@ namespace Pelsara.Mirage.Client.Board
 
 		public Unit(string id, string templateId, int level, Player controller, Tile tile, int strength = -1, StatusEffect statusEffect = StatusEffect.None) : base(id, templateId, tile)
 		{
-			this.cardTemplate = ServiceLocator.ServiceLocator.Instance.GetService<ICardConfigManager>(true).GetCardTemplate(templateId) as UnitCardTemplate;
+			this.cardTemplate = ServiceLocator.Instance.GetService<ICardConfigManager>(true).GetCardTemplate(templateId) as UnitCardTemplate;
 			var gameResultQueue = gameService.Reference.GameResultQueue;			
 			gameResultQueue.AddResultListener<UnitSpawned>(new InstantResultHandler<UnitSpawned>(this.OnUnitSpawned), new ResultValidator<UnitSpawned>(this.IsTileObjectMe));
 			this.level = level;

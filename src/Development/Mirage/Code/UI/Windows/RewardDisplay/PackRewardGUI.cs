@@ -16,7 +16,6 @@ using Pelsara.Mirage.UI.Widgets.Buttons;
 using Pelsara.Mirage.Graphics;
 using Promises;
 using UnityEngine;
-using Pelsara.Mirage.Client.ClientServices;
 
 namespace Pelsara.Mirage.UI.Windows.RewardDisplay
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.Analytics;
-using Pelsara.Mirage.Gameplay.Logic.Serializables.Production;
 using Pelsara.Mirage.Multiplayer;
 using Pelsara.Mirage.Rewards;
 using Promises;

@@ -22,7 +22,7 @@ namespace Pelsara.Mirage.Multiplayer
 			matchStartData = new MatchStartData(MessageDataUtility.ParseMatchStateData(message.matchState), MessageDataUtility.ParseOptionsData(message.options), new List<GameResult>
 			{
 				new GameResumed(),
-				new TurnStarted(message.matchState.players.Find((PlayerData pd) => pd.isActive).uid)
+				new TurnStarted(message.matchState.players.Find((Socket.MessageData.PlayerData pd) => pd.isActive).uid)
 			});
 			return true;
 		}

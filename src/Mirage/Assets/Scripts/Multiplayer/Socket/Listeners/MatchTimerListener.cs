@@ -1,3 +1,5 @@
+using Pelsara.Mirage.Client.Results;
+using Pelsara.Mirage.Multiplayer.Socket.MessageData;
 using Pelsara.Mirage.Multiplayer.Socket.Messages;
 using System;
 
@@ -11,6 +13,34 @@ namespace Pelsara.Mirage.Multiplayer
 			{
 				return SocketReceiveMessageType.MATCH_RESULT;
 			}
+		}
+
+		private string activePlayerId;
+
+		protected override bool ParseMessage(MessageReceiveMatchResult message, out DateTime turnEndsAt, out string activePlayerId)
+		{
+			turnEndsAt = message.turnEndsAt == 0 ? default(DateTime) : message.turnEndsAt.FromUnixTimestamp();
+			this.activePlayerId = FindTurnStartedPlayerId(message.gameResults) ?? this.activePlayerId;
+			activePlayerId = this.activePlayerId;
+			return true;
+		}
+
+		private static string FindTurnStartedPlayerId(GameResultListData gameResults)
+		{
+			string playerId = null;
+			for (int i = 0; gameResults != null && i < gameResults.gameResults.Count; i++)
+			{
+				GameResultData result = gameResults.gameResults[i];
+				if (result is GameResultListData)
+				{
+					playerId = FindTurnStartedPlayerId((GameResultListData)result) ?? playerId;
+				}
+				else if (result.constructor.DeclaringType == typeof(TurnStarted))
+				{
+					playerId = (string)result.parameterValues[0];
+				}
+			}
+			return playerId;
 		}
 	}
 }

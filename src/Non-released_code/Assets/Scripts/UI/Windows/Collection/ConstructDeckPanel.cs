@@ -11,7 +11,6 @@ using Pelsara.Mirage.Configs.Decks;
 using Pelsara.Mirage.Configs.General;
 using Pelsara.Mirage.Gameplay;
 using Pelsara.Mirage.Graphics;
-using Pelsara.Mirage.UI.Tooltips;
 using Pelsara.Mirage.UI.Visualizers;
 using Pelsara.Mirage.UI.Widgets.Generic;
 using Pelsara.Mirage.SceneManagement;

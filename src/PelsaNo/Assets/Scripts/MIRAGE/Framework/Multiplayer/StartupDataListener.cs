@@ -42,7 +42,7 @@ namespace Pelsara.Mirage.Multiplayer
                 PlayerPrefs.SetString(CONFIG_HASH, message.hash);
 
                 //Create new JSON and save it
-                string json = JsonWrapper.ToJson(message.config, false);
+                string json = JsonWrapperExt.ToJson(message.config, false);
                 PlayerPrefs.SetString(CONFIG_JSON, json);
             }
             else
@@ -50,7 +50,7 @@ namespace Pelsara.Mirage.Multiplayer
                 Debug.Log("SERVER_STARTUP_DATA: No new config sent, using local config...");
                 //Load config from cache
                 string json = PlayerPrefs.GetString(CONFIG_JSON);
-                JsonWrapper.FromJson(json, ref message.config);
+                JsonWrapperExt.FromJson(json, ref message.config);
             }
 
             ParseTrialModifiers(message, startupData);

@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using Pelsara.Framework.Routines;
 using Pelsara.Mirage.Client.Board;
-using Pelsara.Mirage.Client.Graphics;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs;
-using Pelsara.Mirage.Configs.Heroes;
 using Pelsara.Mirage.Pooling;
 using UnityEngine;
 
@@ -38,10 +36,10 @@ namespace Pelsara.Mirage.Client.Tasks
             for (var i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
                 Tile tile = gameResult.AffectedTiles[i];
-                Vector3 targetPosition = visualsManager.Reference.GetTileVisuals(tile).transform.position;
+                Vector3 targetPosition = visualsService.Reference.GetTileVisuals(tile).transform.position;
                 if (tile.Base != null)
                 {
-                    targetPosition = battlefieldVisuals.Reference.GetEnemyBasePosition(tile.Base.Controller.GetPlayerType());
+                    targetPosition = abilityService.Reference.GetPlayerBasePosition(tile.Base.Controller.GetPlayerType());
                 }
 
                 ShowIconPopup(EffectIconPoolType.Damage, targetPosition,

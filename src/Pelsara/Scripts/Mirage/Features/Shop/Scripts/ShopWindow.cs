@@ -146,7 +146,7 @@ namespace Pelsara.Mirage.UI.Windows
 		{
 			if (userDataUpdate.Rewards.Count > 0)
 			{
-				var progressReward = new ProgressReward(userDataUpdate, alertNewWildCard: false, showPurchaseDisplay: false);
+				var progressReward = new ProgressReward(userDataUpdate);
 				progressReward.SetReturnToPreviousScreen(false);
 				progressReward.Show().Then(() =>
 				{

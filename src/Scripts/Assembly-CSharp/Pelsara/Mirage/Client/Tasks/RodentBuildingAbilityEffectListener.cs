@@ -29,9 +29,9 @@ namespace Pelsara.Mirage.Client.Tasks {
             Routine.Start(ShowEffect(gameResult, onFinished));
         }
         private IEnumerator ShowEffect(Results.GenericAbilityEffectResult gameResult, Action onFinished) {
-            Vector3 startPosition = BoardVisuals.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            Vector3 startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
             startPosition.y += startHeightOffset;
-            Vector3 targetPosition = BoardVisuals.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            Vector3 targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
             targetPosition.y += endHeightOffset;
             if (gameResult.AffectedTile.Base != null) {
                 targetPosition = GetPlayerPositionFromTile(gameResult.AffectedTile);

@@ -30,7 +30,7 @@ namespace Pelsara.Mirage.Client.Tasks {
         private IEnumerator ShowAffected(Results.GenericAbilityEffectResult gameResult) {
             var targetPositions = new Vector3[gameResult.AffectedTiles.Length];
             for ( var i = 0; i < gameResult.AffectedTiles.Length; i++ ) {
-                targetPositions[i] = BoardVisuals.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 SpawnEffectAtPosition(targetPositions[i], Pooling.VisualEffectsPoolType.HealEffectAffected, 0.1f, 0f, 1f, false, default(Vector3));
             }
             yield return new WaitForSeconds(effectToPopupTime);

@@ -23,7 +23,7 @@ namespace Pelsara.Mirage.Client.Tasks {
             yield return new WaitForSeconds(effectToAreaTime);
             var targetPositions = new Vector3[gameResult.AffectedTiles.Length];
             for ( var i = 0; i < gameResult.AffectedTiles.Length; i++ ) {
-                targetPositions[i] = BoardVisuals.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 SpawnEffectAtPosition(targetPositions[i], Pooling.VisualEffectsPoolType.SummonMilitiaAffected, 0.05f, 0f, 1f, false, default(Vector3));
             }
             yield return new WaitForSeconds(areaToSpawnTime);

@@ -25,9 +25,9 @@ namespace Pelsara.Mirage.Client.Tasks {
         private IEnumerator ShowEffect(Results.GenericAbilityEffectResult gameResult, System.Action onFinished) {
             var damageToBase = gameResult.AffectedTileDataAmount;
             gameResult.AbilityIterator++;
-            var targetPosition = BoardVisuals.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
             var playerType = gameResult.Player.GetPlayerType();
-            var basePosition = Board.Reference.GetPlayerBasePosition(playerType);
+            var basePosition = abilityService.Reference.GetPlayerBasePosition(playerType);
             var crackPosition = new Vector3();
             crackPosition.x = targetPosition.x;
             crackPosition.z = basePosition.z;

@@ -23,7 +23,7 @@ namespace Pelsara.Mirage.Client.Tasks {
             Routine.Start(ShowEffect(gameResult, onFinished));
         }
         private IEnumerator ShowEffect(Results.GenericAbilityEffectResult gameResult, System.Action onFinished) {
-            var sourcePosition = BoardVisuals.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            var sourcePosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
             var duration = effectDuration;
             SpawnEffectAtPosition(sourcePosition, Pooling.VisualEffectsPoolType.ToxicSacrificeAffected, 0.1f, 0f, duration, false, default(Vector3));
             yield return new WaitForSeconds(effectToBoltTime);

@@ -28,7 +28,7 @@ namespace Pelsara.Mirage.Client.Tasks {
             Routine.Start(ShowEffect(gameResult, onFinished));
         }
         private IEnumerator ShowEffect(Results.GenericAbilityEffectResult gameResult, System.Action onFinished) {
-            var startPosition = BoardVisuals.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            var startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
             var basePosition = GetPlayerPositionFromTile(gameResult.AffectedTile);
             RotateBuildingAimingPart(gameResult.SourceTile, basePosition);
             TriggerBuildingAbilityAnimation(gameResult.SourceTile);

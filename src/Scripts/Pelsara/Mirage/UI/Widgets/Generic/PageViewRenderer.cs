@@ -17,7 +17,7 @@ namespace Pelsara.Mirage.UI.Widgets.Generic
         public event Action<int> OnSelectedPageChanged;
 
         [SerializeField]
-        private Camera uiCamera;
+        private UnityEngine.Camera uiCamera;
 
         public Canvas Canvas
         {
@@ -242,7 +242,7 @@ namespace Pelsara.Mirage.UI.Widgets.Generic
                 Destroy(activePages[i].gameObject);
             }
             activePages.Clear();
-            Resources.UnloadUnusedAssets();
+            UnityEngine.Resources.UnloadUnusedAssets();
         }
         #endregion
 

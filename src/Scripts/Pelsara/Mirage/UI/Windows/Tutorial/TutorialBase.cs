@@ -31,7 +31,7 @@ namespace Pelsara.Mirage.UI.Windows.Tutorial
 			OnTutorialEndedEvent.Dispatch();
 		}
 
-		protected void EndTutorialStep(string description, int step, bool isFinal)
+		protected void EndTutorialStep(string description, int step, bool isFinal = false)
 		{
 			analyticsService.Reference.TutorialStepEnds(TutorialId, description, step, isFinal);
 		}

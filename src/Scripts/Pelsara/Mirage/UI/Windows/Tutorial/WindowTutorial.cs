@@ -3,7 +3,6 @@ using DG.Tweening;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
 using Pelsara.Framework.UserInterface;
-using Pelsara.Mirage.SceneManagement.BackManagement;
 using UnityEngine;
 
 namespace Pelsara.Mirage.UI.Windows.Tutorial

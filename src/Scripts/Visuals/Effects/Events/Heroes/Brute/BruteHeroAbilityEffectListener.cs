@@ -3,13 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pelsara.Activations;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
 using Pelsara.Framework.Audio;
-using Pelsara.Framework.UI;
 using Pelsara.Mirage.Configs;
-using Pelsara.Mirage.Configs.HUD;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Client.Board;
@@ -52,16 +49,16 @@ namespace Pelsara.Mirage.Client.Tasks
 
         private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished)
         {
-            var heroPawn = visualsManager.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
+            var heroPawn = visualsService.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
             heroPawn.StartAbilityLoop(2);
 
             var damagePerBolt = gameResult.GenericAmount;
-            var startPosition = visualsManager.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            var startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
             var positions = new List<Vector3>();
 
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                var pos = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                var pos = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 
                 if (gameResult.AffectedTiles[i].Base != null)
                 {

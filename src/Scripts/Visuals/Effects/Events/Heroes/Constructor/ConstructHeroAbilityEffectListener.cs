@@ -3,13 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pelsara.Activations;
 using Pelsara.Framework.Audio;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.UI;
 using Pelsara.Mirage.Configs;
-using Pelsara.Mirage.Configs.HUD;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Client.Board;
@@ -50,8 +47,8 @@ namespace Pelsara.Mirage.Client.Tasks
                 abilityAudio.Play();
             }
 
-            var targetPosition = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
-            var hero = visualsManager.Reference.GetHeroVisuals(gameResult.SourceTile.Hero);
+            var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            var hero = visualsService.Reference.GetHeroVisuals(gameResult.SourceTile.Hero);
 
             var moveSequence = DOTween.Sequence();
             moveSequence.Append(hero.SpawnedPawn.transform.DOMove(targetPosition, moveDuration)

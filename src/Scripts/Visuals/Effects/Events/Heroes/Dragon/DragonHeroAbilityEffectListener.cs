@@ -3,13 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pelsara.Activations;
 using Pelsara.Framework.Audio;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.UI;
 using Pelsara.Mirage.Configs;
-using Pelsara.Mirage.Configs.HUD;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Client.Board;
@@ -73,11 +70,11 @@ namespace Pelsara.Mirage.Client.Tasks
             // Kill pawn
             Routine.WaitForSeconds(animationToDeathTime, () =>
             {
-                var heroVisuals = visualsManager.Reference.GetHeroVisuals(gameResult.SourceTile.Hero);
+                var heroVisuals = visualsService.Reference.GetHeroVisuals(gameResult.SourceTile.Hero);
                 heroVisuals.SpawnedPawn.KillPawn();
             });
 
-            var startPosition = visualsManager.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            var startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
 
             yield return new WaitForSeconds(animationToEffectTime);
 
@@ -85,7 +82,7 @@ namespace Pelsara.Mirage.Client.Tasks
             var routines = new Routine[gameResult.AffectedTiles.Length];
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                var targetPosition = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 var amount = gameResult.AffectedTileData[i].amount;
 
                 if (amount == 0)

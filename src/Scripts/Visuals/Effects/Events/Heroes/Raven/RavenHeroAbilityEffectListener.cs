@@ -3,14 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pelsara.Activations;
 using Pelsara.Framework.Audio;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.UI;
 using Pelsara.Mirage.Configs;
-using Pelsara.Mirage.Configs.EditorTools.General;
-using Pelsara.Mirage.Configs.HUD;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Client.Board;
@@ -51,7 +47,7 @@ namespace Pelsara.Mirage.Client.Tasks
         private IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, Action onFinished)
         {
             // Show ability starting animation
-            var heroPawn = visualsManager.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
+            var heroPawn = visualsService.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
             heroPawn.StartAbilityLoop(3, 4);
 
             yield return new WaitForSeconds(animationToEffectTime);
@@ -62,7 +58,7 @@ namespace Pelsara.Mirage.Client.Tasks
             var positions = new Vector3[gameResult.AffectedTiles.Length];
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                positions[i] = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                positions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 
                 var randomDirection = (new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, UnityEngine.Random.Range(-1f, 1f))).normalized;
                 var randomLookAt = positions[i] + randomDirection;

@@ -3,13 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pelsara.Activations;
 using Pelsara.Framework.Audio;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.UI;
 using Pelsara.Mirage.Configs;
-using Pelsara.Mirage.Configs.HUD;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Client.Board;
@@ -59,7 +56,7 @@ namespace Pelsara.Mirage.Client.Tasks
         private IEnumerator BoltAndHeal(GenericAbilityEffectResult gameResult, Action onFinished)
         {
             // Show ability starting animation
-            var heroPawn = visualsManager.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
+            var heroPawn = visualsService.Reference.GetHeroVisuals(gameResult.SourceTile.Hero).SpawnedPawn;
             heroPawn.StartAbilityLoop(2);
 
             yield return new WaitForSeconds(animationToEffectTime);
@@ -80,7 +77,7 @@ namespace Pelsara.Mirage.Client.Tasks
             // Trigger state increment now that the initial animation is done (ei. show cooldown)
             gameResult.AbilityIterator++;
 
-            var targetPosition = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
 
             for (int i = 0; i < amount; i++)
             {
@@ -116,7 +113,7 @@ namespace Pelsara.Mirage.Client.Tasks
             // Spawn an effect from the UI target to the game object
             var playerPosition = GetWorldPositionFromUI(playerType);
 
-            var targetPosition = visualsManager.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
             targetPosition += 1.2f * Vector3.up;
 
             SpawnEffectAtPosition(playerPosition, VisualEffectsPoolType.GenericManaGain, 0.1f, 0f);
@@ -133,11 +130,11 @@ namespace Pelsara.Mirage.Client.Tasks
 
         private Vector3 GetWorldPositionFromUI(PlayerType playerType)
         {
-            var uiTarget = heroHUD.Reference.LocalManaIcon;
+            var uiTarget = abilityService.Reference.LocalManaIcon;
 
             if (playerType == PlayerType.RemotePlayer)
             {
-                uiTarget = heroHUD.Reference.RemoteManaIcon;
+                uiTarget = abilityService.Reference.RemoteManaIcon;
             }
 
             var uiScreenPosition = Vector3.zero;
@@ -145,7 +142,7 @@ namespace Pelsara.Mirage.Client.Tasks
             return GetPositionFromScreenPoint(cameraController.Reference.ActiveCamera, uiScreenPosition, -10);
         }
 
-        private Vector3 GetPositionFromScreenPoint(Camera camera, Vector3 screenPoint, float distance)
+        private Vector3 GetPositionFromScreenPoint(UnityEngine.Camera camera, Vector3 screenPoint, float distance)
         {
             var rayDistance = 0f;
             var ray = camera.ScreenPointToRay(screenPoint);

@@ -13,7 +13,7 @@ namespace Pelsara.Mirage.SceneManagement
 
 		void InitializeGameSceneObjects()
 		{
-			var gameObjects = Resources.FindObjectsOfTypeAll <GameObject> ();
+			var gameObjects = UnityEngine.Resources.FindObjectsOfTypeAll <GameObject> ();
 			var gameSceneObjects = new List <IOnGameSceneStart> ();
 			foreach (var gameObject in gameObjects) {
 				gameSceneObjects.AddRange (gameObject.GetComponents <IOnGameSceneStart> ());

@@ -1,18 +1,12 @@
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Localization.UI;
-using Pelsara.Mirage.Configs.Skins;
-using Pelsara.Mirage.Infrastructure.Hero_Selection;
-using Pelsara.Mirage.Localization;
 using Pelsara.Mirage.Multiplayer;
-using Pelsara.Mirage.UI.Helpers;
 using Pelsara.Mirage.UI.Visualizers;
 using Pelsara.Mirage.UI.Widgets.Buttons;
-using Pelsara.Mirage.Users;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 public class RankRewardVisualizer : Pelsara.Mirage.UI.Visualizers.DataVisualizer<KeyValuePair<int, Pelsara.Mirage.Rewards.RewardCollection>>
 {

@@ -1,4 +1,4 @@
-using Pelsara.Framework.Core;
+using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.Configs.Cards;
 using Pelsara.Mirage.Configs.Decks;
 using Pelsara.Mirage.UI.CardVisualization;
@@ -7,12 +7,12 @@ namespace Pelsara.Mirage.Client.Cards
 {
 	public abstract class Card : ClientModel<Card>, ITriggerable, ILocalizationKey, ICardName, IVisualizableAsCard
 	{
-		protected ServiceLocator.ServiceReference<ICardConfigManager> cardConfigManager;
+		protected ServiceReference<ICardConfigManager> cardConfigManager;
 
 		protected int level;
 		protected Player owner;
 		private CardTemplate cardTemplate;
-        private ServiceLocator.ServiceReference<IGameService> gameService;
+        private ServiceReference<IGameService> gameService;
         private bool isHighlightActive;
 
 		public Card(string id, CardTemplate cardTemplate, Player owner, int level) : base(id)

@@ -3,7 +3,6 @@ using DG.Tweening;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.Resources;
-using PelsaraArc.Mirage.Utility;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -17,7 +17,6 @@ namespace Pelsara.Mirage.UI.Windows
 	using Framework;
 
 	using Pelsara.Mirage.UI.Windows.RewardDisplay;
-	using PelsaraArc.Mirage.Utility;
 
 	using Promises;
 

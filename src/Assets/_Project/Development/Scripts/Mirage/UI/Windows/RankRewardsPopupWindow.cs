@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Tasks;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.Multiplayer.Ranking;
 using Pelsara.Mirage.Rewards;

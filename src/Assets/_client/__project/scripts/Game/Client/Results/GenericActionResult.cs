@@ -7,7 +7,6 @@ using Pelsara.Mirage.Configs.AbilityTriggers;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
 using Pelsara.Mirage.UI.CardVisualization;
-using Sirenix.Utilities;
 
 namespace Pelsara.Mirage.Client.Results
 {

@@ -42,20 +42,20 @@ namespace Pelsara.Mirage.Client.Tasks
             switch (gameResult.AbilityTriggerType)
             {
                 case AbilityTriggerType.OnPlay:
-                    targetPosition = PlayerBaseLocator.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+                    targetPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
                     break;
                 default:
-                    targetPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+                    targetPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
                     break;
             }
 
             var promises = new List<IPromise>();
             for(int i=0; i<gameResult.AffectedTiles.Length; i++)
             {
-                var startPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                var startPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 if (gameResult.AffectedTiles[i].Base != null)
                 {
-                    startPosition = PlayerBaseLocator.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+                    startPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
                 }
 
                 var endPosition = targetPosition + Vector3.up * 0.5f;

@@ -3,7 +3,6 @@ using System.Collections;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.Extensions;
 using Pelsara.Mirage.Client.Board;
 using UnityEngine;
 
@@ -50,7 +49,7 @@ namespace Pelsara.Mirage.Client.Tasks
             var targetPositions = new Vector3[gameResult.AffectedTiles.Length];
 			for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
 			{
-				targetPositions[i] = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 				SpawnEffectAtTile(gameResult.AffectedTiles[i], VisualEffectsPoolType.GenericDamageAffected);
 			}
 

@@ -3,7 +3,6 @@ using System.Collections;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.Extensions;
 using Pelsara.Mirage.Client.Board;
 using UnityEngine;
 
@@ -59,7 +58,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
 			for (var i = 0; i < gameResult.AffectedTiles.Length; ++i)
 			{
-				var targetPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+				var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
 				var amount = gameResult.AffectedTileData[i].amount;
 				ShowIconPopup(EffectIconPoolType.Heal, targetPosition, amount);
 			}

@@ -28,8 +28,8 @@ namespace Pelsara.Mirage.Client.Tasks
         // Private methods
         private IEnumerator FireBolt(GenericAbilityEffectResult gameResult, Action onFinished)
         {
-            var targetPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
-            var startPosition = PlayerBaseLocator.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+            var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            var startPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
 
             var boltEffect = SimplePool.SpawnType(VisualEffectsPoolType.GenericSpellBolt, startPosition + Vector3.up * 0.5f, Quaternion.identity);
             var playEffect = boltEffect.GetComponent<PlayBoltEffect>();
@@ -46,7 +46,7 @@ namespace Pelsara.Mirage.Client.Tasks
         private void ShowArea(GenericAbilityEffectResult gameResult)
         {
             var startPosition = Vector3.zero;
-            startPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+            startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
             PoolMember damageEffect = SimplePool.SpawnType(VisualEffectsPoolType.GenericAreaSpawn, startPosition + Vector3.up * 0.1f, Quaternion.identity);
             var abilityEffect = damageEffect.GetComponent<PlayAbilityEffect>();
             Routine.Start(abilityEffect.TriggerStartEffectRoutine(0, 1));

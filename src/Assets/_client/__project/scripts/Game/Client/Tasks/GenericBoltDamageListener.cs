@@ -3,7 +3,6 @@ using System.Collections;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.Extensions;
 using Pelsara.Mirage.Client.Board;
 using UnityEngine;
 
@@ -69,7 +68,7 @@ namespace Pelsara.Mirage.Client.Tasks
             {
                 if (gameResult.AffectedTiles[i].Building != null)
                 {
-                    BoardVisualsLocator.Reference.GetBuildingVisuals(gameResult.AffectedTiles[i].Building).BuildingObject.AttackForDuration(
+                    visualsService.Reference.GetBuildingVisuals(gameResult.AffectedTiles[i].Building).BuildingObject.AttackForDuration(
                         buildingShakeDuration);
                 }
 

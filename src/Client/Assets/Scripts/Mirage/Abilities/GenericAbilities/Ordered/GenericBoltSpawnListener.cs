@@ -7,7 +7,6 @@ using Pelsara.Mirage.Configs.AbilityTriggers;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Mirage.Configs.Players;
-using Pelsara.Framework.Contracts;
 
 namespace Pelsara.Mirage.Client.Tasks
 {
@@ -35,18 +34,18 @@ namespace Pelsara.Mirage.Client.Tasks
             Vector3 startPosition = Vector3.zero;
             if (gameResult.AbilityTriggerType == AbilityTriggerType.OnPlay || gameResult.SourceTile == null)
             {
-                startPosition = PlayerBaseLocator.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+                startPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
             }
             else
             {
-                startPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+                startPosition = visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
             }
 
             Routine[] routines = new Routine[gameResult.AffectedTiles.Length];
             Vector3[] targetPositions = new Vector3[gameResult.AffectedTiles.Length];
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                targetPositions[i] = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 routines[i] = FireBolt(startPosition, targetPositions[i], VisualEffectsPoolType.GenericSpawnBolt, 0.5f, 0.1f, 0, boltDuration, 2);
             }
 

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Pelsara.Mirage.Client.Tasks.Spawning;
-using Pelsara.Mirage.Configs.TileActions;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
 using Pelsara.Mirage.Pooling;
@@ -39,7 +37,7 @@ namespace Pelsara.Mirage.Client.Tasks
         {
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                Vector3 targetPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                Vector3 targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 PoolMember healEffect = SimplePool.SpawnType<VisualEffectsPoolType>(VisualEffectsPoolType.HealEffectAffected, targetPosition + Vector3.up * 0.2f);
                 Routine.Start(healEffect.GetComponent<PlayAbilityEffect>().TriggerStartEffectRoutine(0, 1));
             }
@@ -52,7 +50,7 @@ namespace Pelsara.Mirage.Client.Tasks
             Routine[] routines = new Routine[gameResult.AffectedTiles.Length];
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                Vector3 targetPosition = BoardVisualsLocator.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                Vector3 targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 PoolMember commandEffect = SimplePool.SpawnType<VisualEffectsPoolType>(VisualEffectsPoolType.GenericCommandAffected, targetPosition + Vector3.up * 0.2f);
                 PlayAbilityEffect playEffect = commandEffect.GetComponent<PlayAbilityEffect>();
                 routines[i] = Routine.Start(playEffect.TriggerStartEffectRoutine(0, 0.5f));

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.Tasks;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs.AbilityTriggers;
-using Pelsara.Mirage.Configs.Animations;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
 using Pelsara.Mirage.Pooling;
 using Pelsara.Mirage.UI.Visualizers;
@@ -75,12 +73,12 @@ namespace Pelsara.Mirage.Client.Tasks
 			if (gameResult.AbilityTriggerType != AbilityTriggerType.OnPlay && gameResult.SourceTiles.Length == 1)
 			{
 				var sourcePosition =
-					ServiceReference<GameplayController>.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
+					visualsService.Reference.GetTileVisuals(gameResult.SourceTile).transform.position;
 
 				gameResult.AbilityIterator++;
 
 				var targetPosition =
-					ServiceReference<GameplayController>.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+					visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
 				
 				gameResult.AbilityIterator--;
 
@@ -102,12 +100,12 @@ namespace Pelsara.Mirage.Client.Tasks
 
 				if (tileObjectList[i] is Unit)
 				{
-					position = ServiceReference<GameplayController>.Reference.GetUnitVisuals(tileObjectList[i] as Unit).WorldPosition;
+					position = visualsService.Reference.GetUnitVisuals(tileObjectList[i] as Unit).WorldPosition;
 				}
 
 				if (tileObjectList[i] is Hero)
 				{
-					position = ServiceReference<GameplayController>.Reference.GetHeroVisuals(tileObjectList[i] as Hero).WorldPosition;
+					position = visualsService.Reference.GetHeroVisuals(tileObjectList[i] as Hero).WorldPosition;
 				}
 				
 				SpawnEffectAtPosition(position, VisualEffectsPoolType.PushDamageHit, 0.1f, 0.0f, 1.0f);

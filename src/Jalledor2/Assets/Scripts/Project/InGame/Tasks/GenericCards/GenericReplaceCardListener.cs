@@ -5,7 +5,6 @@ using DG.Tweening;
 using JetBrains.Annotations;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.Routines;
-using Pelsara.Framework.Tasks;
 using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Client.Tasks;
@@ -63,7 +62,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
 			var discardCard = ClientModel<Card>.FromId(cards[0]);
 
-			var discardCardVisuals = ServiceReference<GameplayController>.Reference.GetPersistentCardVisuals((IVisualizableAsCard)discardCard, CardVisuals.Size.Small);
+			var discardCardVisuals = visualsService.Reference.GetPersistentCardVisuals((IVisualizableAsCard)discardCard, CardVisuals.Size.Small);
 
 			float duration = abilityToShowTime + showToDiscardTime + drawToHideTime;
 			var animDuration = duration;

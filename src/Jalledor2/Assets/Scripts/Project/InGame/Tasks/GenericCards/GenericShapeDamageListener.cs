@@ -2,17 +2,13 @@ using System.Collections;
 using System.Collections.Generic;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
-using Pelsara.Framework.Tasks;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Support;
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.Client.EndConditions;
-using Pelsara.Mirage.Client.Rounds;
 using Pelsara.Mirage.Configs.AbilityTriggers;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Graphics.CameraActions;
 using Pelsara.Mirage.Pooling;
+using Pelsara.Pooling;
 using Promises;
 using UnityEngine;
 
@@ -44,13 +40,13 @@ namespace Pelsara.Mirage.Client.Tasks
 			for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
 			{
 				Vector3 targetPosition =
-					ServiceReference<GameplayController>.Reference.GetTileVisuals(gameResult.AffectedTiles[i])
+					visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i])
 						.transform.position;
 
 				if (gameResult.AffectedTiles[i].Base != null)
 				{
 					targetPosition =
-						ServiceReference<GameplayController>.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+						abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
 				}
 				
 				int damage = gameResult.AffectedTileData[i].amount;
@@ -81,7 +77,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
 			if (building != null)
 			{
-				ServiceReference<GameplayController>.Reference.GetBuildingVisuals(building).BuildingObject.AttackForDuration(0.5f);
+				visualsService.Reference.GetBuildingVisuals(building).BuildingObject.AttackForDuration(0.5f);
 			}
 			
 			return Promise.Resolved();

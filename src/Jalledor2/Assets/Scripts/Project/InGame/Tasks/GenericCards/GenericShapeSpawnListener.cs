@@ -2,16 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
-using Pelsara.Framework.Tasks;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Support;
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.Client.EndConditions;
-using Pelsara.Mirage.Client.Rounds;
 using Pelsara.Mirage.Configs.AbilityTriggers;
-using Pelsara.Mirage.Configs.Animations;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Graphics.CameraActions;
 using Pelsara.Mirage.Pooling;
 using UnityEngine;
 

@@ -1,22 +1,13 @@
 using System.Collections;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
-using Pelsara.Framework.Tasks;
 using Pelsara.Framework.Core.ServiceLocator;
-using Pelsara.Framework.Support;
 using Pelsara.Framework.Routines;
-using Pelsara.Mirage.Client.EndConditions;
-using Pelsara.Mirage.Client.Rounds;
-using Pelsara.Mirage.Client.Spells;
-using Pelsara.Mirage.Client.Spells.DefinitionTriggers;
-using Pelsara.Mirage.Configs.AbilityGraphics;
 using Pelsara.Mirage.Configs.AbilityTriggers;
-using Pelsara.Mirage.Configs.Animations;
 using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Graphics.AbilityGraphics;
-using Pelsara.Mirage.Graphics.CameraActions;
-using Pelsara.Mirage.Graphics.Targeter;
 using Pelsara.Mirage.Pooling;
+using Pelsara.Pooling;
 using UnityEngine;
 
 namespace Pelsara.Mirage.Client.Tasks
@@ -41,12 +32,12 @@ namespace Pelsara.Mirage.Client.Tasks
 			{
 				case AbilityTriggerType.OnPlay:
 				{
-					startPosition = ServiceReference<GameplayController>.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+					startPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
 					break;
 				}
 				default:
 				{
-					startPosition = ServiceReference<GameplayController>.Reference
+					startPosition = visualsService.Reference
 						.GetTileVisuals(gameResult.SourceTile).transform.position;
 					break;
 				}
@@ -55,7 +46,7 @@ namespace Pelsara.Mirage.Client.Tasks
 			PlayerType playerType = gameResult.SourceTile.TileObject.Controller.GetPlayerType();
 					
 			Vector3 targetPosition =
-				ServiceReference<GameplayController>.Reference.GetPlayerBasePosition(playerType);
+				abilityService.Reference.GetPlayerBasePosition(playerType);
 				
 			Vector3 boltStartPosition = (startPosition + Vector3.up * 0.5f);
 				

@@ -3,7 +3,6 @@ using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.IAP;
 using Pelsara.Mirage.Shop;
 using Pelsara.Mirage.UI.Widgets.Generic;
-using Pelsara.Mirage.UnityExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 

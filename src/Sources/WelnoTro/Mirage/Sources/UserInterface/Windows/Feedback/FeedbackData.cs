@@ -22,7 +22,7 @@ namespace Pelsara.Mirage.UI.Windows.Feedback
 		public static FeedbackData FromJson(string json)
 		{
 			FeedbackData data = new FeedbackData();
-			bool success = string.IsNullOrEmpty(json) ? false : JsonWrapper.FromJson(json, ref data);
+			bool success = string.IsNullOrEmpty(json) ? false : JsonWrapperExt.FromJson(json, ref data);
 			if(!success)
 			{
 				data = new FeedbackData();
@@ -32,7 +32,7 @@ namespace Pelsara.Mirage.UI.Windows.Feedback
 		
 		public string ToJson()
 		{
-			return JsonWrapper.ToJson(this);
+			return JsonWrapperExt.ToJson(this);
 		}
 		
 		#endregion

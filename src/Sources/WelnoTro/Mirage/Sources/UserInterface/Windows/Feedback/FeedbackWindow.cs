@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.TweakPanel;
 using Pelsara.Framework.UserInterface;
-using Pelsara.Framework.Utils;
 using Pelsara.Mirage.Client.Data;
 using Pelsara.Mirage.Configs.General;
 using Pelsara.Mirage.SceneManagement;

@@ -5,7 +5,7 @@ namespace Pelsara.Mirage.UI.Widgets.Generic
 {
     public class UICollider : Graphic
     {
-        public override bool Raycast(Vector2 sp, Camera eventCamera)
+        public override bool Raycast(Vector2 sp, UnityEngine.Camera eventCamera)
         {
             return true;
         }

@@ -35,14 +35,14 @@ namespace Pelsara.Mirage.Client.Tasks
 
         IEnumerator ShowLink(GenericAbilityEffectResult gameResult, System.Action onFinished)
         {
-            var startPosition = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            var startPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
             List<Tile> affectedTiles = new List<Tile>();
             Dictionary<Tile, Vector3> tilePositions = new Dictionary<Tile, Vector3>();
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
                 var tile = gameResult.AffectedTiles[i];
                 affectedTiles.Add(tile);
-                var position = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                var position = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 tilePositions.Add(tile, position);
             }
             affectedTiles = affectedTiles.OrderBy(tile => Vector3.Distance(startPosition, tilePositions[tile])).ToList();
@@ -91,7 +91,7 @@ namespace Pelsara.Mirage.Client.Tasks
             Vector3[] targetPositions = new Vector3[gameResult.AffectedTiles.Length];
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                targetPositions[i] = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                targetPositions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 SpawnEffectAtPosition(targetPositions[i], VisualEffectsPoolType.HealEffectAffected, 0.1f, 0f, 1f);
             }
 

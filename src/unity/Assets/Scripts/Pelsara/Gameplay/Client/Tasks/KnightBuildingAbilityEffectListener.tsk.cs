@@ -41,7 +41,7 @@ namespace Pelsara.Mirage.Client.Tasks
             Vector3[] positions = new Vector3[gameResult.AffectedTiles.Length];
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
-                positions[i] = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
+                positions[i] = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 SpawnEffectAtPosition(positions[i], VisualEffectsPoolType.HealEffectAffected, 0.1f, 0f, 1f);
             }
 

@@ -24,7 +24,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
         IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, System.Action onFinished)
         {
-            Vector3 sourcePosition = visualsManager.Reference.GetTileVisuals (gameResult.AffectedTile).transform.position;
+            Vector3 sourcePosition = visualsService.Reference.GetTileVisuals (gameResult.AffectedTile).transform.position;
             PoolMember effect;
             SpawnEffectAtPosition (out effect, sourcePosition, VisualEffectsPoolType.MarkedAsPreyAffected, 0.1f, 0f, 1f);
             if(gameResult.AffectedTile.Unit.Strength > gameResult.AffectedTileDataAmount)

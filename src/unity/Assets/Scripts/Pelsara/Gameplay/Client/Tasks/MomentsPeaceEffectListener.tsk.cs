@@ -26,7 +26,7 @@ namespace Pelsara.Mirage.Client.Tasks
         IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, System.Action onFinished)
         {
             gameResult.AbilityIterator++;
-            var targetPosition = visualsManager.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
+            var targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTile).transform.position;
             
             var duration = effectToFreezeTime + healToPopupTime + popupToFinishTime + finishFreezeTime;
             SpawnEffectAtPosition(targetPosition, VisualEffectsPoolType.MomentsPeaceAffected, 0.1f, 0f, duration);
@@ -64,7 +64,7 @@ namespace Pelsara.Mirage.Client.Tasks
                     continue;
                 }
                 
-                Vector3 position = visualsManager.Reference.GetTileVisuals(tile).transform.position;
+                Vector3 position = visualsService.Reference.GetTileVisuals(tile).transform.position;
                 ShowIconPopup(EffectIconPoolType.Heal, position , amount);
             }
 

@@ -38,7 +38,7 @@ namespace Pelsara.Mirage.Client.Tasks
             for (int i = 0; i < gameResult.AffectedTiles.Length; i++)
             {
                 var tile = gameResult.AffectedTiles[i];
-                var targetPosition = visualsManager.Reference.GetTileVisuals(tile).transform.position;
+                var targetPosition = visualsService.Reference.GetTileVisuals(tile).transform.position;
                 if(tile.Base != null)
                 {
                     targetPosition = GetPlayerPositionFromTile(tile);

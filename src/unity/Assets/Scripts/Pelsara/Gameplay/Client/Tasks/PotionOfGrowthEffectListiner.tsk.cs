@@ -23,7 +23,7 @@ namespace Pelsara.Mirage.Client.Tasks
 
         IEnumerator ShowEffect(GenericAbilityEffectResult gameResult, System.Action onFinished)
         {
-            Vector3 targetPosition = visualsManager.Reference.GetTileVisuals (gameResult.AffectedTile).transform.position;
+            Vector3 targetPosition = visualsService.Reference.GetTileVisuals (gameResult.AffectedTile).transform.position;
             SpawnEffectAtPosition (targetPosition, VisualEffectsPoolType.PotionOfGrowth, 0.1f, 0f, 1f);
             yield return new WaitForSeconds (effectToPopupTime);
             var heal = gameResult.AffectedTileDataAmount;

@@ -5,7 +5,6 @@ using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Framework.TweakPanel;
 using Pelsara.Framework.UserInterface;
 using Pelsara.Mirage.UI.Widgets.Generic;
-using PelsaraArc.Mirage.Utility;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;

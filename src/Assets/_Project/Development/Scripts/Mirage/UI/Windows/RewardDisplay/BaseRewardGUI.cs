@@ -1,7 +1,5 @@
 using System.Collections;
-using Pelsara.Framework.Tasks;
 using Pelsara.Framework.UserInterface;
-using Pelsara.Mirage.UI.RewardVisualizers;
 using Pelsara.Mirage.Rewards;
 using UnityEngine;
 using Pelsara.Mirage.UI.Widgets.Buttons;

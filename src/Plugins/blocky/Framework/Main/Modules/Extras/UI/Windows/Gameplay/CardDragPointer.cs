@@ -260,7 +260,7 @@ namespace Pelsara.Mirage.UI.Windows.Gameplay
 		{
 			currentDragOver = DragOver.Bin;
 			cardVisuals.AnimateTo(.2f, controller.BinController.CardAnchor, scale: Vector3.one * .7f,
-			sizeAndScaleMultiplier:CardVisuals.Size.None);
+			graphicsSize:CardVisuals.Size.None);
 		}
 		private void OnBinDropboxExit(PointerEventData eventData, CardVisuals cardVisuals)
 		{

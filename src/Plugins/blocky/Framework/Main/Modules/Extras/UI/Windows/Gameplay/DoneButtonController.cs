@@ -1,6 +1,5 @@
 using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Client.Results;
-using Pelsara.Mirage.Framework;
 using Pelsara.Mirage.Timers;
 using DG.Tweening;
 using Pelsara.Framework.Core;

@@ -1,0 +1,8 @@
+namespace Pelsara.Mirage.IAP
+{
+	public enum AvailabilityType
+	{
+		Default,
+		Timed
+	}
+}

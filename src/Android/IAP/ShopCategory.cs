@@ -1,0 +1,10 @@
+namespace Pelsara.Mirage.IAP
+{
+	public enum ShopCategory
+	{
+		Main,
+		Packs,
+		SoftCurrency,
+		HardCurrency
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pelsara.Mirage.IAP
+{
+	public enum TransactionType
+	{
+		ShopTransaction,
+		StoreTransaction
+	}
+}

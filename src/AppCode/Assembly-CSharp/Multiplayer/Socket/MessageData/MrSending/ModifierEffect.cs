@@ -1,0 +1,8 @@
+namespace Pelsara.Mirage.Multiplayer.Socket.MessageData
+{
+	public enum ModifierEffect
+	{
+		Modify,
+		Set
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pelsara.Mirage.Multiplayer.Socket.MessageData
+{
+	public enum ModifierFilter
+	{
+		Kingdom,
+		UnitType
+	}
+}

@@ -1,0 +1,9 @@
+namespace Pelsara.Mirage.Multiplayer.Socket.MessageData
+{
+	public enum QuestType
+	{
+		DAILY,
+		HEROIC,
+		UNIQUE
+	}
+}

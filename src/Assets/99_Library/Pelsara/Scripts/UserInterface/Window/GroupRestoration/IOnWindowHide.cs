@@ -1,0 +1,7 @@
+namespace Pelsara.Framework.UserInterface
+{
+    public interface IOnWindowHide
+    {
+        void OnWindowHide();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Pelsara.Framework.UserInterface
+{
+    public enum InteractibleWhen
+    {
+        Shown,
+        Focussed
+    }
+}

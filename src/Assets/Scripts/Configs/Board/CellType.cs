@@ -1,0 +1,6 @@
+namespace Pelsara.Mirage.Configs.Board {
+    public enum CellType {
+        Normal,
+        Blocked
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pelsara.Mirage.Client.Board
+{
+    public enum TileObjectType
+    {
+        Unit,
+        Hero,
+        Building,
+        Base
+    }
+}

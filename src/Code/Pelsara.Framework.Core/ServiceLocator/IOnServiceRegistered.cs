@@ -1,0 +1,7 @@
+namespace Pelsara.Framework.Core.ServiceLocator
+{
+	public interface IOnServiceRegistered
+	{
+		void OnServiceRegistered();
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pelsara.Framework.Core.ServiceLocator
+{
+	public enum ServiceInstanceState
+	{
+		Registered,
+		Ready
+	}
+}

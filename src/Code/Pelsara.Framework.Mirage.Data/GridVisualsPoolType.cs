@@ -1,0 +1,10 @@
+namespace Pelsara.Mirage.Pooling
+{
+	public enum GridVisualsPoolType
+	{
+		Straight,
+		InnerCorner,
+		OuterCorner,
+		CrossSection
+	}
+}

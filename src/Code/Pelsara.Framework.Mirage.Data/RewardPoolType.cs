@@ -1,0 +1,6 @@
+namespace Pelsara.Mirage.Pooling
+{
+	public enum RewardPoolType
+	{
+	}
+}

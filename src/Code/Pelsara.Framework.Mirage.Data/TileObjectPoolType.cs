@@ -1,0 +1,9 @@
+namespace Pelsara.Mirage.Pooling
+{
+	public enum TileObjectPoolType
+	{
+		None,
+		DefaultBuilding,
+		DefaultHero
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pelsara.Mirage.Pooling
+{
+	public enum UIPoolType
+	{
+		PageView
+	}
+}

@@ -1,0 +1,10 @@
+namespace Pelsara.Mirage.Configs.AbilityTriggers
+{
+    public enum AbilityTriggerType
+    {
+        None,
+        OnPlay,
+        OnCombat,
+        OnDeath
+    }
+}

@@ -1,0 +1,9 @@
+namespace Pelsara.Mirage.Audio
+{
+	public interface IMusicService
+	{
+		void Initialize();
+
+		void PauseMusic();
+	}
+}

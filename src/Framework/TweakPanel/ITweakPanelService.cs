@@ -1,0 +1,7 @@
+namespace Pelsara.Framework.TweakPanel
+{
+	public interface ITweakPanelService
+	{
+		void RegisterTweakableObject(object instance);
+	}
+}

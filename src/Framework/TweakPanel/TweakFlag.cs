@@ -1,0 +1,7 @@
+namespace Pelsara.Framework.TweakPanel
+{
+	public enum TweakFlag
+	{
+		Default
+	}
+}

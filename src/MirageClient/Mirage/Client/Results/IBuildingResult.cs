@@ -1,0 +1,9 @@
+using Pelsara.Mirage.Client.Board;
+
+namespace Pelsara.Mirage.Client.Results
+{
+    public interface IBuildingResult
+    {
+        Building Building { get; }
+    }
+}

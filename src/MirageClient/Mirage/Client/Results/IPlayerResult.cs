@@ -1,0 +1,7 @@
+namespace Pelsara.Mirage.Client.Results
+{
+    public interface IPlayerResult
+    {
+        Player Player { get; }
+    }
+}

@@ -1,0 +1,42 @@
+using Pelsara.Mirage.Client.Board;
+
+namespace Pelsara.Mirage.Client.Results
+{
+    [GameResultTypeForSerializedType("TileObjectPushedResult")]
+    public class TileObjectPushed : GameResult, ITileObjectResult, IBuildingResult, ITileResult, IUnitResult, IHeroResult
+    {
+        private TileObject tileObject;
+        private Tile tile;
+
+        public TileObjectPushed(string tileObjectId, string targetId)
+        {
+            tileObject = ClientModel<TileObject>.FromId(tileObjectId);
+            tile = ClientModel<Tile>.FromId(targetId);
+        }
+
+        public TileObject TileObject
+        {
+            get { return tileObject; }
+        }
+
+        public Unit Unit
+        {
+            get { return tileObject as Unit; }
+        }
+
+        public Hero Hero
+        {
+            get { return tileObject as Hero; }
+        }
+
+        public Building Building
+        {
+            get { return tileObject as Building; }
+        }
+
+        public Tile Tile
+        {
+            get { return tile; }
+        }
+    }
+}

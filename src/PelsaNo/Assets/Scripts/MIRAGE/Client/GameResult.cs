@@ -1,0 +1,6 @@
+namespace Pelsara.Mirage.Client
+{
+	public abstract class GameResult
+	{
+	}
+}

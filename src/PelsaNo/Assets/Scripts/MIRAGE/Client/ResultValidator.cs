@@ -1,0 +1,4 @@
+namespace Pelsara.Mirage.Client
+{
+	public delegate bool ResultValidator<T>(T gameResult) where T : GameResult;
+}

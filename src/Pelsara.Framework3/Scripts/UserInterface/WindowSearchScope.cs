@@ -1,0 +1,9 @@
+namespace Pelsara.Framework.UserInterface
+{
+	public enum WindowSearchScope
+	{
+		InChildren,
+		InScene,
+		None
+	}
+}

@@ -1,0 +1,9 @@
+namespace Pelsara.Mirage.Ads.RewardVideo
+{
+	public enum AdUnavailabilityReason
+	{
+		None,
+		NotReady,
+		NotCompleted
+	}
+}

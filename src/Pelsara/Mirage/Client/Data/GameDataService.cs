@@ -1,0 +1,34 @@
+using UnityEngine;
+
+namespace Pelsara.Mirage.Client.Data
+{
+	/// <summary>
+	/// What the user chose for the next match: its mode and deck. The deck choice is kept between sessions.
+	/// </summary>
+	public class GameDataService
+	{
+		private const string SelectedDeckKey = "SelectedDeckID";
+
+		private GameType gameType;
+
+		public GameType GameType
+		{
+			get { return gameType; }
+			set { gameType = value; }
+		}
+
+		public string SelectedDeckID
+		{
+			get { return PlayerPrefs.GetString(SelectedDeckKey, null); }
+			set
+			{
+				if (string.IsNullOrEmpty(value))
+				{
+					PlayerPrefs.DeleteKey(SelectedDeckKey);
+					return;
+				}
+				PlayerPrefs.SetString(SelectedDeckKey, value);
+			}
+		}
+	}
+}

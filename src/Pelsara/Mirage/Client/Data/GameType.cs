@@ -1,0 +1,10 @@
+namespace Pelsara.Mirage.Client.Data
+{
+	public enum GameType
+	{
+		Campaign,
+		Ranked,
+		Casual,
+		Trials
+	}
+}

@@ -1,0 +1,9 @@
+namespace Pelsara.Mirage.Configs.Players
+{
+	public enum PlayerType
+	{
+		None,
+		LocalPlayer,
+		RemotePlayer
+	}
+}

@@ -1,0 +1,10 @@
+namespace Pelsara.Mirage.Resources
+{
+	[ResourceTypeForSerializedType("hard")]
+	public class Gems : Resource
+	{
+		public Gems(int amount) : base(amount)
+		{
+		}
+	}
+}

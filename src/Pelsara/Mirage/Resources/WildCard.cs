@@ -1,0 +1,10 @@
+namespace Pelsara.Mirage.Resources
+{
+	[ResourceTypeForSerializedType("wildcards")]
+	public class WildCard : Resource
+	{
+		public WildCard(int amount) : base(amount)
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Pelsara.Mirage.Rewards
+{
+	public class ShopOffer
+	{
+		public DateTime timeStamp;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Pelsara.Pangaea.Client.Authentication
+{
+	public interface ICredentialsStore
+	{
+		LoginCredentials GetLoginCredentialsForGame(PangaeaSettings settings);
+
+		void RemoveStoredCredentials();
+	}
+}

@@ -1,0 +1,9 @@
+namespace Pelsara.Pangaea.Client.Requests
+{
+	public enum ErrorCode
+	{
+		UNKNOWN,
+		AUTH_FAILED,
+		OBSOLETE_BUILD
+	}
+}

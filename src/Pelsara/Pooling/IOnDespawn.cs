@@ -1,0 +1,10 @@
+namespace Pelsara.Pooling
+{
+	/// <summary>
+	/// Called each time the instance returns to its pool.
+	/// </summary>
+	public interface IOnDespawn
+	{
+		void OnDespawn();
+	}
+}

@@ -1,0 +1,10 @@
+namespace Pelsara.Pooling
+{
+	/// <summary>
+	/// Called each time the instance is spawned from its pool.
+	/// </summary>
+	public interface IOnSpawn
+	{
+		void OnSpawn();
+	}
+}

@@ -1,0 +1,34 @@
+namespace Pelsara.Mirage.Analytics
+{
+	public enum AnalyticsDataKey
+	{
+		GemsBalance,
+		GemsBought,
+		GemsEarned,
+		GemsSpent,
+		GoldBalance,
+		GoldBought,
+		GoldEarned,
+		GoldSpent,
+		WildcardBalance,
+		WildcardBought,
+		WildcardEarned,
+		WildcardSpent,
+		RankedPlayed,
+		RankedWon,
+		CasualPlayed,
+		CasualWon,
+		CampaignPlayed,
+		CampaignWon,
+		GameTurns,
+		UserLevel,
+		UserTrophies,
+		UserRank,
+		Username,
+		UserId,
+		TutorialCompleted,
+		TimeLoadingStarted,
+		TimeMatchStarted,
+		TimeMatchmakingStarted
+	}
+}

@@ -1,0 +1,10 @@
+namespace Pelsara.Mirage.Configs.Cards
+{
+    public enum CardType
+    {
+        Unit,
+        Spell,
+        Building,
+        Hero
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pelsara.Mirage.Configs.Cards
+{
+    public enum Rarity
+    {
+        Common,
+        Rare,
+        Epic,
+        Legendary
+    }
+}

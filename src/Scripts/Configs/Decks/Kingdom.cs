@@ -1,0 +1,11 @@
+namespace Pelsara.Mirage.Configs.Decks
+{
+    public enum Kingdom
+    {
+        Neutral,
+        Ironclad,
+        Swarm,
+        Winter,
+        Shadowfen
+    }
+}

@@ -1,0 +1,9 @@
+namespace Primus
+{
+  public enum PrimusEventType
+  {
+    CONNECT,
+    DISCONNECT,
+    RECONNECT_END
+  }
+}

@@ -1,0 +1,7 @@
+namespace Pelsara.Mirage.UI.Visualizers
+{
+	public interface IShowCardDifferences
+	{
+		void ShowDifferencesBetween(IVisualizableAsCard other);
+	}
+}

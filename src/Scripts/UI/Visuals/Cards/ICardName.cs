@@ -1,0 +1,6 @@
+namespace Pelsara.Mirage.UI.CardVisualization
+{
+	public interface ICardName : ILocalizationKey
+	{
+	}
+}

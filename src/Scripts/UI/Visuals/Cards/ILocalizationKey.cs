@@ -1,0 +1,7 @@
+namespace Pelsara.Mirage.UI.CardVisualization
+{
+	public interface ILocalizationKey
+	{
+		string LocalizationKey { get; }
+	}
+}

@@ -1,0 +1,4 @@
+public interface IGridCell
+{
+    IntVector2 Coordinates { get; }
+}

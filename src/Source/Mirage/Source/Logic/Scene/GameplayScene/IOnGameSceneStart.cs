@@ -1,0 +1,7 @@
+namespace Pelsara.Mirage.SceneManagement
+{
+	public interface IOnGameSceneStart
+	{
+		void OnGameSceneStart();
+	}
+}

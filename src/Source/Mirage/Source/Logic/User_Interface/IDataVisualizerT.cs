@@ -1,0 +1,7 @@
+namespace Pelsara.Mirage.UI
+{
+	public interface IDataVisualizer<T> : IDataVisualizer
+	{
+		void Initialize(T item);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pelsara.Mirage.UI
+{
+	public interface IOnBackButtonPressed
+	{
+		void OnBackButtonPressed();
+	}
+}

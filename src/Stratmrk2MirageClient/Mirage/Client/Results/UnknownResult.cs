@@ -1,0 +1,9 @@
+namespace Pelsara.Mirage.Client.Results
+{
+    public class UnknownResult : GameResult
+    {
+        public UnknownResult()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Pelsara.Mirage.Campaign
+{
+	public enum Progress
+	{
+		Locked,
+		Available,
+		Completed
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pelsara.Mirage.UI.Windows.Options
+{
+	public enum OptionsDataKey
+	{
+		MusicMuted,
+		SoundFXMuted
+	}
+}

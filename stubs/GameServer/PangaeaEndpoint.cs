@@ -1,0 +1,130 @@
+// Stand-in for the Pangaea login service: any device login is the one player; the socket at /primus carries the game.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Pelsara.Mirage.Multiplayer.Socket.Messages;
+
+namespace Mirage.GameServer
+{
+	public class PangaeaEndpoint
+	{
+		private readonly PlayerStore store;
+
+		public PangaeaEndpoint(PlayerStore store)
+		{
+			this.store = store;
+		}
+
+		public async Task Handle(HttpListenerContext context)
+		{
+			try
+			{
+				string path = context.Request.Url.AbsolutePath.TrimEnd('/');
+				if (path == "/primus" && context.Request.IsWebSocketRequest)
+				{
+					await AcceptSocket(context);
+					return;
+				}
+
+				string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+				switch (path)
+				{
+					case "/pangaea/authenticate":
+						Respond(context, 200, Authenticate(JObject.Parse(body)).ToString());
+						break;
+					case "/pangaea/services":
+						if (!IsKnownToken(context.Request.Headers["Authorization"]?.Replace("Bearer ", string.Empty)))
+						{
+							Respond(context, 401, "AUTH_FAILED");
+							break;
+						}
+						Respond(context, 200, AuthenticateService(JObject.Parse(body)).ToString());
+						break;
+					default:
+						Respond(context, 404, "UNKNOWN");
+						break;
+				}
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("[GameServer] " + e);
+				try
+				{
+					Respond(context, 500, "UNKNOWN");
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+
+		private JObject Authenticate(JObject credentials)
+		{
+			string token = Guid.NewGuid().ToString("N");
+			lock (store.Sync)
+			{
+				store.Tokens.Add(token);
+			}
+
+			Console.WriteLine("[GameServer] login of device user {0}", credentials["userId"]);
+			return new JObject { ["userId"] = store.Uid, ["token"] = token };
+		}
+
+		private JObject AuthenticateService(JObject credentials)
+		{
+			Console.WriteLine("[GameServer] {0} account {1} linked", credentials["serviceId"], credentials["serviceUserId"]);
+
+			lock (store.Sync)
+			{
+				if ((string)credentials["serviceId"] == "kongregate" && store.Session != null && store.Player["kongLinked"] == null)
+				{
+					store.Player["kongLinked"] = true;
+					store.Session.Send((int)SocketReceiveMessageType.KONG_LOGIN_REWARD, store.GrantRewards(store.Config["kongLoginReward"]));
+				}
+			}
+
+			return new JObject { ["serviceId"] = credentials["serviceId"], ["serviceUserId"] = credentials["serviceUserId"] };
+		}
+
+		private async Task AcceptSocket(HttpListenerContext context)
+		{
+			if (!IsKnownToken(context.Request.QueryString["token"]))
+			{
+				Respond(context, 401, "AUTH_FAILED");
+				return;
+			}
+
+			HttpListenerWebSocketContext socketContext = await context.AcceptWebSocketAsync(null);
+			SocketSession session = new SocketSession(store, socketContext.WebSocket);
+			lock (store.Sync)
+			{
+				store.Session = session;
+			}
+
+			Console.WriteLine("[GameServer] socket open");
+			await session.Run();
+			Console.WriteLine("[GameServer] socket closed");
+		}
+
+		private bool IsKnownToken(string token)
+		{
+			lock (store.Sync)
+			{
+				return token != null && store.Tokens.Contains(token);
+			}
+		}
+
+		private static void Respond(HttpListenerContext context, int status, string text)
+		{
+			byte[] bytes = Encoding.UTF8.GetBytes(text);
+			context.Response.StatusCode = status;
+			context.Response.ContentType = status == 200 ? "application/json" : "text/plain";
+			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			context.Response.Close();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine (UnityEngine.SocialPlatforms.TimeScope).
+namespace UnityEngine.SocialPlatforms
+{
+	public enum TimeScope
+	{
+		AllTime
+	}
+}

@@ -1,0 +1,67 @@
+// Stand-in for the Unity engine (UnityEngine.AndroidJavaObject, AndroidJavaClass): there is no Java VM; calls are logged and answer default values.
+using System;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject : IDisposable
+	{
+		private readonly string className;
+
+		public AndroidJavaObject(string className, params object[] args)
+		{
+			this.className = className;
+		}
+
+		private static T Answer<T>()
+		{
+			if (typeof(T) == typeof(AndroidJavaObject))
+			{
+				return (T)(object)new AndroidJavaObject("java.lang.Object");
+			}
+			return default(T);
+		}
+
+		public void Call(string methodName, params object[] args)
+		{
+			Debug.Log("AndroidJavaObject " + className + "." + methodName + " (no Java VM)");
+		}
+
+		public T Call<T>(string methodName, params object[] args)
+		{
+			Call(methodName, args);
+			return Answer<T>();
+		}
+
+		public void CallStatic(string methodName, params object[] args)
+		{
+			Call(methodName, args);
+		}
+
+		public T CallStatic<T>(string methodName, params object[] args)
+		{
+			Call(methodName, args);
+			return Answer<T>();
+		}
+
+		public T Get<T>(string fieldName)
+		{
+			return Answer<T>();
+		}
+
+		public T GetStatic<T>(string fieldName)
+		{
+			return Answer<T>();
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className)
+		{
+		}
+	}
+}

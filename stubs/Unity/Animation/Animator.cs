@@ -1,0 +1,133 @@
+// Stand-in for the Unity engine (UnityEngine.Animator, AnimatorStateInfo): a state entered by Play, a trigger or a changed bool is named like it and lasts StateLength seconds; then any state asked about counts as finished.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		public const float StateLength = 0.5f;
+
+		private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+		private string stateName = string.Empty;
+		private float stateStart = -StateLength;
+
+		public Animator()
+		{
+			speed = 1f;
+		}
+
+		public float speed { get; set; }
+
+		public bool isInitialized
+		{
+			get { return isActiveAndEnabled; }
+		}
+
+		public int layerCount
+		{
+			get { return 1; }
+		}
+
+		private void EnterState(string name)
+		{
+			stateName = name;
+			stateStart = Time.time;
+		}
+
+		public void Play(string stateName)
+		{
+			int dot = stateName.LastIndexOf('.');
+			EnterState(dot >= 0 ? stateName.Substring(dot + 1) : stateName);
+		}
+
+		public void SetTrigger(string name)
+		{
+			values[name] = false;
+			EnterState(name);
+		}
+
+		public void ResetTrigger(string name)
+		{
+			values[name] = false;
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			object old;
+			if ((values.TryGetValue(name, out old) && old is bool && (bool)old) == value)
+			{
+				return;
+			}
+			values[name] = value;
+			EnterState(name);
+		}
+
+		public void SetFloat(string name, float value)
+		{
+			values[name] = value;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo(stateName, (Time.time - stateStart) / StateLength, StateLength, speed);
+		}
+
+		public bool IsInTransition(int layerIndex)
+		{
+			return false;
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		private readonly string name;
+		private readonly float normalized;
+		private readonly float stateLength;
+		private readonly float stateSpeed;
+
+		internal AnimatorStateInfo(string name, float normalizedTime, float length, float speed)
+		{
+			this.name = name;
+			normalized = normalizedTime;
+			stateLength = length;
+			stateSpeed = speed;
+		}
+
+		public float normalizedTime
+		{
+			get { return normalized; }
+		}
+
+		public float length
+		{
+			get { return stateLength; }
+		}
+
+		public float speed
+		{
+			get { return stateSpeed; }
+		}
+
+		public bool IsName(string name)
+		{
+			if (normalized >= 1f || name == this.name)
+			{
+				return true;
+			}
+			int dot = name.LastIndexOf('.');
+			return dot >= 0 && name.Substring(dot + 1) == this.name;
+		}
+	}
+
+	public enum AnimatorControllerParameterType
+	{
+		Float = 1,
+		Int = 3,
+		Bool = 4,
+		Trigger = 9
+	}
+
+	public class StateMachineBehaviour : ScriptableObject
+	{
+	}
+}

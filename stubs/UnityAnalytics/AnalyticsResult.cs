@@ -1,0 +1,8 @@
+// Stand-in for Unity Analytics (UnityEngine.Analytics.AnalyticsResult).
+namespace UnityEngine.Analytics
+{
+	public enum AnalyticsResult
+	{
+		Ok
+	}
+}
