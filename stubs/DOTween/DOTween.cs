@@ -16,6 +16,11 @@ namespace DG.Tweening
 			return Add(new ValueTweener<float>(getter, setter, endValue, duration, LerpFloat));
 		}
 
+		public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
+		{
+			return Add(new ValueTweener<int>(getter, setter, endValue, duration, (a, b, t) => (int)Math.Round(a + (b - a) * t)));
+		}
+
 		public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
 		{
 			return Add(new ValueTweener<Color>(getter, setter, endValue, duration, LerpColor));

@@ -102,6 +102,7 @@ namespace Mirage.GameServer
 				string idName = cardType == "heroes" ? "heroId" : cardType == "buildings" ? "buildingId" : "unitId";
 				results.Add(Result(spawnResult, idName, pieceId, "templateId", card["tId"], "level", card["lvl"], "playerId", LocalId, "tileId", tileId));
 
+				AddPlayResults(results, pieceId, tileId);
 				if (Array.IndexOf(TileIds(), tileId) < WIDTH)
 				{
 					AttackBase(piece, results);
@@ -208,6 +209,23 @@ namespace Mirage.GameServer
 				["quests"] = new JArray(((JArray)player["quests"]).Select(q => int.Parse((string)q[3])))
 			};
 			return reply;
+		}
+
+		/// <summary>The setting "playResults": results added to each unit played, "$unit", "$tile", "$player", "$enemy", "$enemyBase" filled in.</summary>
+		private void AddPlayResults(JArray results, string pieceId, string tileId)
+		{
+			if (store.PlayResults == null)
+			{
+				return;
+			}
+
+			string text = store.PlayResults.ToString(Newtonsoft.Json.Formatting.None)
+				.Replace("$unit", pieceId).Replace("$tile", tileId).Replace("$player", LocalId)
+				.Replace("$enemyBase", "base-" + CPU_ID).Replace("$enemy", CPU_ID);
+			foreach (JToken result in JArray.Parse(text))
+			{
+				results.Add(result);
+			}
 		}
 
 		private void AttackBase(JObject piece, JArray results)

@@ -17,13 +17,14 @@ namespace Mirage.GameServer
 		public JObject Player { get; private set; }
 		public string ConfigHash { get; private set; }
 		public int TurnSeconds { get; private set; }
+		public JArray PlayResults { get; private set; }
 
 		public SocketSession Session { get; set; }
 		public Match Match { get; set; }
 
 		private readonly string playerText;
 
-		public PlayerStore(string configFile, string playerFile, int turnSeconds)
+		public PlayerStore(string configFile, string playerFile, int turnSeconds, JArray playResults)
 		{
 			string configText = File.ReadAllText(configFile);
 			Config = JObject.Parse(configText);
@@ -31,6 +32,7 @@ namespace Mirage.GameServer
 			playerText = File.ReadAllText(playerFile);
 			Player = JObject.Parse(playerText);
 			TurnSeconds = turnSeconds;
+			PlayResults = playResults;
 		}
 
 		public string Uid => (string)Player["profile"]["uid"];
@@ -102,6 +104,7 @@ namespace Mirage.GameServer
 
 		public JObject GrantCard(string cardId, int copies)
 		{
+			int received = copies;
 			JObject card = FindCard(cardId);
 			if (card == null)
 			{
@@ -114,7 +117,7 @@ namespace Mirage.GameServer
 			return new JObject
 			{
 				["spent"] = 0,
-				["received"] = copies + 1,
+				["received"] = received,
 				["current"] = card["exp"],
 				["hasAdUpgrade"] = false
 			};

@@ -18,7 +18,8 @@ namespace Mirage.GameServer
 			PlayerStore store = new PlayerStore(
 				Path.Combine(baseDirectory, (string)settings["configFile"]),
 				Path.Combine(baseDirectory, (string)settings["playerFile"]),
-				(int)settings["turnSeconds"]);
+				(int)settings["turnSeconds"],
+				settings["playResults"] as JArray);
 
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add(string.Format("http://{0}:{1}/", settings["host"], settings["port"]));

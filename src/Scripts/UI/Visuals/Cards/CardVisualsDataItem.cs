@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using Pelsara.Framework.Enums;
 using Pelsara.Framework.ResourceAssets.Types;
+using Pelsara.Mirage.Client.Tasks;
 using Pelsara.Mirage.Configs.AbilityTriggers;
 using Pelsara.Mirage.Pooling;
 using UnityEngine;
@@ -12,6 +14,7 @@ namespace Pelsara.Mirage.UI.CardVisualization
 		[SerializeField] private ResourceSprite cardBackgroundBig;
 		[SerializeField] private TileObjectPoolType tileObjectPoolType;
 		[SerializeField] private AbilityTriggerType abilityTriggerType;
+		[SerializeField] private List<AbilityEffectResultTask> abilityEffectTypes;
 
 		public ResourceSprite CardBackgroundSmall
 		{
@@ -31,6 +34,11 @@ namespace Pelsara.Mirage.UI.CardVisualization
 		public AbilityTriggerType AbilityTriggerType
 		{
 			get { return abilityTriggerType; }
+		}
+
+		public List<AbilityEffectResultTask> AbilityEffectTypes
+		{
+			get { return abilityEffectTypes; }
 		}
 
 		public static CardVisualsDataItem NoHeroCardData

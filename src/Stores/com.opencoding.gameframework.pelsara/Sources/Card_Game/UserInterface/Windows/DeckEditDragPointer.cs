@@ -50,7 +50,7 @@ namespace Pelsara.Mirage.UI.Windows
         private void SetPointerPosition(PointerEventData eventData)
         {
             Vector3 worldPosition;
-            RectTransformUtility.ScreenPointToWorldPointInRectangle((RectTransform)transform.parent, eventData.position, windowService.Reference.UICamera, out worldPosition);
+            RectTransformUtility.ScreenPointToWorldPointInRectangle(transform.parent.GetComponent<RectTransform>(), eventData.position, windowService.Reference.UICamera, out worldPosition);
             transform.position = worldPosition;
         }
     }

@@ -11,6 +11,11 @@ namespace Pelsara.Framework.UserInterface
         public static T[] GetComponentsInChildrenWithLimit<T, TLimit>(this Component component, bool includeInactive)
         {
             var result = new List<T>();
+            if (!includeInactive && !component.gameObject.activeInHierarchy)
+            {
+                return result.ToArray();
+            }
+
             result.AddRange(component.GetComponents<T>());
             AddComponentsInChildrenWithLimit<T, TLimit>(component.transform, includeInactive, result);
             return result.ToArray();
