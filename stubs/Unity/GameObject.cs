@@ -156,7 +156,7 @@ namespace UnityEngine
 			{
 				foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
 				{
-					if (required != null && GetComponent(required) == null)
+					if (required != null && !required.IsAbstract && !required.IsInterface && GetComponent(required) == null)
 					{
 						AddComponent(required);
 					}

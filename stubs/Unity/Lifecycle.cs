@@ -99,7 +99,12 @@ namespace UnityEngine
 		{
 			try
 			{
-				object[] arguments = method.GetParameters().Length == 0 ? null : new[] { argument };
+				ParameterInfo[] parameters = method.GetParameters();
+				if (parameters.Length == 1 && argument == null && parameters[0].ParameterType.IsValueType)
+				{
+					argument = Activator.CreateInstance(parameters[0].ParameterType);
+				}
+				object[] arguments = parameters.Length == 0 ? null : new[] { argument };
 				return method.Invoke(target, arguments);
 			}
 			catch (TargetInvocationException e)
@@ -263,7 +268,7 @@ namespace UnityEngine
 		internal static void RunStarts()
 		{
 			bool any = true;
-			while (any)
+			for (int pass = 0; any && pass < 100; pass++)
 			{
 				any = false;
 				foreach (MonoBehaviour behaviour in behaviours.ToArray())
