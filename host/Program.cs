@@ -32,14 +32,19 @@ namespace Mirage.Host
 			EngineLoop.OnBeforeFrameEvent += WaitForFrameTime;
 
 			EngineLoop.RunInitializeOnLoadMethods(typeof(ApplicationServices).Assembly, RuntimeInitializeLoadType.BeforeSceneLoad);
+			SceneManager.sceneLoaded += RunAfterSceneLoadMethods;
 			SceneManager.LoadScene(0);
-			EngineLoop.Tick(DeviceInput.FrameSeconds);
-			EngineLoop.RunInitializeOnLoadMethods(typeof(ApplicationServices).Assembly, RuntimeInitializeLoadType.AfterSceneLoad);
 
 			RunFrames(ReadLines(Console.In));
 
 			EngineLoop.Shutdown();
 			return 0;
+		}
+
+		private static void RunAfterSceneLoadMethods(Scene scene, LoadSceneMode mode)
+		{
+			SceneManager.sceneLoaded -= RunAfterSceneLoadMethods;
+			EngineLoop.RunInitializeOnLoadMethods(typeof(ApplicationServices).Assembly, RuntimeInitializeLoadType.AfterSceneLoad);
 		}
 
 		// A scene's objects are the children of its prefab's root: each becomes a root object of the scene, wired as in the file.
@@ -50,6 +55,11 @@ namespace Mirage.Host
 			{
 				Debug.LogError("No scene '" + scene.name + "' (Resources/Scenes/" + scene.name + ".prefab.json)");
 				return;
+			}
+
+			if (RenderSettings.skybox == null)
+			{
+				RenderSettings.skybox = Resources.Load<Material>("Scenes/Skybox");
 			}
 
 			GameObject holder = Object.Instantiate(template);

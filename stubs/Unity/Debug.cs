@@ -6,7 +6,8 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		public static bool isDebugBuild { get; set; } = true;
+		// A release player by default; the host or a test may turn the development build on.
+		public static bool isDebugBuild { get; set; }
 
 		// Where the log goes (standard output unless the host or a test sets another writer, or null for none).
 		public static System.IO.TextWriter Output { get; set; } = Console.Out;

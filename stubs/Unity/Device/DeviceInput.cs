@@ -578,8 +578,11 @@ namespace UnityEngine
 
 		private static string DropdownKind(int value, List<string> options)
 		{
-			string chosen = value >= 0 && value < options.Count ? Quote(options[value]) : "none";
-			return "dropdown " + chosen + " " + (value + 1) + "/" + options.Count;
+			if (value < 0 || value >= options.Count)
+			{
+				return "dropdown, " + options.Count + " options";
+			}
+			return "dropdown " + Quote(options[value]) + " " + (value + 1) + "/" + options.Count;
 		}
 
 		private static void CollectLabels(GameObject target, HashSet<Component> shown, List<string> labels)
