@@ -57,11 +57,6 @@ namespace Mirage.Host
 				return;
 			}
 
-			if (RenderSettings.skybox == null)
-			{
-				RenderSettings.skybox = Resources.Load<Material>("Scenes/Skybox");
-			}
-
 			GameObject holder = Object.Instantiate(template);
 			Object.DestroyImmediate(template, true);
 			while (holder.transform.childCount > 0)

@@ -9,10 +9,12 @@ namespace Mirage.Tests
 {
 	internal static class AssemblyInfo
 	{
-		// The tests run from their build folder, wherever the artifacts go: the game's data is read from the source tree.
+		// The tests run from their build folder, wherever the artifacts go: the game's data is read from the source tree,
+		// and the player's settings are kept beside the build, apart from the game's and other builds'.
 		[ModuleInitializer]
 		internal static void UseSourceResources()
 		{
+			UnityEngine.Application.persistentDataPath = Path.Combine(System.AppContext.BaseDirectory, "PlayerData");
 			UnityEngine.Resources.RootPath = Path.GetFullPath(Path.Combine(SourceFolder(), "..", "..", "src", "Assets", "Resources"));
 		}
 

@@ -130,8 +130,8 @@ namespace Mirage.Tests
 				queue.RemoveResultListener(once);
 			};
 			queue.AddResultListener<ResultQueueStarted>(result => log.Add("started playing:" + queue.IsPlaying));
+			queue.AddResultListener(once, result => true);
 			queue.AddResultListener<ResultQueueFinished>(result => log.Add("finished playing:" + queue.IsPlaying));
-			queue.AddResultListener(once);
 			queue.AddResultListener<TurnStarted>((result, onFinished) =>
 			{
 				log.Add("turn " + result.Player.Id);
@@ -144,11 +144,31 @@ namespace Mirage.Tests
 
 			finishTurn();
 			finishTurn();
-			Assert.Equal(new[] { "started playing:True", "turn alice", "turn bob", "finished playing:False", "once" }, log);
+			Assert.Equal(new[] { "started playing:True", "turn alice", "turn bob", "once", "finished playing:False" }, log);
 
 			log.Clear();
 			queue.Play(new List<GameResult>(), false);
 			Assert.Equal(new[] { "started playing:True", "finished playing:False" }, log);
+		}
+
+		[Fact]
+		public void ClearDropsTheListenersAndResultsOfTheEndedMatchAndIgnoresItsLateCallbacks()
+		{
+			Action finishEndedMatch = null;
+			queue.AddResultListener<ManaChanged>((result, onFinished) => finishEndedMatch = onFinished);
+			queue.Play(new List<GameResult> { new ManaChanged("alice", 5), new ManaChanged("bob", 7) }, false);
+			queue.Clear();
+
+			List<string> log = new List<string>();
+			queue.AddResultListener<ResultQueueStarted>(result => log.Add("started"));
+			queue.AddResultListener<ManaChanged>(result => log.Add("mana " + result.Player.Id));
+			queue.AddResultListener<TurnStarted>((result, onFinished) => log.Add("turn"));
+			queue.Play(new List<GameResult> { new ManaChanged("alice", 9), new TurnStarted("alice") }, false);
+			finishEndedMatch();
+
+			Assert.Equal(new[] { "started", "mana alice", "turn" }, log);
+			Assert.Equal(5, alice.CurrentMana);
+			Assert.True(queue.IsPlaying);
 		}
 
 		[Fact]

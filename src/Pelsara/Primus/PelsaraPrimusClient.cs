@@ -58,8 +58,8 @@ namespace Pelsara.Primus
 			Promise promise = connectPromise;
 
 			Login()
-				.Catch(OnLoginFailed)
-				.Done(OnLoginSucceeded);
+				.Then(OnLoginSucceeded)
+				.Catch(OnLoginFailed);
 
 			return promise;
 		}

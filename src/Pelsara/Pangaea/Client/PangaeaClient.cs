@@ -46,12 +46,12 @@ namespace Pelsara.Pangaea.Client
 		{
 			Promise<User> promise = new Promise<User>();
 			Post<User>("pangaea/authenticate", credentials, null)
-				.Catch(promise.Reject)
-				.Done(result =>
+				.Then(result =>
 				{
 					user = result;
 					promise.Resolve(result);
-				});
+				})
+				.Catch(promise.Reject);
 			return promise;
 		}
 

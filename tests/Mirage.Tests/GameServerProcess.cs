@@ -1,0 +1,79 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+
+namespace Mirage.Tests
+{
+	/// <summary>
+	/// The stand-in game server (stubs/GameServer, built beside the tests) run as a child process on a free port,
+	/// with the settings of its server.json otherwise.
+	/// </summary>
+	public sealed class GameServerProcess : IDisposable
+	{
+		private readonly Process process;
+		private readonly string settingsFile;
+
+		private GameServerProcess(int port)
+		{
+			Port = port;
+			JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server.json")));
+			settings["port"] = port;
+			settings["configFile"] = Path.Combine(AppContext.BaseDirectory, (string)settings["configFile"]);
+			settings["playerFile"] = PlayerFile = Path.Combine(AppContext.BaseDirectory, (string)settings["playerFile"]);
+			settingsFile = Path.Combine(Path.GetTempPath(), "mirage-server-" + port + ".json");
+			File.WriteAllText(settingsFile, settings.ToString());
+
+			ProcessStartInfo startInfo = new ProcessStartInfo("dotnet");
+			startInfo.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Mirage.GameServer.dll"));
+			startInfo.ArgumentList.Add(settingsFile);
+			startInfo.RedirectStandardOutput = true;
+			startInfo.UseShellExecute = false;
+
+			ManualResetEventSlim listening = new ManualResetEventSlim();
+			process = new Process { StartInfo = startInfo };
+			process.OutputDataReceived += (sender, line) =>
+			{
+				if (line.Data == null || line.Data.Contains("listening"))
+				{
+					listening.Set();
+				}
+			};
+			process.Start();
+			process.BeginOutputReadLine();
+			listening.Wait(TimeSpan.FromSeconds(10));
+		}
+
+		public int Port { get; }
+
+		public string PlayerFile { get; }
+
+		public static GameServerProcess Start()
+		{
+			return new GameServerProcess(FreePort());
+		}
+
+		public static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		public void Dispose()
+		{
+			if (!process.HasExited)
+			{
+				process.Kill(true);
+				process.WaitForExit();
+			}
+			process.Dispose();
+			File.Delete(settingsFile);
+		}
+	}
+}
