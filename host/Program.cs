@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Pelsara.Framework.Core;
+using Pelsara.Pangaea.Client;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Debug = UnityEngine.Debug;
@@ -27,18 +28,69 @@ namespace Mirage.Host
 			Application.persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Environment.CurrentDirectory, "PlayerData");
 			Directory.CreateDirectory(Application.persistentDataPath);
 
-			SceneManager.BuildScenes = Scenes;
-			SceneManager.SceneLoader = LoadScene;
-			EngineLoop.OnBeforeFrameEvent += WaitForFrameTime;
-
-			EngineLoop.RunInitializeOnLoadMethods(typeof(ApplicationServices).Assembly, RuntimeInitializeLoadType.BeforeSceneLoad);
-			SceneManager.sceneLoaded += RunAfterSceneLoadMethods;
-			SceneManager.LoadScene(0);
+			string port = Environment.GetEnvironmentVariable("MIRAGE_PORT");
+			if (!string.IsNullOrEmpty(port))
+			{
+				UseServerPort(int.Parse(port));
+			}
+			Boot();
 
 			RunFrames(ReadLines(Console.In));
 
-			EngineLoop.Shutdown();
+			Stop();
 			return 0;
+		}
+
+		/// <summary>
+		/// Does what the engine does when the game starts: runs the load methods and loads the first scene of the build,
+		/// whose objects come to life on the next frame. Frames from then on keep to the clock.
+		/// </summary>
+		public static void Boot()
+		{
+			SceneManager.BuildScenes = Scenes;
+			SceneManager.SceneLoader = LoadScene;
+			EngineLoop.OnBeforeFrameEvent -= WaitForFrameTime;
+			EngineLoop.OnBeforeFrameEvent += WaitForFrameTime;
+
+			EngineLoop.RunInitializeOnLoadMethods(typeof(ApplicationServices).Assembly, RuntimeInitializeLoadType.BeforeSceneLoad);
+			SceneManager.sceneLoaded -= RunAfterSceneLoadMethods;
+			SceneManager.sceneLoaded += RunAfterSceneLoadMethods;
+			SceneManager.LoadScene(0);
+		}
+
+		/// <summary>
+		/// Runs frames in real time until the condition holds (true) or the seconds have passed (false).
+		/// </summary>
+		public static bool RunUntil(Func<bool> condition, float seconds)
+		{
+			Stopwatch waited = Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (waited.Elapsed.TotalSeconds >= seconds)
+				{
+					return false;
+				}
+				EngineLoop.Tick(DeviceInput.FrameSeconds);
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Quits as a player does: every object gets OnApplicationQuit and is destroyed; frames no longer keep to the clock.
+		/// </summary>
+		public static void Stop()
+		{
+			EngineLoop.Shutdown();
+			EngineLoop.OnBeforeFrameEvent -= WaitForFrameTime;
+		}
+
+		// Points every environment of the settings asset at another port of this machine (the start's stand-in server).
+		public static void UseServerPort(int port)
+		{
+			foreach (PangaeaEnvironment environment in Resources.Load<PangaeaSettings>(PangaeaSettings.RESOURCE_PATH).Environments)
+			{
+				JsonUtility.FromJsonOverwrite("{\"port\":" + port + "}", environment);
+			}
 		}
 
 		private static void RunAfterSceneLoadMethods(Scene scene, LoadSceneMode mode)

@@ -9,7 +9,6 @@ namespace DG.Tweening
 	public static class DOTween
 	{
 		private static readonly List<Tween> tweens = new List<Tween>();
-		private static bool hooked;
 
 		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
 		{
@@ -47,11 +46,8 @@ namespace DG.Tweening
 
 		internal static T Add<T>(T tween) where T : Tween
 		{
-			if (!hooked)
-			{
-				hooked = true;
-				EngineLoop.OnBeforeFrameEvent += Update;
-			}
+			EngineLoop.OnBeforeFrameEvent -= Update;
+			EngineLoop.OnBeforeFrameEvent += Update;
 			tweens.Add(tween);
 			return tween;
 		}

@@ -22,6 +22,10 @@ namespace DG.Tweening
 
 		public static void Kill(this Tween t, bool complete = false)
 		{
+			if (t == null)
+			{
+				return;
+			}
 			if (complete)
 			{
 				t.CompleteTimeline();

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using Pelsara.Mirage.Campaign;
 
 namespace Mirage.GameServer
 {
@@ -188,7 +189,7 @@ namespace Mirage.GameServer
 			rewards["trophies"] = new JObject { ["previous"] = previousTrophies, ["dif"] = trophies - previousTrophies, ["current"] = trophies };
 			if (won && stageId != null)
 			{
-				player["campaign"][stageId] = 1;
+				player["campaign"][stageId] = (int)Progress.Completed;
 			}
 
 			JObject reply = Reply(results);

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.WebSockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -12,6 +13,8 @@ namespace Mirage.GameServer
 {
 	public class PangaeaEndpoint
 	{
+		private static readonly byte[] TOKEN_KEY = Encoding.UTF8.GetBytes("mirage-stand-in-session");
+
 		private readonly PlayerStore store;
 
 		public PangaeaEndpoint(PlayerStore store)
@@ -27,6 +30,13 @@ namespace Mirage.GameServer
 				if (path == "/primus" && context.Request.IsWebSocketRequest)
 				{
 					await AcceptSocket(context);
+					return;
+				}
+
+				if (path.StartsWith("/localization/") && path.EndsWith(".csv"))
+				{
+					string file = store.LocalizationFile(Path.GetFileNameWithoutExtension(path));
+					Respond(context, file == null ? 404 : 200, file == null ? "UNKNOWN" : File.ReadAllText(file));
 					return;
 				}
 
@@ -64,11 +74,8 @@ namespace Mirage.GameServer
 
 		private JObject Authenticate(JObject credentials)
 		{
-			string token = Guid.NewGuid().ToString("N");
-			lock (store.Sync)
-			{
-				store.Tokens.Add(token);
-			}
+			string session = Guid.NewGuid().ToString("N");
+			string token = session + "." + Signature(session);
 
 			Console.WriteLine("[GameServer] login of device user {0}", credentials["userId"]);
 			return new JObject { ["userId"] = store.Uid, ["token"] = token };
@@ -110,12 +117,16 @@ namespace Mirage.GameServer
 			Console.WriteLine("[GameServer] socket closed");
 		}
 
-		private bool IsKnownToken(string token)
+		// A session token carries its own signature, so it stays good when the server restarts, as a client reconnecting expects.
+		private static bool IsKnownToken(string token)
 		{
-			lock (store.Sync)
-			{
-				return token != null && store.Tokens.Contains(token);
-			}
+			int dot = token == null ? -1 : token.IndexOf('.');
+			return dot > 0 && token.Substring(dot + 1) == Signature(token.Substring(0, dot));
+		}
+
+		private static string Signature(string session)
+		{
+			return Convert.ToHexString(HMACSHA256.HashData(TOKEN_KEY, Encoding.UTF8.GetBytes(session))).ToLowerInvariant();
 		}
 
 		private static void Respond(HttpListenerContext context, int status, string text)

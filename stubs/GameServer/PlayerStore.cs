@@ -1,6 +1,5 @@
 // Stand-in for the game server's storage: the one player's state and the game config, held in memory from Data/*.json.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -11,7 +10,6 @@ namespace Mirage.GameServer
 	public class PlayerStore
 	{
 		public readonly object Sync = new object();
-		public readonly HashSet<string> Tokens = new HashSet<string>();
 
 		public JObject Config { get; private set; }
 		public JObject Player { get; private set; }
@@ -19,13 +17,18 @@ namespace Mirage.GameServer
 		public int TurnSeconds { get; private set; }
 		public JArray PlayResults { get; private set; }
 
+		/// <summary>The server's own address (http://host:port), which the language files' urls start with.</summary>
+		public string Address { get; set; }
+
 		public SocketSession Session { get; set; }
 		public Match Match { get; set; }
 
 		private readonly string playerText;
+		private readonly string dataFolder;
 
 		public PlayerStore(string configFile, string playerFile, int turnSeconds, JArray playResults)
 		{
+			dataFolder = Path.GetDirectoryName(configFile);
 			string configText = File.ReadAllText(configFile);
 			Config = JObject.Parse(configText);
 			ConfigHash = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(configText))).ToLowerInvariant();
@@ -37,7 +40,10 @@ namespace Mirage.GameServer
 
 		public string Uid => (string)Player["profile"]["uid"];
 
-		public static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		// The server's clock, ahead of the machine's by the clockOffsetSeconds setting (a server clock the device's doesn't match).
+		public static long ClockOffset { get; set; }
+
+		public static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + ClockOffset;
 
 		public void Reset()
 		{
@@ -53,6 +59,29 @@ namespace Mirage.GameServer
 				["rankReset"] = Now + (long)TimeSpan.FromDays(7).TotalMilliseconds,
 				["questReset"] = Now + (long)TimeSpan.FromHours(12).TotalMilliseconds
 			};
+		}
+
+		/// <summary>The config's languages ({name: file under Data}) as the startup data's {name: {url, hash}}.</summary>
+		public JObject Localization()
+		{
+			JObject languages = new JObject();
+			foreach (JProperty language in ((JObject)Config["localization"]).Properties())
+			{
+				byte[] bytes = File.ReadAllBytes(Path.Combine(dataFolder, (string)language.Value));
+				languages[language.Name] = new JObject
+				{
+					["url"] = Address + "/localization/" + language.Name + ".csv",
+					["hash"] = Convert.ToHexString(MD5.HashData(bytes)).ToLowerInvariant()
+				};
+			}
+			return languages;
+		}
+
+		/// <summary>The file of a language of the config, or null.</summary>
+		public string LocalizationFile(string language)
+		{
+			string file = (string)Config["localization"][language];
+			return file == null ? null : Path.Combine(dataFolder, file);
 		}
 
 		public JObject FindCard(string cardId)

@@ -15,6 +15,8 @@ namespace Mirage.GameServer
 			JObject settings = JObject.Parse(File.ReadAllText(settingsPath));
 			string baseDirectory = Path.GetDirectoryName(Path.GetFullPath(settingsPath));
 
+			PlayerStore.ClockOffset = (long?)settings["clockOffsetSeconds"] * 1000 ?? 0;
+			SocketSession.MatchmakingSeconds = (double?)settings["matchmakingSeconds"] ?? 0;
 			PlayerStore store = new PlayerStore(
 				Path.Combine(baseDirectory, (string)settings["configFile"]),
 				Path.Combine(baseDirectory, (string)settings["playerFile"]),
@@ -24,6 +26,7 @@ namespace Mirage.GameServer
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add(string.Format("http://{0}:{1}/", settings["host"], settings["port"]));
 			listener.Start();
+			store.Address = string.Format("http://{0}:{1}", settings["host"], settings["port"]);
 			Console.WriteLine("[GameServer] listening on {0}", listener.Prefixes.Count > 0 ? string.Join(" ", listener.Prefixes) : string.Empty);
 
 			PangaeaEndpoint pangaea = new PangaeaEndpoint(store);

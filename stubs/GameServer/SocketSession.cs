@@ -23,6 +23,9 @@ namespace Mirage.GameServer
 		private readonly PlayerStore store;
 		private readonly WebSocket socket;
 		private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
+		private CancellationTokenSource matchmaking;
+
+		public static double MatchmakingSeconds { get; set; }
 
 		public SocketSession(PlayerStore store, WebSocket socket)
 		{
@@ -32,6 +35,7 @@ namespace Mirage.GameServer
 
 		public async Task Run()
 		{
+			AnnounceMaintenance();
 			byte[] buffer = new byte[8192];
 			MemoryStream message = new MemoryStream();
 			try
@@ -85,6 +89,23 @@ namespace Mirage.GameServer
 			Send((int)type, data);
 		}
 
+		// When the config's maintenance window begins, a client still on is told so with the maintenance error.
+		private void AnnounceMaintenance()
+		{
+			JArray maintenance = store.Config["maintenance"] as JArray;
+			long wait = maintenance != null && maintenance.Count >= 2 ? (long)maintenance[0] - PlayerStore.Now : -1;
+			if (wait > 0)
+			{
+				Task.Delay(TimeSpan.FromMilliseconds(wait)).ContinueWith(_ =>
+				{
+					if (socket.State == WebSocketState.Open)
+					{
+						SendError(MAINTENANCE_ERROR_CODE, "maintenance");
+					}
+				});
+			}
+		}
+
 		private void SendError(int code, string message)
 		{
 			Send(ERROR_MESSAGE_TYPE, new JObject { ["code"] = code, ["message"] = message });
@@ -114,7 +135,7 @@ namespace Mirage.GameServer
 						["hash"] = store.ConfigHash,
 						["version"] = (string)store.Config["version"],
 						["maintenance"] = store.Config["maintenance"]?.DeepClone(),
-						["localization"] = store.Config["localization"]?.DeepClone() ?? new JObject(),
+						["localization"] = store.Localization(),
 						["config"] = (string)data["hash"] == store.ConfigHash ? null : store.Config["game"].DeepClone(),
 						["user"] = UserData(),
 						["timers"] = store.Timers(),
@@ -148,10 +169,11 @@ namespace Mirage.GameServer
 
 				case 50:
 					Send(SocketReceiveMessageType.MATCHMAKING_START, new JObject());
-					StartMatch((string)data["deckId"], null);
+					FindOpponent((string)data["deckId"]);
 					break;
 
 				case 51:
+					matchmaking?.Cancel();
 					Send(SocketReceiveMessageType.MATCHMAKING_CANCEL, new JObject());
 					break;
 
@@ -276,6 +298,28 @@ namespace Mirage.GameServer
 
 			SendError((int)NetworkErrorType.MIRAGE_GAMEPLAY_UNKNOWN_MATCH, "unknown match " + matchId);
 			return false;
+		}
+
+		// The opponent is found after the settings' matchmaking seconds, unless the player cancels first.
+		private void FindOpponent(string deckId)
+		{
+			if (MatchmakingSeconds <= 0)
+			{
+				StartMatch(deckId, null);
+				return;
+			}
+
+			CancellationTokenSource search = matchmaking = new CancellationTokenSource();
+			Task.Delay(TimeSpan.FromSeconds(MatchmakingSeconds)).ContinueWith(_ =>
+			{
+				lock (store.Sync)
+				{
+					if (!search.IsCancellationRequested && socket.State == WebSocketState.Open)
+					{
+						StartMatch(deckId, null);
+					}
+				}
+			});
 		}
 
 		private void StartMatch(string deckId, string stageId)

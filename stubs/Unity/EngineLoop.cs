@@ -47,6 +47,7 @@ namespace UnityEngine
 			Lifecycle.RunCoroutines(CoroutinePhase.Update);
 			Lifecycle.RunStarts();
 			Lifecycle.RunMessage("LateUpdate");
+			Camera.RenderFrame();
 			Lifecycle.RunCoroutines(CoroutinePhase.EndOfFrame);
 			Lifecycle.RunPendingDestroys();
 			OnAfterFrameEvent?.Invoke();
@@ -135,6 +136,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			OnBeforeFrameEvent = null;
+			OnAfterFrameEvent = null;
 			Lifecycle.Reset();
 			SceneManager.ResetState();
 			QuitRequested = false;

@@ -15,14 +15,24 @@ namespace Mirage.Tests
 	public sealed class GameServerProcess : IDisposable
 	{
 		private readonly Process process;
+		private bool disposed;
 		private readonly string settingsFile;
+		private readonly string configFile;
 
-		private GameServerProcess(int port)
+		private GameServerProcess(int port, Action<JObject> changeSettings, Action<JObject> changeConfig)
 		{
 			Port = port;
 			JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server.json")));
 			settings["port"] = port;
 			settings["configFile"] = Path.Combine(AppContext.BaseDirectory, (string)settings["configFile"]);
+			if (changeConfig != null)
+			{
+				JObject config = JObject.Parse(File.ReadAllText((string)settings["configFile"]));
+				changeConfig(config);
+				settings["configFile"] = configFile = Path.Combine(Path.GetDirectoryName((string)settings["configFile"]), "config-" + port + ".json");
+				File.WriteAllText(configFile, config.ToString());
+			}
+			changeSettings?.Invoke(settings);
 			settings["playerFile"] = PlayerFile = Path.Combine(AppContext.BaseDirectory, (string)settings["playerFile"]);
 			settingsFile = Path.Combine(Path.GetTempPath(), "mirage-server-" + port + ".json");
 			File.WriteAllText(settingsFile, settings.ToString());
@@ -51,9 +61,9 @@ namespace Mirage.Tests
 
 		public string PlayerFile { get; }
 
-		public static GameServerProcess Start()
+		public static GameServerProcess Start(int port = 0, Action<JObject> changeSettings = null, Action<JObject> changeConfig = null)
 		{
-			return new GameServerProcess(FreePort());
+			return new GameServerProcess(port == 0 ? FreePort() : port, changeSettings, changeConfig);
 		}
 
 		public static int FreePort()
@@ -67,6 +77,11 @@ namespace Mirage.Tests
 
 		public void Dispose()
 		{
+			if (disposed)
+			{
+				return;
+			}
+			disposed = true;
 			if (!process.HasExited)
 			{
 				process.Kill(true);
@@ -74,6 +89,10 @@ namespace Mirage.Tests
 			}
 			process.Dispose();
 			File.Delete(settingsFile);
+			if (configFile != null)
+			{
+				File.Delete(configFile);
+			}
 		}
 	}
 }

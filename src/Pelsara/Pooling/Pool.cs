@@ -56,6 +56,7 @@ namespace Pelsara.Pooling
 				listeners[i].OnDespawn();
 			}
 			member.gameObject.SetActive(false);
+			member.transform.SetParent(null, false);
 			inactive.Push(member);
 		}
 

@@ -32,7 +32,7 @@ namespace System
                     builder.Append(' ');
                     continue;
                 }
-                if (i > 0 && char.IsUpper(c) && !char.IsUpper(text[i - 1]) && text[i - 1] != '_')
+                if (i > 0 && char.IsUpper(c) && !char.IsUpper(text[i - 1]) && text[i - 1] != '_' && text[i - 1] != ' ')
                 {
                     builder.Append(' ');
                 }

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Animator, AnimatorStateInfo): a state entered by Play, a trigger or a changed bool is named like it and lasts StateLength seconds; then any state asked about counts as finished.
+// A trigger or a changed bool reaches its state through a transition of TransitionLength seconds; Play jumps there at once.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,10 +7,12 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		public const float StateLength = 0.5f;
+		public const float TransitionLength = 0.1f;
 
 		private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		private string stateName = string.Empty;
 		private float stateStart = -StateLength;
+		private float transitionStart = -TransitionLength;
 
 		public Animator()
 		{
@@ -44,6 +47,7 @@ namespace UnityEngine
 		{
 			values[name] = false;
 			EnterState(name);
+			transitionStart = Time.time;
 		}
 
 		public void ResetTrigger(string name)
@@ -60,11 +64,18 @@ namespace UnityEngine
 			}
 			values[name] = value;
 			EnterState(name);
+			transitionStart = Time.time;
 		}
 
 		public void SetFloat(string name, float value)
 		{
 			values[name] = value;
+		}
+
+		public float GetFloat(string name)
+		{
+			object value;
+			return values.TryGetValue(name, out value) && value is float ? (float)value : 0f;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -74,7 +85,7 @@ namespace UnityEngine
 
 		public bool IsInTransition(int layerIndex)
 		{
-			return false;
+			return Time.time - transitionStart < TransitionLength;
 		}
 	}
 

@@ -1,5 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.Camera): keeps what is set and projects points with a plain pinhole or orthographic model.
+// Stand-in for the Unity engine (UnityEngine.Camera): keeps what is set and projects points with a plain pinhole or orthographic model;
+// it draws nothing, but each frame the image effects of an active camera (OnRenderImage of its object's scripts) run as after a render.
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -23,12 +25,40 @@ namespace UnityEngine
 				cameras.RemoveAll(camera => camera == null);
 				foreach (Camera camera in cameras)
 				{
-					if (camera.isActiveAndEnabled && camera.CompareTag("MainCamera"))
+					if (camera.isActiveAndEnabled && camera.gameObject.isLive && camera.CompareTag("MainCamera"))
 					{
 						return camera;
 					}
 				}
 				return null;
+			}
+		}
+
+		internal static void RenderFrame()
+		{
+			cameras.RemoveAll(camera => camera == null);
+			foreach (Camera camera in cameras.ToArray())
+			{
+				if (!camera.isActiveAndEnabled || !camera.gameObject.isLive)
+				{
+					continue;
+				}
+				foreach (MonoBehaviour behaviour in camera.GetComponents<MonoBehaviour>())
+				{
+					MethodInfo onRenderImage = behaviour.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+					if (onRenderImage == null || !behaviour.isActiveAndEnabled)
+					{
+						continue;
+					}
+					try
+					{
+						onRenderImage.Invoke(behaviour, new object[] { new RenderTexture(), null });
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException ?? e, behaviour);
+					}
+				}
 			}
 		}
 

@@ -263,6 +263,9 @@ namespace UnityEngine.SceneManagement
 			nextHandle = 2;
 			activeHandle = 1;
 			creationHandle = 1;
+			sceneLoaded = null;
+			sceneUnloaded = null;
+			activeSceneChanged = null;
 		}
 
 		public static Scene CreateScene(string sceneName)

@@ -38,6 +38,10 @@ namespace Pelsara.Mirage.Client
 				return;
 			}
 			decks.AddRange(startupData.UserDecks);
+			if (GetDeck(gameDataService.Reference.SelectedDeckID) == null && decks.Count > 0)
+			{
+				gameDataService.Reference.SelectedDeckID = decks[0].DeckId;
+			}
 			initialized = true;
 		}
 

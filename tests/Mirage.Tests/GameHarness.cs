@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Mirage.Host;
+using Newtonsoft.Json.Linq;
+using Pelsara.Framework.Core.ServiceLocator;
+using Pelsara.Mirage.Multiplayer;
+using Pelsara.Pangaea.Client;
+using UnityEngine;
+
+namespace Mirage.Tests
+{
+	/// <summary>
+	/// The game as the start runs it: the stand-in server on a free port, a new device (an empty player data folder),
+	/// the scenes booted by the host's code and frames run in real time. Disposing quits the game and stops the server.
+	/// </summary>
+	public sealed class GameHarness : IDisposable
+	{
+		private readonly string previousDataPath = Application.persistentDataPath;
+		private readonly string dataPath = Path.Combine(Path.GetTempPath(), "mirage-game-" + Guid.NewGuid().ToString("N"));
+		private readonly int previousPort;
+
+		// The changes, if any, go to the server's settings (server.json) and its game config (Data/config.json).
+		public GameHarness(Action<JObject> changeSettings = null, Action<JObject> changeConfig = null)
+		{
+			EngineLoop.Reset();
+			ClearStatics();
+			Application.persistentDataPath = dataPath;
+			previousPort = Resources.Load<PangaeaSettings>(PangaeaSettings.RESOURCE_PATH).GetCurrentEnvironment().Port;
+			Server = GameServerProcess.Start(0, changeSettings, changeConfig);
+			Program.UseServerPort(Server.Port);
+			Program.Boot();
+		}
+
+		public GameServerProcess Server { get; private set; }
+
+		public static T Service<T>()
+		{
+			return ServiceLocator.Instance.GetService<T>();
+		}
+
+		public bool RunUntil(Func<bool> condition, float seconds = 15f)
+		{
+			return Program.RunUntil(condition, seconds);
+		}
+
+		// Runs frames until the screen shows the text (true), or the seconds have passed (false).
+		public bool RunUntilScreenShows(string text, float seconds = 15f)
+		{
+			return RunUntil(() => Screen().Contains(text), seconds);
+		}
+
+		public void Tap(string path)
+		{
+			string output = Execute("tap " + path);
+			if (output.Contains("error:"))
+			{
+				throw new InvalidOperationException(output.Trim());
+			}
+		}
+
+		public void Drag(string fromPath, string toPath)
+		{
+			string output = Execute("drag \"" + fromPath + "\" \"" + toPath + "\"");
+			if (output.Contains("error:"))
+			{
+				throw new InvalidOperationException(output.Trim());
+			}
+		}
+
+		public string Screen()
+		{
+			return Execute("screen");
+		}
+
+		public void StopServer()
+		{
+			Server.Dispose();
+		}
+
+		// A server again on the same port, as after a restart: it knows nothing of the earlier sessions.
+		public void RestartServer()
+		{
+			Server = GameServerProcess.Start(Server.Port);
+		}
+
+		// Quits the game and starts it again on the same device against the same server, as a player reopening the app.
+		public void RestartGame()
+		{
+			Program.Stop();
+			EngineLoop.Reset();
+			ClearStatics();
+			Program.Boot();
+		}
+
+		private static string Execute(string command)
+		{
+			StringWriter output = new StringWriter();
+			DeviceInput.Output = output;
+			try
+			{
+				DeviceInput.Execute(command);
+			}
+			finally
+			{
+				DeviceInput.Output = null;
+			}
+			return output.ToString();
+		}
+
+		public void Dispose()
+		{
+			Program.Stop();
+			EngineLoop.Reset();
+			ClearStatics();
+			Server.Dispose();
+			Program.UseServerPort(previousPort);
+			Application.persistentDataPath = previousDataPath;
+			try
+			{
+				Directory.Delete(dataPath, true);
+			}
+			catch (IOException)
+			{
+			}
+		}
+
+		// What a quit leaves behind in statics of the game's code, which a new process would not have:
+		// the services that no reporter removes, the socket subscriptions of the message registry and the running tweens.
+		private static void ClearStatics()
+		{
+			DG.Tweening.DOTween.Clear();
+			typeof(ServiceLocator).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			FieldInfo subscriptions = typeof(MessageTypeListenerRegistry).GetField("subscriptions", BindingFlags.Static | BindingFlags.NonPublic);
+			((System.Collections.IDictionary)subscriptions.GetValue(null)).Clear();
+		}
+	}
+}

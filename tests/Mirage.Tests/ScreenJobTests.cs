@@ -1,0 +1,456 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Pelsara.Framework.UserInterface;
+using Pelsara.Mirage.Client;
+using Pelsara.Mirage.Client.Cards;
+using Pelsara.Mirage.Client.Data;
+using Pelsara.Mirage.Configs.Decks;
+using Pelsara.Mirage.Multiplayer.Trials;
+using Pelsara.Mirage.Quest;
+using Pelsara.Mirage.Resources;
+using Pelsara.Mirage.UI.Windows.Options;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Mirage.Tests
+{
+	// J6–J21: each screen driven from the main menu with taps and drags on the real windows, against the stand-in server.
+	public class ScreenJobTests
+	{
+		private const string MainMenu = "UI/MainMenuWindow/";
+		private const string Collection = "UI/CollectionWindow/CollectionPanel/";
+		private const string Popup = "UI/InfoPopupWindow/InfoPopup/InfoPopup(Clone)/";
+		private const string CardsPage = "PageViewRenderer/View/Pages/CardsPage(Clone)/";
+
+		[Fact]
+		public void J6_TheMainMenuShowsThePlayersDataAndOpensTheScreens()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				JObject player = JObject.Parse(File.ReadAllText(game.Server.PlayerFile));
+				string screen = InMenu(game);
+				Assert.Contains(MainMenu + "Gold/Amount \"" + player["resources"]["soft"] + "\"", screen);
+				Assert.Contains(MainMenu + "Gems/Amount \"" + player["resources"]["hard"] + "\"", screen);
+				Assert.Contains(MainMenu + "User/Name \"" + player["profile"]["name"] + "\"", screen);
+				Assert.Contains(MainMenu + "User/Level \"Level " + player["profile"]["level"][0] + "\"", screen);
+				Assert.Contains(MainMenu + "Rank/Value \"" + player["rank"] + "\"", screen);
+				Assert.Contains(MainMenu + "QuestsButton [button] \"Quests\" \"new\"", screen);
+
+				game.Tap(MainMenu + "DeckSelectButton");
+				Assert.True(game.RunUntilScreenShows("UI/DeckManagementWindow/Decks/DeckButton [button] \"" + player["decks"][0]["name"] + "\""), game.Screen());
+				Assert.DoesNotContain(MainMenu, game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J7_TheCollectionFiltersByKingdomSortsAndPages()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "CollectionButton");
+				Assert.True(game.RunUntilScreenShows(Collection + "Cards/CollectionCard(Clone)"), game.Screen());
+				ShowsCards(game, "Rodent", "Bolt", "Knight", "Toad", "Blessing", "Satyr");
+				game.RunUntil(() => false, 1f);
+
+				game.Drag(Collection + "Cards", Collection + "FilterDropdown");
+				ShowsCards(game, "Tower", "Dwarf");
+
+				Choose(game, Collection + "FilterDropdown/Dropdown(Clone)", 1);
+				ShowsCards(game, "Gears", "Mech", "Overload", "Construct", "Forge", "Warden");
+
+				Choose(game, Collection + "SortDropdown/Dropdown(Clone)", 2);
+				ShowsCards(game, "Construct", "Forge", "Gears", "Mech", "Overload", "Warden");
+			}
+		}
+
+		[Fact]
+		public void J8_UpgradingACardSpendsGoldAndRaisesItsLevel_WithoutCopiesItAsksForMore()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				int gold = GameHarness.Service<IResourceService>().GetAmount<Gold>();
+				game.Tap(MainMenu + "CollectionButton");
+				game.RunUntilScreenShows("\"Knight\"");
+				game.Tap(CardPath(game.Screen(), "Knight"));
+				Assert.True(game.RunUntilScreenShows("UI/CardInfoWindow/UpgradeAction/FuseBar/Text \"2/2\""), game.Screen());
+				game.Tap("UI/CardInfoWindow/UpgradeAction/UpgradeButton");
+				Assert.Contains("UI/CardInfoWindow/CostPopup/Popup/GoldCost/Amount \"50\"", game.Screen());
+				game.Tap("UI/CardInfoWindow/CostPopup/Popup/ActionButton");
+
+				Assert.True(game.RunUntilScreenShows("CardVisuals(Clone)/Level \"Level 2\""), game.Screen());
+				Assert.Equal(gold - 50, GameHarness.Service<IResourceService>().GetAmount<Gold>());
+				Assert.Equal(2, GameHarness.Service<ICardCollectionManager>().GetCard("u001").Level);
+
+				game.Tap("UI/CardInfoWindow/BackButton/TextButton(Clone)");
+				game.RunUntilScreenShows("\"Satyr\"");
+				game.Tap(CardPath(game.Screen(), "Satyr"));
+				game.RunUntilScreenShows("UI/CardInfoWindow/UpgradeAction/FuseBar/Text \"0/2\"");
+				game.Tap("UI/CardInfoWindow/UpgradeAction/UpgradeButton");
+				game.Tap("UI/CardInfoWindow/CostPopup/Popup/ActionButton");
+				Assert.True(game.RunUntilScreenShows(Popup + "Message \"You need more copies of this card.\""), game.Screen());
+				Assert.Equal(1, GameHarness.Service<ICardCollectionManager>().GetCard("u002").Level);
+				Assert.Equal(gold - 50, GameHarness.Service<IResourceService>().GetAmount<Gold>());
+			}
+		}
+
+		[Fact]
+		public void J9_AnEditedDeckIsSavedToTheServerAndComesBack_AnIncompleteDeckOrEmptyNameIsRefused()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "Deck/DeckButton(Clone)");
+				Assert.True(game.RunUntilScreenShows("UI/DeckEditWindow/DeckPanel/CardAmount \"12 / 12\""), game.Screen());
+
+				game.Drag(ObjectPath(game.Screen(), "/Name \"TOAD\""), "UI/DeckEditWindow/CollectionPanel/Cards");
+				Assert.True(game.RunUntilScreenShows("UI/DeckEditWindow/DeckPanel/CardAmount \"11 / 12\""), game.Screen());
+				game.Tap("UI/DeckEditWindow/CancelButton/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows(Popup + "Message \"This deck can't be saved.\""), game.Screen());
+				game.Tap(Popup + "Button2/TextButton(Clone)");
+
+				Assert.True(game.RunUntilScreenShows("\"Blessing\""), game.Screen());
+				game.Drag(CardPath(game.Screen(), "Blessing"), "UI/DeckEditWindow/DeckPanel");
+				Assert.True(game.RunUntilScreenShows("UI/DeckEditWindow/DeckPanel/CardAmount \"12 / 12\""), game.Screen());
+				Rename(game, string.Empty);
+				Assert.Contains("UI/DeckEditWindow/NameField [input \"Starter\"]", game.Screen());
+				Rename(game, "Blessed");
+				game.Tap("UI/DeckEditWindow/CancelButton/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows(MainMenu + "Deck/DeckButton(Clone) [button] \"Blessed\""), game.Screen());
+
+				game.RestartGame();
+				Assert.True(game.RunUntilScreenShows(MainMenu + "Deck/DeckButton(Clone) [button] \"Blessed\""), game.Screen());
+				DeckTemplate deck = GameHarness.Service<IDeckManager>().GetAllDecks().Single();
+				Assert.Contains("s002", deck.CardIds);
+				Assert.DoesNotContain("u005", deck.CardIds);
+			}
+		}
+
+		[Fact(Skip = "Waits for the match assets (issue 11)")]
+		public void J10_ACampaignStageStartsASinglePlayerMatch()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "CampaignButton");
+				Assert.True(game.RunUntilScreenShows("UI/CampaignGroupWindow/chapter-1"), game.Screen());
+				game.Tap("UI/CampaignGroupWindow/chapter-1");
+				Assert.True(game.RunUntilScreenShows("UI/CampaignStageWindow/Stages/CampaignStageButton [button] \"First steps\""), game.Screen());
+				Assert.Contains("UI/CampaignStageWindow/KingdomName \"CHAPTER 1\"", game.Screen());
+
+				game.Tap("UI/CampaignStageWindow/Stages/CampaignStageButton");
+				Assert.True(game.RunUntil(() => GameHarness.Service<IGameService>().MatchState != null), game.Screen());
+				Assert.Equal(GameType.Campaign, GameHarness.Service<GameDataService>().GameType);
+				Assert.True(game.RunUntilScreenShows("UI/GameplayWindow"), game.Screen());
+				Assert.DoesNotContain("UI/CampaignStageWindow", game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J11_MatchmakingSearchesWithTheChosenDeckAndCancelReturnsToTheMenu()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "PlayButton");
+				game.Tap("UI/BattleModeStartWindow/CasualButton");
+				Assert.True(game.RunUntilScreenShows("UI/BattleModeStartWindow/DeckSelect/Deck/DeckButton(Clone) [button] \"Starter\""), game.Screen());
+				game.Tap("UI/BattleModeStartWindow/DeckSelect/StartButton/TextButton(Clone)");
+				Assert.Contains("UI/MatchmakingWindow/Header \"Searching for an opponent", game.Screen());
+				Assert.Equal(GameType.Casual, GameHarness.Service<GameDataService>().GameType);
+
+				game.Tap("UI/MatchmakingWindow/CancelButton");
+				Assert.True(game.RunUntilScreenShows(MainMenu + "PlayButton"), game.Screen());
+				game.RunUntil(() => false, 3f);
+				Assert.DoesNotContain("MatchmakingWindow", game.Screen());
+				Assert.Null(GameHarness.Service<IGameService>().MatchState);
+			}
+		}
+
+		[Fact]
+		public void J12_TrialsUnlockWithGoldAndStartMatchmaking()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "TrialsButton");
+				Assert.True(game.RunUntilScreenShows("UI/TrialsStartWindow/TrialsCost/Amount \"100\""), game.Screen());
+				game.Tap("UI/TrialsStartWindow/StartButton/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows("UI/MatchmakingWindow/Header"), game.Screen());
+				Assert.True(GameHarness.Service<ITrialsService>().Unlocked);
+
+				game.Tap("UI/MatchmakingWindow/CancelButton");
+				game.RunUntilScreenShows(MainMenu + "TrialsButton");
+				game.Tap(MainMenu + "TrialsButton");
+				Assert.True(game.RunUntilScreenShows("UI/TrialsStartWindow/StartButton/TextButton(Clone) [button] \"Continue Trials\""), game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J12_WithTooLittleGoldTrialsStayLocked()
+		{
+			using (GameHarness game = new GameHarness(PlayerWith(player => player["resources"]["soft"] = 99)))
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "TrialsButton");
+				game.RunUntilScreenShows("UI/TrialsStartWindow/TrialsCost/Amount \"100\"");
+				game.Tap("UI/TrialsStartWindow/StartButton/TextButton(Clone)");
+				game.RunUntil(() => false, 1f);
+				Assert.Contains("UI/TrialsStartWindow/StartButton/TextButton(Clone) [button] \"Unlock Trials\"", game.Screen());
+				Assert.DoesNotContain("MatchmakingWindow", game.Screen());
+				Assert.False(GameHarness.Service<ITrialsService>().Unlocked);
+			}
+		}
+
+		[Fact]
+		public void J13_ShopOffersAndPacksAreBoughtWithGoldAndShowTheirCards_WithoutGoldItRefuses()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "ShopButton");
+				Assert.True(game.RunUntilScreenShows(CardsPage + "CardOffers/CardOffer#2/Buy/BuyButton(Clone) [button] \"100\""), game.Screen());
+				game.Tap(CardsPage + "CardOffers/CardOffer#2/Buy/BuyButton(Clone)");
+				Assert.Contains(Popup + "Message \"Buy this for 100 gold?\"", game.Screen());
+				game.Tap(Popup + "Button1/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Cards/CardHolder/Card/CardVisuals(Clone)/Name \"Satyr\""), game.Screen());
+				Assert.Equal(400, GameHarness.Service<IResourceService>().GetAmount<Gold>());
+				ContinueFromRewards(game);
+				Assert.True(game.RunUntilScreenShows("UI/ShopWindow/BackButton"), game.Screen());
+				Assert.DoesNotContain("CardOffer#2", game.Screen());
+
+				game.Tap(CardsPage + "Packs/Product/Buy/BuyButton(Clone)");
+				game.Tap(Popup + "Button1/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Cards/CardHolder/Card/CardVisuals(Clone)/Name"), game.Screen());
+				Assert.Equal(100, GameHarness.Service<IResourceService>().GetAmount<Gold>());
+				Assert.True(GameHarness.Service<ICardCollectionManager>().Contains("u004"));
+				ContinueFromRewards(game);
+
+				game.Tap(CardsPage + "Packs/Product/Buy/BuyButton(Clone)");
+				Assert.True(game.RunUntilScreenShows(Popup + "Message \"Not enough gold.\""), game.Screen());
+				Assert.Equal(100, GameHarness.Service<IResourceService>().GetAmount<Gold>());
+			}
+		}
+
+		[Fact]
+		public void J14_AnUnpaidStorePurchaseFailsAndGivesNothing()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				string log = string.Empty;
+				Action<string, string, LogType> onLog = (message, stack, type) => log += message + "\n";
+				Debug.OnLogEvent += onLog;
+				try
+				{
+					InMenu(game);
+					int gems = GameHarness.Service<IResourceService>().GetAmount<Gems>();
+					game.Tap(MainMenu + "ShopButton");
+					string buy = "PageViewRenderer/View/Pages/HardCurrencyPage(Clone)/BestOffer/Product/Buy/BuyButton(Clone)";
+					Assert.True(game.RunUntilScreenShows(buy), game.Screen());
+					game.Tap(buy);
+					Assert.True(game.RunUntil(() => log.Contains("OnPurchaseFailed: FAIL. Product: 'gems_small', PurchaseFailureReason: PaymentDeclined")), log);
+					game.RunUntil(() => false, 1f);
+					Assert.Equal(gems, GameHarness.Service<IResourceService>().GetAmount<Gems>());
+					Assert.DoesNotContain("RewardDisplayWindow", game.Screen());
+					Assert.Contains("UI/ShopWindow/BackButton", game.Screen());
+				}
+				finally
+				{
+					Debug.OnLogEvent -= onLog;
+				}
+			}
+		}
+
+		[Fact]
+		public void J15_J16_ACompletedQuestIsClaimedAndItsRewardShownThenTheQuestsAgain_AnUnfinishedOneCannotBe()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				int gold = GameHarness.Service<IResourceService>().GetAmount<Gold>();
+				game.Tap(MainMenu + "QuestsButton");
+				Assert.True(game.RunUntilScreenShows("UI/QuestWindow/Quests/Quest#2/Active/ClaimButton [button] \"Claim\""), game.Screen());
+				Assert.DoesNotContain("UI/QuestWindow/Quests/Quest/Active/ClaimButton", game.Screen());
+				Assert.Contains("UI/QuestWindow/Quests/Quest/Active/Progress/Text \"0 / 3\"", game.Screen());
+
+				game.Tap("UI/QuestWindow/Quests/Quest#2/Active/ClaimButton");
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Gold/Amount \"100\""), game.Screen());
+				Assert.True(game.RunUntil(() => GameHarness.Service<IResourceService>().GetAmount<Gold>() == gold + 100), game.Screen());
+				Assert.True(GameHarness.Service<QuestService>().Quests[1].Granted);
+				ContinueFromRewards(game);
+				Assert.True(game.RunUntilScreenShows("UI/QuestWindow/Quests/Quest#2/TimerVisuals/Timer \"New quest in"), game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J17_TheRankRewardsLadderListsEveryRanksReward()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				JObject config = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(game.Server.PlayerFile), "config.json")));
+				InMenu(game);
+				game.Tap(MainMenu + "RankRewardsButton");
+				Assert.True(game.RunUntilScreenShows("UI/RankRewardsPopupWindow/Rewards/RankReward"), game.Screen());
+				string screen = game.Screen();
+				foreach (JToken rank in config["game"]["ranks"])
+				{
+					Assert.Contains("/Rank \"" + rank["rank"] + "\"", screen);
+					Assert.Contains("/RewardText \"" + rank["rewards"]["resources"]["soft"] + " gold\"", screen);
+				}
+				Assert.Contains("UI/RankRewardsPopupWindow/ResetTimer \"Reset in", screen);
+				game.Tap("UI/RankRewardsPopupWindow/BackButton");
+				Assert.True(game.RunUntil(() => !game.Screen().Contains("RankRewardsPopupWindow")), game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J18_OptionsSwitchSoundAndLanguageAndKeepThem()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "SettingsButton");
+				Assert.True(game.RunUntilScreenShows("UI/OptionsWindow/Content/SoundFXToggle [toggle on]"), game.Screen());
+				game.Tap("UI/OptionsWindow/Content/SoundFXToggle");
+				Assert.Contains("UI/OptionsWindow/Content/SoundFXToggle [toggle off]", game.Screen());
+				Assert.True(OptionsData.GetData(OptionsDataKey.SoundFXMuted, false));
+
+				Choose(game, "UI/OptionsWindow/Content/Language", 0);
+				Assert.True(game.RunUntil(() => GameHarness.Service<Pelsara.Framework.Localization.StormboundLocalizationService>().GetLanguage() == "french"), game.Screen());
+				game.Tap("UI/OptionsWindow/Content/CloseButton");
+				Assert.True(game.RunUntilScreenShows(MainMenu + "User/Level \"Niveau 1\""), game.Screen());
+
+				game.RestartGame();
+				Assert.True(game.RunUntilScreenShows(MainMenu + "User/Level \"Niveau 1\""), game.Screen());
+				Assert.True(OptionsData.GetData(OptionsDataKey.SoundFXMuted, false));
+			}
+		}
+
+		[Fact]
+		public void J20_PopupsShowTheirMessageAndButtons_TheBusyWindowCoversAWait()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "ChangeNameButton");
+				Assert.True(game.RunUntilScreenShows(Popup + "Message \"Register on Kongregate to choose your name.\""), game.Screen());
+				Assert.Contains(Popup + "Button1/TextButton(Clone) [button] \"To Kongregate\"", game.Screen());
+				game.Tap(Popup + "Window/PopupWindow(Clone)/CloseButton");
+				Assert.True(game.RunUntil(() => !game.Screen().Contains("UI/InfoPopupWindow")), game.Screen());
+
+				game.Tap(MainMenu + "QuestsButton");
+				Assert.True(game.RunUntilScreenShows("UI/QuestWindow/Quests/Quest/Active/CancelButton"), game.Screen());
+				game.Tap("UI/QuestWindow/Quests/Quest/Active/CancelButton");
+				Assert.True(game.RunUntilScreenShows(Popup + "Message \"Watch an ad to replace this quest?\""), game.Screen());
+				game.Tap(Popup + "Button1/TextButton(Clone)");
+				IWindow status = GameHarness.Service<IWindowService>().GetWindow(WindowID.StatusWindow);
+				Assert.Equal(WindowState.Shown, ((Window)status).State);
+				Assert.True(game.RunUntil(() => ((Window)status).State == WindowState.Hidden), game.Screen());
+				Assert.True(game.RunUntilScreenShows("UI/QuestWindow/Quests/Quest/Active/Title \"Champion\""), game.Screen());
+			}
+		}
+
+		// Taps on through the shown rewards until the window before them is back.
+		[Fact]
+		public void J21_AWindowsTutorialShowsItsStepsOnceAndTapsContinue()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMenu(game);
+				game.Tap(MainMenu + "CollectionButton");
+				Assert.True(game.RunUntilScreenShows("UI/TutorialWindow/TutorialRoot/CollectionTutorial(Clone)/Filter/Text \"Pick a kingdom here to see its cards.\""), game.Screen());
+				Assert.True(game.RunUntilScreenShows("UI/TutorialWindow/ContinueButton"), game.Screen());
+				game.Tap("UI/TutorialWindow/ContinueButton");
+				Assert.True(game.RunUntilScreenShows("CollectionTutorial(Clone)/Card/Text \"Tap a card to see it and upgrade it.\""), game.Screen());
+				Assert.True(game.RunUntilScreenShows("UI/TutorialWindow/ContinueButton"), game.Screen());
+				game.Tap("UI/TutorialWindow/ContinueButton");
+				Assert.True(game.RunUntil(() => !game.Screen().Contains("CollectionTutorial(Clone)")), game.Screen());
+
+				game.Tap("UI/CollectionWindow/BackButton");
+				Assert.True(game.RunUntilScreenShows(MainMenu + "CollectionButton"), game.Screen());
+				game.Tap(MainMenu + "CollectionButton");
+				Assert.True(game.RunUntilScreenShows(Collection + "Cards/CollectionCard(Clone)"), game.Screen());
+				game.RunUntil(() => false, 1f);
+				Assert.DoesNotContain("CollectionTutorial", game.Screen());
+			}
+		}
+
+		private static void ContinueFromRewards(GameHarness game)
+		{
+			for (int i = 0; i < 10 && game.Screen().Contains("UI/RewardDisplayWindow"); i++)
+			{
+				game.RunUntil(() => GameObject.Find("UI/RewardDisplayWindow/Continue") != null, 5f);
+				game.Tap("UI/RewardDisplayWindow/Continue");
+				game.RunUntil(() => false, 0.5f);
+			}
+			Assert.True(game.RunUntil(() => !game.Screen().Contains("UI/RewardDisplayWindow")), game.Screen());
+		}
+
+		private static string InMenu(GameHarness game)
+		{
+			Assert.True(game.RunUntilScreenShows(MainMenu + "Deck/DeckButton(Clone)"), game.Screen());
+			return game.Screen();
+		}
+
+		// Runs until the collection page shows the cards of these names, in this order.
+		private static void ShowsCards(GameHarness game, params string[] names)
+		{
+			Assert.True(game.RunUntil(() => CardNames(game.Screen()).SequenceEqual(names), 5f), string.Join(", ", CardNames(game.Screen())));
+		}
+
+		// The names shown by the cards of the collection page, in their order.
+		private static string[] CardNames(string screen)
+		{
+			return screen.Split('\n')
+				.Where(line => line.StartsWith(Collection + "Cards/") && line.Contains("/CardVisuals(Clone)/Name \""))
+				.Select(line => line.Substring(line.IndexOf('"')).Trim().Trim('"'))
+				.ToArray();
+		}
+
+		// The path of the card visuals showing the name.
+		private static string CardPath(string screen, string name)
+		{
+			return ObjectPath(screen, "/CardVisuals(Clone)/Name \"" + name + "\"") + "/CardVisuals(Clone)";
+		}
+
+		// The path of the object holding the line that ends so, up to where the ending starts.
+		private static string ObjectPath(string screen, string ending)
+		{
+			string line = screen.Split('\n').First(l => l.Contains(ending));
+			return line.Substring(0, line.IndexOf(ending));
+		}
+
+		private static void Choose(GameHarness game, string dropdownPath, int option)
+		{
+			game.Tap(dropdownPath);
+			game.Tap(dropdownPath + "/Dropdown List/Item " + option);
+		}
+
+		// What the device's keyboard does to the deck's name field: new text, then the end of the edit.
+		private static void Rename(GameHarness game, string name)
+		{
+			TMP_InputField field = GameObject.Find("UI/DeckEditWindow/NameField").GetComponent<TMP_InputField>();
+			field.text = name;
+			field.onEndEdit.Invoke(name);
+			game.RunUntil(() => false, 0.1f);
+		}
+
+		// The server's player with a change (its file beside the tests' build).
+		private static Action<JObject> PlayerWith(Action<JObject> change)
+		{
+			return settings =>
+			{
+				string file = Path.Combine(AppContext.BaseDirectory, (string)settings["playerFile"]);
+				JObject player = JObject.Parse(File.ReadAllText(file));
+				change(player);
+				string changed = Path.Combine(Path.GetTempPath(), "mirage-player-" + Guid.NewGuid().ToString("N") + ".json");
+				File.WriteAllText(changed, player.ToString());
+				settings["playerFile"] = changed;
+			};
+		}
+	}
+}

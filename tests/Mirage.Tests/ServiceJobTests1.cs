@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Kongregate;
+using Pelsara.Mirage.GameActivities;
+using Pelsara.Mirage.Multiplayer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Mirage.Tests
+{
+	// J30, J31, J35, J36: the services' jobs as the start runs them (the scenes' objects, the stand-in server and the SDK stand-ins).
+	public class ServiceJobTests1 : IDisposable
+	{
+		private readonly List<string> log = new List<string>();
+
+		public ServiceJobTests1()
+		{
+			Debug.OnLogEvent += OnLog;
+		}
+
+		public void Dispose()
+		{
+			Debug.OnLogEvent -= OnLog;
+		}
+
+		private void OnLog(string message, string stackTrace, LogType type)
+		{
+			lock (log)
+			{
+				log.Add(message);
+			}
+		}
+
+		private bool Logged(string start, string part = "")
+		{
+			lock (log)
+			{
+				return log.Any(line => line.StartsWith(start) && line.Contains(part));
+			}
+		}
+
+		[Fact]
+		public void J30_TheGameSceneReportsItsStartLatencyAndNavigationAndAPromoAwardOpensItsInstallPage()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				Assert.True(game.RunUntil(() => Logged("Kongregate analytics: loading_ends", "\"loading_type\":\"Startup\"")), "no loading_ends event");
+				Assert.True(Logged("Kongregate analytics: swrve.game_initialized"));
+				Assert.True(game.RunUntil(() => Logged("Unity analytics: latency", "\"latency\":")), "no latency event");
+
+				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/DeckSelectButton"), game.Screen());
+				game.Tap("UI/MainMenuWindow/DeckSelectButton");
+				Assert.True(game.RunUntil(() => Logged("Kongregate analytics: nav_actions", "\"nav_element_name\":\"Deck Window\",\"sub_nav_element_name\":null,\"origin\":\"Main Menu\""), 3f), "no navigation event");
+
+				KongregateManager.SendPanelMessage("KONG_API_EVENT_PROMO_AWARD", "{\"promoId\":\"promo-1\",\"currency\":\"soft\",\"amount\":10,\"installUrl\":\"https://promo.example/install\"}");
+				Assert.Equal("https://promo.example/install", Application.lastOpenedUrl);
+			}
+		}
+
+		[Fact]
+		public void J31_TheSceneAchievementsTakeTheirProgressFromTheCampaignAndReportItToTheEditorProvider()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				Assert.True(game.RunUntil(() => Logged("Can't report Achievement finish_chapter_1 progress: 1 on Editor")), "no progress reported");
+
+				MirageGameActivitiesService service = GameHarness.Service<MirageGameActivitiesService>();
+				Assert.IsType<EditorGameActivitiesProvider>(service.Provider);
+				Assert.Equal(1.0, service.GetComponentInChildren<FinishCampaignGroupAchievement>().Data.percentCompleted);
+				Assert.Equal(1.0, service.GetComponentInChildren<FinishCampaignAchievement>().Data.percentCompleted);
+				Assert.Equal(0.0, service.GetComponentInChildren<ReachRankAchievement>().Data.percentCompleted);
+				Assert.Contains("\"internalPercentCompleted\": 1.0", PlayerPrefs.GetString("Achievement_finish_chapter_1"));
+			}
+		}
+
+		[Fact]
+		public void J35_AQuestIsCancelledAfterARewardedAd()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/QuestsButton"), game.Screen());
+				game.Tap("UI/MainMenuWindow/QuestsButton");
+				Assert.True(game.RunUntilScreenShows("QuestWindow", 3f), game.Screen());
+				game.Tap("UI/QuestWindow/Quests/Quest/Active/CancelButton");
+				Assert.True(game.RunUntilScreenShows("Watch an ad to replace this quest?", 3f), game.Screen());
+				game.Tap("UI/InfoPopupWindow/InfoPopup/InfoPopup(Clone)/Button1/TextButton(Clone)");
+				Assert.True(game.RunUntil(() => Logged("[AdNetwork] showing rewarded video for quest-reroll"), 3f), "no ad shown");
+				Assert.True(Logged("Kongregate analytics: ad_start", "\"context_of_offer\":\"Quest Window\""));
+				Assert.True(game.RunUntil(() => !game.Screen().Contains("\"Victory streak\""), 10f), game.Screen());
+				Assert.True(Logged("Kongregate analytics: ad_end"));
+				Assert.Contains("UI/QuestWindow/Quests/Quest/Active/Title \"Champion\"", game.Screen());
+				Assert.Contains("UI/QuestWindow/Quests/Quest#2/Active/Title \"Card player\"", game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J36_ATweakSavedInTheTweakPanelIsReadBackAfterARestart()
+		{
+			string device = Path.Combine(Path.GetTempPath(), "mirage-tweaks-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				using (GameHarness game = new GameHarness())
+				{
+					Application.persistentDataPath = device;
+					Assert.True(game.RunUntil(() => Resources.FindObjectsOfTypeAll<EnvironmentSelect>().Any(select => select.GetComponentInChildren<Dropdown>(true).options.Count > 0), 5f), "the splash lists no environments");
+					Assert.True(game.RunUntilScreenShows("DebugCanvas/TweakButton"), "no tweak button");
+					Assert.Contains("DebugCanvas/VersionLabel", game.Screen());
+					game.Tap("DebugCanvas/TweakButton");
+					game.Tap("BoolValuePrototype(Clone)");
+					game.Tap("DebugCanvas/TweakPanel/SaveButton");
+					game.Tap("DebugCanvas/TweakPanel/CloseButton");
+					Assert.DoesNotContain("DebugCanvas/VersionLabel", game.Screen());
+				}
+
+				using (GameHarness game = new GameHarness())
+				{
+					Application.persistentDataPath = device;
+					Assert.True(game.RunUntilScreenShows("DebugCanvas/TweakButton"), "no tweak button after the restart");
+					Assert.Contains("DebugCanvas/VersionLabel", game.Screen());
+					game.Tap("DebugCanvas/TweakButton");
+					game.Tap("DebugCanvas/TweakPanel/LoadButton");
+					game.Tap("DebugCanvas/TweakPanel/CloseButton");
+					Assert.DoesNotContain("DebugCanvas/VersionLabel", game.Screen());
+				}
+			}
+			finally
+			{
+				if (Directory.Exists(device))
+				{
+					Directory.Delete(device, true);
+				}
+			}
+		}
+	}
+}
