@@ -18,7 +18,8 @@ namespace Mirage.Host
 	/// </summary>
 	public static class Program
 	{
-		private static readonly string[] Scenes = { "Boot", "Game" };
+		// Boot and Game, then the board layouts' environment scenes (EnvironmentLoader loads layout + 2 additively).
+		private static readonly string[] Scenes = { "Boot", "Game", "Neutral_4x5", "Preserve", "Swarm", "Besiege", "Counter", "Neutral_4x4", "Preserve_4x4", "Swarm_4x4", "Besiege_4x4", "Counter_4x4" };
 
 		private static readonly Stopwatch clock = Stopwatch.StartNew();
 		private static double nextFrameTime;
@@ -103,6 +104,11 @@ namespace Mirage.Host
 		private static void LoadScene(Scene scene)
 		{
 			GameObject template = Resources.Load<GameObject>("Scenes/" + scene.name);
+			if (template == null && scene.buildIndex >= 2)
+			{
+				// An environment scene holds only the layout's art: it stays empty.
+				return;
+			}
 			if (template == null)
 			{
 				Debug.LogError("No scene '" + scene.name + "' (Resources/Scenes/" + scene.name + ".prefab.json)");

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's player loop: the host and tests drive frames with Tick/Run (simulated time, deterministic).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
@@ -79,9 +80,10 @@ namespace UnityEngine
 		public static void Shutdown()
 		{
 			Broadcast("OnApplicationQuit", null);
-			foreach (GameObject root in Lifecycle.Roots())
+			List<GameObject> roots = Lifecycle.Roots();
+			for (int i = roots.Count - 1; i >= 0; i--)
 			{
-				Lifecycle.DestroyNow(root);
+				Lifecycle.DestroyNow(roots[i]);
 			}
 		}
 

@@ -130,7 +130,7 @@ namespace Mirage.Tests
 			}
 		}
 
-		[Fact(Skip = "Waits for the match assets (issue 11)")]
+		[Fact]
 		public void J10_ACampaignStageStartsASinglePlayerMatch()
 		{
 			using (GameHarness game = new GameHarness())

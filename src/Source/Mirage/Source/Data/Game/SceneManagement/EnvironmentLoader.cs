@@ -34,7 +34,7 @@ namespace Pelsara.Mirage.SceneManagement
 
 		static int GetSceneIndex(BoardLayout boardLayout)
 		{
-			var indexOffset = 1;
+			var indexOffset = 2;
 			var sceneIndex = (int) boardLayout + indexOffset;
 			return sceneIndex;
 		}
