@@ -173,11 +173,12 @@ namespace UnityEngine
 		private static bool Drag(string fromPath, string toPath)
 		{
 			GameObject from = FindTarget(fromPath);
-			GameObject to = from != null ? FindTarget(toPath) : null;
-			if (to == null)
+			if (from == null)
 			{
 				return false;
 			}
+			// The target may only show once the drag has begun (a drop zone); it is looked up again after the first step.
+			GameObject to = Find(toPath);
 			PointerEventData data = Press(from);
 			data.pointerDrag = HandlerObject<IDragHandler>(from);
 			Frames(1);
@@ -188,10 +189,9 @@ namespace UnityEngine
 				return Error(fromPath + " has nothing to drag");
 			}
 			Vector2 start = data.pressPosition;
-			Vector2 end = ScreenPosition(to);
 			for (int step = 1; step <= DragSteps; step++)
 			{
-				Vector2 position = Vector2.Lerp(start, end, (float)step / DragSteps);
+				Vector2 position = to == null ? start : Vector2.Lerp(start, ScreenPosition(to), (float)step / DragSteps);
 				data.delta = position - data.position;
 				data.position = position;
 				SetPointer(TouchPhase.Moved, position, data.delta);
@@ -216,6 +216,12 @@ namespace UnityEngine
 					SendTo<IDragHandler>(data.pointerDrag, data, (h, d) => h.OnDrag(d));
 				}
 				Frames(1);
+				if (to == null && (to = FindTarget(toPath)) == null)
+				{
+					Release(data, from);
+					Settle();
+					return false;
+				}
 			}
 			data.delta = Vector2.zero;
 			Release(data, to);
