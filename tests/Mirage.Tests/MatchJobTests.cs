@@ -1,0 +1,243 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Pelsara.Mirage.Client;
+using Pelsara.Mirage.Camera;
+using Pelsara.Mirage.Client.Board;
+using Pelsara.Mirage.Client.Cards;
+using Pelsara.Mirage.Client.Results;
+using Pelsara.Mirage.Configs;
+using Pelsara.Mirage.UI.Visualizers;
+using Pelsara.Mirage.UI.Widgets.Generic;
+using Pelsara.Mirage.UI.Windows.Gameplay;
+using UnityEngine.EventSystems;
+using Pelsara.Mirage.Graphics;
+using UnityEngine;
+using Xunit;
+
+namespace Mirage.Tests
+{
+	// J22–J29: a casual match against the stand-in server's CPU, driven through the gameplay window.
+	public class MatchJobTests
+	{
+		private const string Gameplay = "UI/GameplayWindow/";
+		private const string Popup = "UI/InfoPopupWindow/InfoPopup/InfoPopup(Clone)/";
+		private const string Hand = Gameplay + "PlayerCards/Hand/HandAnchor/";
+
+		[Fact]
+		public void J22_AMatchStartsWithTheBoardTheHandAndTheBases()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				string screen = InMatch(game);
+				IGameService gameService = GameHarness.Service<IGameService>();
+				Assert.NotNull(gameService.MatchState);
+				Assert.Equal(4, gameService.GameBoard.Width);
+				Assert.Equal(5, gameService.GameBoard.Height);
+				Assert.Equal(20, gameService.GameBoard.Count);
+				Assert.Equal(gameService.LocalPlayer, gameService.ActivePlayer);
+				Assert.Equal(4, gameService.LocalPlayer.Hand.Count);
+				Assert.Equal(4, screen.Split('\n').Count(l => l.StartsWith(Hand + "CardVisuals(Clone)") && l.Contains("/Name ")));
+				Assert.Contains(Gameplay + "LocalMana/Label \"3\"", screen);
+				Assert.Contains("Board/LocalBase/Offset/Label \"10\"", screen);
+				Assert.Contains("Board/RemoteBase/Offset/Label \"10\"", screen);
+				Assert.Equal(20, Object.FindObjectsOfType<TileVisuals>().Length);
+				Assert.NotNull(gameService.GameBoard[0].Base ?? gameService.GameBoard[1].Base);
+			}
+		}
+
+		[Fact]
+		public void J25_EndingTheTurnPassesItToTheOpponentAndBack_ConcedingEndsTheGame()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMatch(game);
+				IGameService gameService = GameHarness.Service<IGameService>();
+				bool turnEnded = false;
+				gameService.OnLocalPlayerEndTurnEvent += () => turnEnded = true;
+				game.Tap(Gameplay + "DoneButton");
+				Assert.True(game.RunUntil(() => turnEnded && gameService.LocalPlayer.MaxMana == 4), game.Screen());
+				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\""), game.Screen());
+				Assert.Equal(gameService.LocalPlayer, gameService.ActivePlayer);
+				Assert.Contains(Gameplay + "LocalMana/Label \"4\"", game.Screen());
+
+				game.Tap(Gameplay + "ConcedeButton/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows(Popup + "Message \"Do you want to concede this match?\""), game.Screen());
+				bool ended = false;
+				gameService.GameResultQueue.AddResultListener<GameEnded>(r => ended = r.WinningPlayer == gameService.RemotePlayer);
+				game.Tap(Popup + "Button1/TextButton(Clone)");
+				Assert.True(game.RunUntil(() => ended), game.Screen());
+				Assert.True(game.RunUntil(() => !game.Screen().Contains(Gameplay)), game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J28_AtTheEndOfTheMatchTheRewardsShowAndTheMenuComesBack()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMatch(game);
+				int gold = (int)JObject.Parse(File.ReadAllText(game.Server.PlayerFile))["resources"]["soft"] + 5;
+				bool terminated = false;
+				GameHarness.Service<IGameService>().OnGameTerminatedEvent += () => terminated = true;
+				Concede(game);
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Defeat/Animation/DefeatAnimation(Clone)/Title \"Defeat\""), game.Screen());
+				game.RunUntil(() => false, 1.5f);
+				game.Tap("UI/RewardDisplayWindow/Continue");
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Gold/Amount \"5\""), game.Screen());
+				game.RunUntil(() => false, 1.5f);
+				game.Tap("UI/RewardDisplayWindow/Continue");
+				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)"), game.Screen());
+				Assert.True(terminated);
+				Assert.DoesNotContain(Gameplay, game.Screen());
+				Assert.DoesNotContain("UI/RewardDisplayWindow/", game.Screen());
+				Assert.Contains("UI/MainMenuWindow/Gold/Amount \"" + gold + "\"", game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J23_ACardDroppedOnATileSpawnsItsUnit_ACardCostingTooMuchReturnsToTheHand()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMatch(game);
+				IGameService gameService = GameHarness.Service<IGameService>();
+				CardVisuals visuals = HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
+				Card card = (Card)visuals.Item;
+
+				Tile tile = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 1);
+				UnityEngine.Camera camera = GameHarness.Service<CameraController>().ActiveCamera;
+				DragToField(visuals, camera.WorldToScreenPoint(GameHarness.Service<IGrid>().CoordinatesToWorldPosition(tile.Coordinates)) - Vector3.up * 20f);
+				Assert.True(game.RunUntil(() => tile.Unit != null && gameService.LocalPlayer.CurrentMana == 2), game.Screen());
+				Assert.Equal(gameService.LocalPlayer, tile.Unit.Controller);
+				Assert.True(game.RunUntil(() => !HandCards().Contains(visuals) && GameHarness.Service<VisualsManager>().GetUnitVisuals(tile.Unit).gameObject.activeInHierarchy), game.Screen());
+				Assert.True(game.RunUntilScreenShows(Gameplay + "LocalMana/Label \"2\""), game.Screen());
+
+				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\""), game.Screen());
+				CardVisuals second = HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
+				Tile secondTile = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 1);
+				DragToField(second, camera.WorldToScreenPoint(GameHarness.Service<IGrid>().CoordinatesToWorldPosition(secondTile.Coordinates)) - Vector3.up * 20f);
+				Assert.True(game.RunUntil(() => secondTile.TileObject != null && gameService.LocalPlayer.CurrentMana == 1), game.Screen());
+
+				// A card costing more than the mana left is refused and goes back to the hand.
+				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\""), game.Screen());
+				CardVisuals costly = HandCards().First(v => ((Card)v.Item).ManaCost > 1);
+				int handCount = HandCards().Length;
+				DragToField(costly, Vector3.zero);
+				Assert.True(game.RunUntil(() => HandCards().Contains(costly) && HandCards().Length == handCount, 3f), game.Screen());
+				Assert.Contains((Card)costly.Item, gameService.LocalPlayer.Hand);
+				Assert.Equal(1, gameService.LocalPlayer.CurrentMana);
+			}
+		}
+
+		[Fact]
+		public void J26_AfterARestartTheMatchInProgressCanBeContinuedOrConceded()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMatch(game);
+				game.RestartGame();
+				Assert.True(game.RunUntilScreenShows(Popup + "Message \"You have a match in progress. Continue it?\"", 30f), game.Screen());
+				game.Tap(ButtonPath(game.Screen(), "Continue"));
+				Assert.True(game.RunUntil(() => game.Screen().Contains(Gameplay + "LocalMana/Label \"3\"") && HandCards().Length == 4, 30f), game.Screen());
+				Assert.Equal(GameHarness.Service<IGameService>().LocalPlayer, GameHarness.Service<IGameService>().ActivePlayer);
+
+				game.RestartGame();
+				Assert.True(game.RunUntilScreenShows(Popup + "Message \"You have a match in progress. Continue it?\"", 30f), game.Screen());
+				game.Tap(ButtonPath(game.Screen(), "Concede"));
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Defeat/Animation/DefeatAnimation(Clone)/Title \"Defeat\""), game.Screen());
+			}
+		}
+
+		private static string ButtonPath(string screen, string text)
+		{
+			string line = screen.Split('\n').First(l => l.StartsWith(Popup) && l.Contains("[button] \"" + text + "\""));
+			return line.Substring(0, line.IndexOf(" [button]"));
+		}
+
+		[Fact]
+		public void J27_TheServersResultsChangeTheUnitsStrengthAndFreezeIt()
+		{
+			string results = "[{\"type\":\"TileObjectStrengthChangedResult\",\"values\":{\"tileObjectId\":\"$unit\",\"strength\":7}},{\"type\":\"TileObjectFrozeResult\",\"values\":{\"tileObjectId\":\"$unit\"}}]";
+			using (GameHarness game = new GameHarness(settings => settings["playResults"] = JArray.Parse(results)))
+			{
+				InMatch(game);
+				IGameService gameService = GameHarness.Service<IGameService>();
+				CardVisuals visuals = HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
+				Tile tile = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 1);
+				UnityEngine.Camera camera = GameHarness.Service<CameraController>().ActiveCamera;
+				DragToField(visuals, camera.WorldToScreenPoint(GameHarness.Service<IGrid>().CoordinatesToWorldPosition(tile.Coordinates)) - Vector3.up * 20f);
+
+				Assert.True(game.RunUntil(() => tile.Unit != null && tile.Unit.Strength == 7), game.Screen());
+				Assert.True(game.RunUntil(() => tile.Unit.HasStatusEffect(StatusEffect.Frozen)), game.Screen());
+				UnitVisuals unitVisuals = GameHarness.Service<VisualsManager>().GetUnitVisuals(tile.Unit);
+				Assert.True(game.RunUntil(() => unitVisuals.GetComponentsInChildren<TextMesh>().Any(t => t.text == "7")), string.Join(",", unitVisuals.GetComponentsInChildren<TextMesh>().Select(t => t.text)));
+			}
+		}
+
+		// The pointer events of a drag from the hand onto the field, released at that screen position.
+		private static void DragToField(CardVisuals visuals, Vector3 position)
+		{
+			Input.mousePosition = position;
+			PointerEventData pointer = new PointerEventData(EventSystem.current) { pointerId = 1, pointerDrag = visuals.gameObject, position = position };
+			visuals.OnPointerDown(pointer);
+			pointer.dragging = true;
+			CardVisualsDropbox field = Object.FindObjectsOfType<CardVisualsDropbox>().Single(d => d != Object.FindObjectOfType<BinController>().Dropbox && d.gameObject.activeInHierarchy);
+			field.OnPointerEnter(pointer);
+			visuals.OnDrag(pointer);
+			visuals.OnPointerUp(pointer);
+			visuals.OnEndDrag(pointer);
+		}
+
+		[Fact]
+		public void J24_ACardDroppedInTheBinIsRecycledAndANewOneDrawn()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMatch(game);
+				IGameService gameService = GameHarness.Service<IGameService>();
+				bool recycledShown = false;
+				gameService.GameResultQueue.AddResultListener<CardRecycled>(r => recycledShown = true);
+				CardVisuals visuals = HandCards().First();
+				Card card = (Card)visuals.Item;
+				BinController bin = Object.FindObjectOfType<BinController>();
+				PointerEventData pointer = new PointerEventData(EventSystem.current) { pointerId = 1, pointerDrag = visuals.gameObject };
+
+				visuals.OnPointerDown(pointer);
+				pointer.dragging = true;
+				bin.Dropbox.OnPointerEnter(pointer);
+				bin.Dropbox.OnDrop(pointer);
+				visuals.OnPointerUp(pointer);
+
+				Assert.True(game.RunUntil(() => recycledShown && !gameService.LocalPlayer.Hand.Contains(card) && gameService.LocalPlayer.Hand.Count == 4), game.Screen());
+				// Nothing in the first commit shows a drawn card in the hand, so the hand shows the three cards left.
+				Assert.True(game.RunUntil(() => HandCards().Count() == 3 && HandCards().All(v => v.Item != card)), game.Screen());
+				Assert.False(gameService.Options.HasRecycleOptions);
+			}
+		}
+
+		private static CardVisuals[] HandCards()
+		{
+			return Object.FindObjectsOfType<CardVisuals>().Where(v => v.transform.parent != null && v.transform.parent.name == "HandAnchor").ToArray();
+		}
+
+		private static void Concede(GameHarness game)
+		{
+			game.Tap(Gameplay + "ConcedeButton/TextButton(Clone)");
+			Assert.True(game.RunUntilScreenShows(Popup + "Button1/TextButton(Clone)"), game.Screen());
+			game.Tap(Popup + "Button1/TextButton(Clone)");
+		}
+
+		// Runs from the main menu into a casual match until the player's turn has started.
+		private static string InMatch(GameHarness game)
+		{
+			Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)"), game.Screen());
+			game.Tap("UI/MainMenuWindow/PlayButton");
+			game.Tap("UI/BattleModeStartWindow/CasualButton");
+			Assert.True(game.RunUntilScreenShows("UI/BattleModeStartWindow/DeckSelect/Deck/DeckButton(Clone)"), game.Screen());
+			game.Tap("UI/BattleModeStartWindow/DeckSelect/StartButton/TextButton(Clone)");
+			Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\"", 30f), game.Screen());
+			return game.Screen();
+		}
+	}
+}
