@@ -75,6 +75,7 @@ namespace Mirage.GameServer
 			};
 		}
 
+		/// <summary>No card is drawn after a play: the client shows only the hand it started with, and cards it can't show would count as moves left.</summary>
 		public JObject PlayCard(int cardIndex, int targetIndex)
 		{
 			JObject option = cardIndex >= 0 && cardIndex < playOptions.Count ? playOptions[cardIndex] : null;
@@ -103,18 +104,11 @@ namespace Mirage.GameServer
 				string idName = cardType == "heroes" ? "heroId" : cardType == "buildings" ? "buildingId" : "unitId";
 				results.Add(Result(spawnResult, idName, pieceId, "templateId", card["tId"], "level", card["lvl"], "playerId", LocalId, "tileId", tileId));
 
-				AddPlayResults(results, pieceId, tileId);
+				AddPlayResults(results, piece, tileId);
 				if (Array.IndexOf(TileIds(), tileId) < WIDTH)
 				{
 					AttackBase(piece, results);
 				}
-			}
-
-			if (!Finished && deck.Length > 0)
-			{
-				JObject drawn = NewCard();
-				hand.Add(drawn);
-				results.Add(Result("CardDrawnResult", "playerId", LocalId, "templateId", drawn["tId"], "cardId", drawn["id"], "level", drawn["lvl"]));
 			}
 
 			return Finished ? Finish(results, true, "Default") : Reply(results);
@@ -147,6 +141,7 @@ namespace Mirage.GameServer
 			return Reply(new JArray(Result("TurnEndedResult", "playerId", LocalId), Result("TurnStartedResult", "playerId", CPU_ID)));
 		}
 
+		/// <summary>The CPU passes; at the start of the player's turn each of the player's units moves one row forward, or attacks the enemy base from the front row.</summary>
 		public JObject OpponentTurn()
 		{
 			activePlayerId = LocalId;
@@ -155,11 +150,21 @@ namespace Mirage.GameServer
 			mana = maxMana;
 			turnEndsAt = PlayerStore.Now + store.TurnSeconds * 1000L;
 
-			return Reply(new JArray(
+			JArray results = new JArray(
 				Result("TurnEndedResult", "playerId", CPU_ID),
 				Result("TurnStartedResult", "playerId", LocalId),
 				Result("MaxManaChangedResult", "playerId", LocalId, "newValue", maxMana),
-				Result("ManaChangedResult", "playerId", LocalId, "newValue", mana)));
+				Result("ManaChangedResult", "playerId", LocalId, "newValue", mana));
+			foreach (JObject piece in pieces.Where(p => (string)p["cId"] == LocalId && (string)p["tId"] != "base" && CardType((string)p["tId"]) != "buildings").OrderBy(p => Array.IndexOf(TileIds(), (string)p["pId"])).ToList())
+			{
+				if (Finished)
+				{
+					break;
+				}
+				Advance(piece, results);
+			}
+
+			return Finished ? Finish(results, true, "Default") : Reply(results);
 		}
 
 		/// <summary>A cheat is a game result or a list of them, {"type": ..., "values": {...}}, sent back as they are.</summary>
@@ -185,11 +190,13 @@ namespace Mirage.GameServer
 			int trophies = Math.Max(0, previousTrophies + (won ? 10 : -5));
 			player["trophies"] = trophies;
 
-			JObject rewards = store.GrantRewards(store.Config["matchRewards"]?[won ? "win" : "lose"]);
+			JObject stage = won ? FindStage(stageId) : null;
+			JToken rewardConfig = stage == null ? store.Config["matchRewards"]?[won ? "win" : "lose"] : stage[(int?)player["campaign"][stageId] == (int)Progress.Completed ? "rewardsRepeat" : "rewardsFirstTime"];
+			JObject rewards = store.GrantRewards(rewardConfig);
 			rewards["trophies"] = new JObject { ["previous"] = previousTrophies, ["dif"] = trophies - previousTrophies, ["current"] = trophies };
-			if (won && stageId != null)
+			if (stage != null)
 			{
-				player["campaign"][stageId] = (int)Progress.Completed;
+				CompleteStage(stage);
 			}
 
 			JObject reply = Reply(results);
@@ -212,8 +219,27 @@ namespace Mirage.GameServer
 			return reply;
 		}
 
-		/// <summary>The setting "playResults": results added to each unit played, "$unit", "$tile", "$player", "$enemy", "$enemyBase" filled in.</summary>
-		private void AddPlayResults(JArray results, string pieceId, string tileId)
+		/// <summary>The stage of the config's campaign, or null.</summary>
+		private JObject FindStage(string id)
+		{
+			return id == null ? null : store.Config["game"]["campaign"]["stages"].Children<JObject>().FirstOrDefault(s => (string)s["id"] == id);
+		}
+
+		/// <summary>A won stage is completed, and the stage after it in its group, if locked, becomes available.</summary>
+		private void CompleteStage(JObject stage)
+		{
+			JObject progress = (JObject)store.Player["campaign"];
+			progress[(string)stage["id"]] = (int)Progress.Completed;
+
+			JObject next = stage.Parent.Children<JObject>().SkipWhile(s => s != stage).Skip(1).FirstOrDefault(s => (string)s["group"] == (string)stage["group"]);
+			if (next != null && ((int?)progress[(string)next["id"]] ?? (int)Progress.Locked) == (int)Progress.Locked)
+			{
+				progress[(string)next["id"]] = (int)Progress.Available;
+			}
+		}
+
+		/// <summary>The setting "playResults": results added to each unit played, "$unit", "$tile", "$player", "$enemy", "$enemyBase" filled in; a strength they set is the unit's.</summary>
+		private void AddPlayResults(JArray results, JObject piece, string tileId)
 		{
 			if (store.PlayResults == null)
 			{
@@ -221,26 +247,51 @@ namespace Mirage.GameServer
 			}
 
 			string text = store.PlayResults.ToString(Newtonsoft.Json.Formatting.None)
-				.Replace("$unit", pieceId).Replace("$tile", tileId).Replace("$player", LocalId)
+				.Replace("$unit", (string)piece["id"]).Replace("$tile", tileId).Replace("$player", LocalId)
 				.Replace("$enemyBase", "base-" + CPU_ID).Replace("$enemy", CPU_ID);
 			foreach (JToken result in JArray.Parse(text))
 			{
 				results.Add(result);
+				if ((string)result["type"] == "TileObjectStrengthChangedResult" && (string)result["values"]["tileObjectId"] == (string)piece["id"])
+				{
+					piece["str"] = result["values"]["strength"];
+				}
 			}
 		}
 
+		/// <summary>A unit moves to the tile in front of it if it is free; from the front row, or with the enemy base in front of it, it attacks the base.</summary>
+		private void Advance(JObject piece, JArray results)
+		{
+			int index = Array.IndexOf(TileIds(), (string)piece["pId"]);
+			string ahead = index < WIDTH ? null : TileId(index - WIDTH);
+			JObject inFront = pieces.Find(p => (string)p["pId"] == ahead);
+			if (ahead == null || inFront == EnemyBase)
+			{
+				AttackBase(piece, results);
+			}
+			else if (inFront == null)
+			{
+				piece["pId"] = ahead;
+				results.Add(Result("TileObjectAdvancedResult", "tileObjectId", piece["id"], "targetId", ahead));
+			}
+		}
+
+		/// <summary>The unit deals its strength to the enemy base and stays: attacked, both damaged, both strengths (the group the client's attack visuals wait for).</summary>
 		private void AttackBase(JObject piece, JArray results)
 		{
-			JObject enemyBase = pieces.Find(p => (string)p["id"] == "base-" + CPU_ID);
-			int damage = (int)piece["str"];
+			JObject enemyBase = EnemyBase;
+			int damage = Math.Min((int)piece["str"], (int)enemyBase["str"]);
 			enemyBase["str"] = (int)enemyBase["str"] - damage;
-			pieces.Remove(piece);
 
 			results.Add(Result("TileObjectAttackedResult", "attackerId", piece["id"], "defenderId", enemyBase["id"]));
+			results.Add(Result("TileObjectDamagedResult", "tileObjectId", piece["id"], "amount", 0));
 			results.Add(Result("TileObjectDamagedResult", "tileObjectId", enemyBase["id"], "amount", damage));
-			results.Add(Result("TileObjectDestroyedResult", "tileObjectId", piece["id"]));
+			results.Add(Result("TileObjectStrengthChangedResult", "tileObjectId", piece["id"], "strength", piece["str"]));
+			results.Add(Result("TileObjectStrengthChangedResult", "tileObjectId", enemyBase["id"], "strength", enemyBase["str"]));
 			Finished = (int)enemyBase["str"] <= 0;
 		}
+
+		private JObject EnemyBase => pieces.Find(p => (string)p["id"] == "base-" + CPU_ID);
 
 		private JObject Reply(JArray results)
 		{

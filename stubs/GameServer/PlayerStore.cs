@@ -1,6 +1,7 @@
 // Stand-in for the game server's storage: the one player's state and the game config, held in memory from Data/*.json.
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -9,6 +10,9 @@ namespace Mirage.GameServer
 {
 	public class PlayerStore
 	{
+		private const string PACK_BONUS_AD = "pack-bonus-reward";
+		private static readonly string[] RARITIES = { "common", "rare", "epic", "legendary" };
+
 		public readonly object Sync = new object();
 
 		public JObject Config { get; private set; }
@@ -25,6 +29,10 @@ namespace Mirage.GameServer
 
 		private readonly string playerText;
 		private readonly string dataFolder;
+
+		// The resources and chests of the last rewards granted that were offered an ad upgrade ({resources, chests}): watching the ad grants them again.
+		private JObject adUpgrade;
+		private readonly Random random = new Random();
 
 		public PlayerStore(string configFile, string playerFile, int turnSeconds, JArray playResults)
 		{
@@ -49,6 +57,7 @@ namespace Mirage.GameServer
 		{
 			Player = JObject.Parse(playerText);
 			Match = null;
+			adUpgrade = null;
 		}
 
 		public JObject Timers()
@@ -112,7 +121,7 @@ namespace Mirage.GameServer
 		}
 
 		/// <summary>Changes a resource by amount; null when the player can't pay.</summary>
-		public JObject ChangeResource(string resourceId, int amount)
+		public JObject ChangeResource(string resourceId, int amount, bool hasAdUpgrade = false)
 		{
 			JObject resources = (JObject)Player["resources"];
 			int current = (int?)resources[resourceId] ?? 0;
@@ -127,7 +136,7 @@ namespace Mirage.GameServer
 				["spent"] = amount < 0 ? -amount : 0,
 				["received"] = amount > 0 ? amount : 0,
 				["current"] = current + amount,
-				["hasAdUpgrade"] = false
+				["hasAdUpgrade"] = hasAdUpgrade
 			};
 		}
 
@@ -152,19 +161,49 @@ namespace Mirage.GameServer
 			};
 		}
 
-		/// <summary>Grants a RewardConfigData ({resources, cards}) and answers it as ReceivedRewardsData.</summary>
+		/// <summary>Grants a RewardConfigData ({chests, resources, cards}) and answers it as ReceivedRewardsData, a chest's cards drawn from the config; the resources and chests its "adUpgrades" lists are offered an ad upgrade.</summary>
 		public JObject GrantRewards(JToken rewardConfig)
 		{
 			JObject resources = new JObject();
 			JObject cards = new JObject();
+			JObject chests = new JObject { ["visualIds"] = new JArray(), ["contents"] = new JArray(), ["hasAdUpgrades"] = new JArray() };
+			JObject copies = new JObject();
+			adUpgrade = null;
 
 			if (rewardConfig != null && rewardConfig.Type == JTokenType.Object)
 			{
+				JArray upgrades = rewardConfig["adUpgrades"] as JArray ?? new JArray();
 				if (rewardConfig["resources"] is JObject resourceRewards)
 				{
 					foreach (JProperty resource in resourceRewards.Properties())
 					{
-						resources[resource.Name] = ChangeResource(resource.Name, (int)resource.Value);
+						bool upgrade = upgrades.Any(u => (string)u == resource.Name);
+						resources[resource.Name] = ChangeResource(resource.Name, (int)resource.Value, upgrade);
+						if (upgrade)
+						{
+							OfferAdUpgrade("resources", resource);
+						}
+					}
+				}
+
+				if (rewardConfig["chests"] is JObject chestRewards)
+				{
+					foreach (JProperty chest in chestRewards.Properties())
+					{
+						bool upgrade = upgrades.Any(u => (string)u == chest.Name);
+						JObject content = new JObject();
+						foreach (string cardId in DrawCards(chest.Value))
+						{
+							content[cardId] = ((int?)content[cardId] ?? 0) + 1;
+							copies[cardId] = ((int?)copies[cardId] ?? 0) + 1;
+						}
+						((JArray)chests["visualIds"]).Add(chest.Name);
+						((JArray)chests["contents"]).Add(content);
+						((JArray)chests["hasAdUpgrades"]).Add(upgrade);
+						if (upgrade)
+						{
+							OfferAdUpgrade("chests", chest);
+						}
 					}
 				}
 
@@ -172,17 +211,59 @@ namespace Mirage.GameServer
 				{
 					foreach (JToken cardId in cardRewards)
 					{
-						cards[(string)cardId] = GrantCard((string)cardId, 1);
+						copies[(string)cardId] = ((int?)copies[(string)cardId] ?? 0) + 1;
 					}
 				}
+			}
+
+			foreach (JProperty card in copies.Properties())
+			{
+				cards[card.Name] = GrantCard(card.Name, (int)card.Value);
 			}
 
 			return new JObject
 			{
 				["level"] = Player["profile"]["level"].DeepClone(),
 				["resources"] = resources,
-				["cards"] = cards
+				["cards"] = cards,
+				["chests"] = chests
 			};
+		}
+
+		private void OfferAdUpgrade(string part, JProperty reward)
+		{
+			adUpgrade = adUpgrade ?? new JObject();
+			adUpgrade[part] = adUpgrade[part] ?? new JObject();
+			adUpgrade[part][reward.Name] = reward.Value.DeepClone();
+		}
+
+		/// <summary>A chest's cards ({cardsAmount, common, rare, epic, legendary}): each card's rarity drawn by the weights, the card among the config's collectible cards of that rarity.</summary>
+		private string[] DrawCards(JToken chest)
+		{
+			JObject[] collectible = ((JObject)Config["game"]["cards"]).Properties().SelectMany(group => group.Value.Children<JObject>()).Where(template => (bool?)template["collectible"] ?? true).ToArray();
+			int total = RARITIES.Sum(rarity => (int?)chest[rarity] ?? 0);
+			string[] drawn = new string[(int?)chest["cardsAmount"] ?? 0];
+			for (int i = 0; i < drawn.Length; i++)
+			{
+				int roll = random.Next(total);
+				string rarity = RARITIES.FirstOrDefault(r => (roll -= (int?)chest[r] ?? 0) < 0);
+				JObject[] candidates = collectible.Where(template => (string)template["cardRarity"] == rarity).ToArray();
+				candidates = candidates.Length > 0 ? candidates : collectible;
+				drawn[i] = (string)candidates[random.Next(candidates.Length)]["cardId"];
+			}
+			return drawn;
+		}
+
+		/// <summary>Grants what a watched ad earns: the pack bonus ad the chests last offered an ad upgrade, the other ads the resources, each once; else the config's adRewards of that ad (or its default).</summary>
+		public JObject GrantAdReward(string adId)
+		{
+			string part = adId == PACK_BONUS_AD ? "chests" : "resources";
+			JObject offers = adUpgrade;
+			JToken offer = offers?[part];
+			offers?.Remove(part);
+			JObject rewards = GrantRewards(offer == null ? Config["adRewards"]?[adId] ?? Config["adRewards"]?["default"] : new JObject { [part] = offer });
+			adUpgrade = offers;
+			return rewards;
 		}
 	}
 }

@@ -240,7 +240,7 @@ namespace Mirage.GameServer
 					break;
 
 				case 220:
-					Send(SocketReceiveMessageType.AD_REWARD, store.GrantRewards(store.Config["adRewards"]?[(string)data["ad"]] ?? store.Config["adRewards"]?["default"]));
+					Send(SocketReceiveMessageType.AD_REWARD, store.GrantAdReward((string)data["ad"]));
 					break;
 
 				case 1070:
@@ -365,13 +365,13 @@ namespace Mirage.GameServer
 			result["echo"] = data["echo"];
 			Send(SocketReceiveMessageType.MATCH_RESULT, result);
 
+			if (!match.Finished && type == 81)
+			{
+				Send(SocketReceiveMessageType.MATCH_RESULT, match.OpponentTurn());
+			}
 			if (match.Finished)
 			{
 				store.Match = null;
-			}
-			else if (type == 81)
-			{
-				Send(SocketReceiveMessageType.MATCH_RESULT, match.OpponentTurn());
 			}
 		}
 

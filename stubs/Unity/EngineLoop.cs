@@ -28,6 +28,7 @@ namespace UnityEngine
 			Time.time += scaled;
 			OnBeforeFrameEvent?.Invoke();
 			SceneManager.RunPendingLoads();
+			Canvas.PlaceRootCanvases();
 			Lifecycle.RunStarts();
 			fixedAccumulator += scaled;
 			float fixedStep = Time.fixedDeltaTime;

@@ -68,6 +68,15 @@ namespace Mirage.Tests
 			}
 		}
 
+		public void Type(string path, string text)
+		{
+			string output = Execute("type \"" + path + "\" \"" + text + "\"");
+			if (output.Contains("error:"))
+			{
+				throw new InvalidOperationException(output.Trim());
+			}
+		}
+
 		public string Screen()
 		{
 			return Execute("screen");

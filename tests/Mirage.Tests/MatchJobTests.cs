@@ -2,15 +2,11 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Pelsara.Mirage.Client;
-using Pelsara.Mirage.Camera;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Configs;
 using Pelsara.Mirage.UI.Visualizers;
-using Pelsara.Mirage.UI.Widgets.Generic;
-using Pelsara.Mirage.UI.Windows.Gameplay;
-using UnityEngine.EventSystems;
 using Pelsara.Mirage.Graphics;
 using UnityEngine;
 using Xunit;
@@ -103,31 +99,71 @@ namespace Mirage.Tests
 				InMatch(game);
 				IGameService gameService = GameHarness.Service<IGameService>();
 				CardVisuals visuals = HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
-				Card card = (Card)visuals.Item;
-
-				Tile tile = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 1);
-				UnityEngine.Camera camera = GameHarness.Service<CameraController>().ActiveCamera;
-				DragToField(visuals, camera.WorldToScreenPoint(GameHarness.Service<IGrid>().CoordinatesToWorldPosition(tile.Coordinates)) - Vector3.up * 20f);
+				Tile tile = PlayOnAnEmptyTile(game, visuals);
 				Assert.True(game.RunUntil(() => tile.Unit != null && gameService.LocalPlayer.CurrentMana == 2), game.Screen());
 				Assert.Equal(gameService.LocalPlayer, tile.Unit.Controller);
 				Assert.True(game.RunUntil(() => !HandCards().Contains(visuals) && GameHarness.Service<VisualsManager>().GetUnitVisuals(tile.Unit).gameObject.activeInHierarchy), game.Screen());
 				Assert.True(game.RunUntilScreenShows(Gameplay + "LocalMana/Label \"2\""), game.Screen());
 
 				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\""), game.Screen());
-				CardVisuals second = HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
-				Tile secondTile = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 1);
-				DragToField(second, camera.WorldToScreenPoint(GameHarness.Service<IGrid>().CoordinatesToWorldPosition(secondTile.Coordinates)) - Vector3.up * 20f);
+				Tile secondTile = PlayOnAnEmptyTile(game, HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget()));
 				Assert.True(game.RunUntil(() => secondTile.TileObject != null && gameService.LocalPlayer.CurrentMana == 1), game.Screen());
 
 				// A card costing more than the mana left is refused and goes back to the hand.
 				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\""), game.Screen());
 				CardVisuals costly = HandCards().First(v => ((Card)v.Item).ManaCost > 1);
 				int handCount = HandCards().Length;
-				DragToField(costly, Vector3.zero);
+				Tile refused = PlayOnAnEmptyTile(game, costly);
 				Assert.True(game.RunUntil(() => HandCards().Contains(costly) && HandCards().Length == handCount, 3f), game.Screen());
 				Assert.Contains((Card)costly.Item, gameService.LocalPlayer.Hand);
+				Assert.Null(refused.TileObject);
 				Assert.Equal(1, gameService.LocalPlayer.CurrentMana);
 			}
+		}
+
+		[Fact]
+		public void J29_TappingAUnitOnTheBoardShowsItsCardUntilTappedAway()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				InMatch(game);
+				Tile tile = PlayOnAnEmptyTile(game, HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget()));
+				Assert.True(game.RunUntil(() => tile.Unit != null), game.Screen());
+				UnitVisuals unitVisuals = GameHarness.Service<VisualsManager>().GetUnitVisuals(tile.Unit);
+				Assert.True(game.RunUntil(() => unitVisuals.GetComponentsInChildren<Pawn>().Length > 0), game.Screen());
+
+				game.Tap(PathOf(unitVisuals.GetComponentInChildren<Pawn>().transform));
+				const string Card = "UI/DetailedCardPopupWindow/CardRoot/CardVisuals(Clone)/";
+				Assert.True(game.RunUntilScreenShows(Card + "Power \"" + tile.Unit.Strength + "\""), game.Screen());
+				Assert.Contains(Card + "Cost \"1\"", game.Screen());
+				game.Tap("UI/DetailedCardPopupWindow/Background");
+				Assert.True(game.RunUntil(() => !game.Screen().Contains("UI/DetailedCardPopupWindow/")), game.Screen());
+			}
+		}
+
+		// Drags the card from the hand onto the first empty tile of the second row with the device's drag, as a player types it.
+		private static Tile PlayOnAnEmptyTile(GameHarness game, CardVisuals visuals)
+		{
+			IGameService gameService = GameHarness.Service<IGameService>();
+			Tile tile = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 1);
+			game.Drag(PathOf(visuals.transform), PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(tile).transform));
+			return tile;
+		}
+
+		// The device's path of an object: names from the root, the Nth active sibling of one name as NAME#N.
+		private static string PathOf(Transform target)
+		{
+			if (target.parent == null)
+			{
+				return target.name;
+			}
+			int n = 1;
+			for (int i = 0; target.parent.GetChild(i) != target; i++)
+			{
+				GameObject sibling = target.parent.GetChild(i).gameObject;
+				n += sibling.name == target.name && sibling.activeInHierarchy ? 1 : 0;
+			}
+			return PathOf(target.parent) + "/" + target.name + "#" + n;
 		}
 
 		[Fact]
@@ -164,29 +200,13 @@ namespace Mirage.Tests
 				InMatch(game);
 				IGameService gameService = GameHarness.Service<IGameService>();
 				CardVisuals visuals = HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
-				Tile tile = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 1);
-				UnityEngine.Camera camera = GameHarness.Service<CameraController>().ActiveCamera;
-				DragToField(visuals, camera.WorldToScreenPoint(GameHarness.Service<IGrid>().CoordinatesToWorldPosition(tile.Coordinates)) - Vector3.up * 20f);
+				Tile tile = PlayOnAnEmptyTile(game, visuals);
 
 				Assert.True(game.RunUntil(() => tile.Unit != null && tile.Unit.Strength == 7), game.Screen());
 				Assert.True(game.RunUntil(() => tile.Unit.HasStatusEffect(StatusEffect.Frozen)), game.Screen());
 				UnitVisuals unitVisuals = GameHarness.Service<VisualsManager>().GetUnitVisuals(tile.Unit);
 				Assert.True(game.RunUntil(() => unitVisuals.GetComponentsInChildren<TextMesh>().Any(t => t.text == "7")), string.Join(",", unitVisuals.GetComponentsInChildren<TextMesh>().Select(t => t.text)));
 			}
-		}
-
-		// The pointer events of a drag from the hand onto the field, released at that screen position.
-		private static void DragToField(CardVisuals visuals, Vector3 position)
-		{
-			Input.mousePosition = position;
-			PointerEventData pointer = new PointerEventData(EventSystem.current) { pointerId = 1, pointerDrag = visuals.gameObject, position = position };
-			visuals.OnPointerDown(pointer);
-			pointer.dragging = true;
-			CardVisualsDropbox field = Object.FindObjectsOfType<CardVisualsDropbox>().Single(d => d != Object.FindObjectOfType<BinController>().Dropbox && d.gameObject.activeInHierarchy);
-			field.OnPointerEnter(pointer);
-			visuals.OnDrag(pointer);
-			visuals.OnPointerUp(pointer);
-			visuals.OnEndDrag(pointer);
 		}
 
 		[Fact]
@@ -200,14 +220,8 @@ namespace Mirage.Tests
 				gameService.GameResultQueue.AddResultListener<CardRecycled>(r => recycledShown = true);
 				CardVisuals visuals = HandCards().First();
 				Card card = (Card)visuals.Item;
-				BinController bin = Object.FindObjectOfType<BinController>();
-				PointerEventData pointer = new PointerEventData(EventSystem.current) { pointerId = 1, pointerDrag = visuals.gameObject };
 
-				visuals.OnPointerDown(pointer);
-				pointer.dragging = true;
-				bin.Dropbox.OnPointerEnter(pointer);
-				bin.Dropbox.OnDrop(pointer);
-				visuals.OnPointerUp(pointer);
+				game.Drag(PathOf(visuals.transform), Gameplay + "PlayerCards/Bin/BinDropbox");
 
 				Assert.True(game.RunUntil(() => recycledShown && !gameService.LocalPlayer.Hand.Contains(card) && gameService.LocalPlayer.Hand.Count == 4), game.Screen());
 				// Nothing in the first commit shows a drawn card in the hand, so the hand shows the three cards left.

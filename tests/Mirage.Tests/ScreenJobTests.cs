@@ -11,6 +11,12 @@ using Pelsara.Mirage.Multiplayer.Trials;
 using Pelsara.Mirage.Quest;
 using Pelsara.Mirage.Resources;
 using Pelsara.Mirage.UI.Windows.Options;
+using Pelsara.Mirage.Camera;
+using Pelsara.Mirage.Client.Board;
+using Pelsara.Mirage.UI.Visualizers;
+using Pelsara.Mirage.UI.Widgets.Generic;
+using Pelsara.Mirage.UI.Windows.Gameplay;
+using UnityEngine.EventSystems;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -24,6 +30,11 @@ namespace Mirage.Tests
 		private const string Collection = "UI/CollectionWindow/CollectionPanel/";
 		private const string Popup = "UI/InfoPopupWindow/InfoPopup/InfoPopup(Clone)/";
 		private const string CardsPage = "PageViewRenderer/View/Pages/CardsPage(Clone)/";
+		private const string Stages = "UI/CampaignStageWindow/Stages/";
+		private const string Gameplay = "UI/GameplayWindow/";
+		private const string Tutorial = "UI/TutorialWindow/";
+		private const string Stage1 = Tutorial + "TutorialRoot/Stage1Tutorial(Clone)/";
+		private const string Feedback = "UI/FeedbackWindow/";
 
 		[Fact]
 		public void J6_TheMainMenuShowsThePlayersDataAndOpensTheScreens()
@@ -131,22 +142,70 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J10_ACampaignStageStartsASinglePlayerMatch()
+		public void J10_J19_AStageWonFromTheCampaignScreenUnlocksTheNextOnTheServer_BackInTheMenuTheGameAsksForARating()
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				InMenu(game);
-				game.Tap(MainMenu + "CampaignButton");
-				Assert.True(game.RunUntilScreenShows("UI/CampaignGroupWindow/chapter-1"), game.Screen());
-				game.Tap("UI/CampaignGroupWindow/chapter-1");
-				Assert.True(game.RunUntilScreenShows("UI/CampaignStageWindow/Stages/CampaignStageButton [button] \"First steps\""), game.Screen());
-				Assert.Contains("UI/CampaignStageWindow/KingdomName \"CHAPTER 1\"", game.Screen());
-
-				game.Tap("UI/CampaignStageWindow/Stages/CampaignStageButton");
-				Assert.True(game.RunUntil(() => GameHarness.Service<IGameService>().MatchState != null), game.Screen());
+				OpenChapter2(game);
+				Assert.True(game.RunUntilScreenShows(Stages + "CampaignStageButton [button] \"The frontier\" \"150 gold\""), game.Screen());
+				Assert.True(game.RunUntilScreenShows(Stages + "CampaignStageButton#2 [button, not interactable] \"Siege\""), game.Screen());
+				game.Tap(Stages + "CampaignStageButton");
+				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\"", 30f), game.Screen());
 				Assert.Equal(GameType.Campaign, GameHarness.Service<GameDataService>().GameType);
-				Assert.True(game.RunUntilScreenShows("UI/GameplayWindow"), game.Screen());
-				Assert.DoesNotContain("UI/CampaignStageWindow", game.Screen());
+
+				// Units played on the front row attack the enemy base at once.
+				Play(game, "u003", 0);
+				Assert.True(game.RunUntilScreenShows("Board/RemoteBase/Offset/Label \"5\""), game.Screen());
+				Play(game, "u102", 0);
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Victory/Animation/VictoryAnimation(Clone)/Title \"Victory\""), game.Screen());
+				ContinueFromRewards(game);
+
+				Assert.True(game.RunUntilScreenShows(Feedback + "Text \"Do you enjoy the game?\""), game.Screen());
+				Assert.Contains(MainMenu + "Gold/Amount \"650\"", game.Screen());
+				game.Tap(Feedback + "Buttons/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows(Feedback + "Text \"Great! Would you rate it in the store?\""), game.Screen());
+				Assert.Contains(Feedback + "Buttons/TextButton(Clone) [button] \"Rate\"", game.Screen());
+				game.Tap(Feedback + "Buttons/TextButton(Clone)");
+				Assert.True(game.RunUntil(() => !game.Screen().Contains(Feedback)), game.Screen());
+
+				game.RestartGame();
+				OpenChapter2(game);
+				Assert.True(game.RunUntilScreenShows(Stages + "CampaignStageButton [button] \"The frontier\" \"✓\" \"15 gold\""), game.Screen());
+				Assert.True(game.RunUntilScreenShows(Stages + "CampaignStageButton#2 [button] \"Siege\""), game.Screen());
+				game.RunUntil(() => false, 1f);
+				Assert.DoesNotContain(Feedback, game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J10_J21_ANewPlayersFirstStageShowsItsTutorialStepAfterStep_ItsWinCompletesItAndUnlocksTheNext()
+		{
+			using (GameHarness game = new GameHarness(PlayerWith(player => player["campaign"] = JObject.Parse("{\"stage-1\": 1, \"stage-2\": 0, \"stage-3\": 0, \"stage-4\": 0}"))))
+			{
+				// The game takes a new player into the first stage, whose tutorial explains the board and asks for a unit.
+				Continue(game, Stage1 + "Base/Text \"This is your base. If its strength drops to zero, you lose.\"");
+				Continue(game, Stage1 + "FrontLine/Text \"You can place units up to your front line.\"");
+				Assert.True(game.RunUntilScreenShows(Tutorial + "Balloon/TextBalloon(Clone)/Title \"Placing units\""), game.Screen());
+				Play(game, "u003", 1);
+				Continue(game, Stage1 + "FrontLineAdvance/Text \"Your units moving forward push your front line ahead.\"");
+				Assert.True(game.RunUntilScreenShows(Stage1 + "EndTurn/Text \"Tap here to end your turn.\""), game.Screen());
+				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button, not interactable] \"Your turn\""), game.Screen());
+				Play(game, "u102", 1);
+				Play(game, "s101");
+				EndTurn(game);
+
+				// On the next turn the units move up to the front row, and from there attack the enemy base the turn after.
+				Continue(game, Stage1 + "AutoMovement/Text \"At the start of your turn, your units move forward on their own.\"");
+				Continue(game, Stage1 + "Movement/CardPosition/CardVisuals(Clone)/Name \"Bolt\"");
+				Continue(game, Stage1 + "Strength/Text \"When units fight, the stronger one survives with the difference.\"");
+				Play(game, "s001");
+				EndTurn(game);
+				Continue(game, Tutorial + "ContinueBalloon/TextBalloon(Clone)/Title \"Combat\"");
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Victory/Animation/VictoryAnimation(Clone)/Title \"Victory\""), game.Screen());
+				ContinueFromRewards(game);
+
+				Assert.True(game.RunUntilScreenShows(Stages + "CampaignStageButton [button] \"First steps\" \"✓\" \"10 gold\""), game.Screen());
+				Assert.True(game.RunUntilScreenShows(Stages + "CampaignStageButton#2 [button] \"Counting mana\" \"100 gold\""), game.Screen());
 			}
 		}
 
@@ -354,7 +413,6 @@ namespace Mirage.Tests
 			}
 		}
 
-		// Taps on through the shown rewards until the window before them is back.
 		[Fact]
 		public void J21_AWindowsTutorialShowsItsStepsOnceAndTapsContinue()
 		{
@@ -379,15 +437,74 @@ namespace Mirage.Tests
 			}
 		}
 
+		// Once the hand is active and holds it, drags the hand's card of that template onto the first free tile of that row (0 is the enemy's front row) with a free tile in front, or a spell onto the field.
+		private static void Play(GameHarness game, string templateId, int row = -1)
+		{
+			IGameService gameService = GameHarness.Service<IGameService>();
+			Assert.True(game.RunUntil(() => GameHarness.Service<PlayerCardVisualsController>().HandVisualsController.IsHandActive && HandCards().Any(v => ((Card)v.Item).TemplateID == templateId)), game.Screen());
+			CardVisuals visuals = HandCards().First(v => ((Card)v.Item).TemplateID == templateId);
+			int mana = gameService.LocalPlayer.CurrentMana;
+			GameBoard board = gameService.GameBoard;
+			Tile tile = Enumerable.Range(0, board.Count).Select(i => board[i]).FirstOrDefault(t => t.TileObject == null && t.Coordinates.y == row && (row == 0 || board[(row - 1) * board.Width + t.Coordinates.x].TileObject == null));
+			UnityEngine.Camera camera = GameHarness.Service<CameraController>().ActiveCamera;
+			DragToField(visuals, tile == null ? Vector3.zero : camera.WorldToScreenPoint(GameHarness.Service<IGrid>().CoordinatesToWorldPosition(tile.Coordinates)) - Vector3.up * 20f);
+			Assert.True(game.RunUntil(() => gameService.LocalPlayer.CurrentMana < mana && (tile == null || tile.TileObject != null)), game.Screen());
+		}
+
+		// The pointer events of a drag from the hand onto the field, released at that screen position (as MatchJobTests.DragToField).
+		private static void DragToField(CardVisuals visuals, Vector3 position)
+		{
+			Input.mousePosition = position;
+			PointerEventData pointer = new PointerEventData(EventSystem.current) { pointerId = 1, pointerDrag = visuals.gameObject, position = position };
+			visuals.OnPointerDown(pointer);
+			pointer.dragging = true;
+			CardVisualsDropbox field = UnityEngine.Object.FindObjectsOfType<CardVisualsDropbox>().Single(d => d != UnityEngine.Object.FindObjectOfType<BinController>().Dropbox && d.gameObject.activeInHierarchy);
+			field.OnPointerEnter(pointer);
+			visuals.OnDrag(pointer);
+			visuals.OnPointerUp(pointer);
+			visuals.OnEndDrag(pointer);
+		}
+
+		private static CardVisuals[] HandCards()
+		{
+			return UnityEngine.Object.FindObjectsOfType<CardVisuals>().Where(v => v.transform.parent != null && v.transform.parent.name == "HandAnchor").ToArray();
+		}
+
+		// Taps the tutorial's continue button once the screen shows the step's text.
+		private static void Continue(GameHarness game, string step)
+		{
+			Assert.True(game.RunUntilScreenShows(step) && game.RunUntilScreenShows("UI/TutorialWindow/ContinueButton [button]"), game.Screen());
+			game.Tap("UI/TutorialWindow/ContinueButton");
+		}
+
+		private static void EndTurn(GameHarness game)
+		{
+			Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\""), game.Screen());
+			game.Tap(Gameplay + "DoneButton");
+		}
+
+		private static void OpenChapter2(GameHarness game)
+		{
+			InMenu(game);
+			game.Tap(MainMenu + "CampaignButton");
+			Assert.True(game.RunUntilScreenShows("UI/CampaignGroupWindow/chapter-2 [button] \"Chapter 2\""), game.Screen());
+			game.Tap("UI/CampaignGroupWindow/chapter-2");
+			Assert.True(game.RunUntilScreenShows("UI/CampaignStageWindow/KingdomName \"CHAPTER 2\""), game.Screen());
+		}
+
+		// Taps on through the shown rewards until their window has closed.
 		private static void ContinueFromRewards(GameHarness game)
 		{
-			for (int i = 0; i < 10 && game.Screen().Contains("UI/RewardDisplayWindow"); i++)
+			Window rewards = (Window)GameHarness.Service<IWindowService>().GetWindow(WindowID.RewardDisplayWindow);
+			for (int i = 0; i < 30 && rewards.State != WindowState.Hidden; i++)
 			{
-				game.RunUntil(() => GameObject.Find("UI/RewardDisplayWindow/Continue") != null, 5f);
-				game.Tap("UI/RewardDisplayWindow/Continue");
+				if (game.RunUntil(() => GameObject.Find("UI/RewardDisplayWindow/Continue") != null, 5f))
+				{
+					game.Tap("UI/RewardDisplayWindow/Continue");
+				}
 				game.RunUntil(() => false, 0.5f);
 			}
-			Assert.True(game.RunUntil(() => !game.Screen().Contains("UI/RewardDisplayWindow")), game.Screen());
+			Assert.True(game.RunUntil(() => rewards.State == WindowState.Hidden), game.Screen());
 		}
 
 		private static string InMenu(GameHarness game)

@@ -3,8 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Kongregate;
+using Newtonsoft.Json.Linq;
+using Pelsara.Mirage.Client;
+using Pelsara.Mirage.Client.Board;
+using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.GameActivities;
+using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Multiplayer;
+using Pelsara.Mirage.UI.Visualizers;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -14,6 +20,8 @@ namespace Mirage.Tests
 	// J30, J31, J35, J36: the services' jobs as the start runs them (the scenes' objects, the stand-in server and the SDK stand-ins).
 	public class ServiceJobTests1 : IDisposable
 	{
+		private const string Popup = "UI/InfoPopupWindow/InfoPopup/InfoPopup(Clone)/";
+
 		private readonly List<string> log = new List<string>();
 
 		public ServiceJobTests1()
@@ -32,6 +40,13 @@ namespace Mirage.Tests
 			{
 				log.Add(message);
 			}
+		}
+
+		// The path of the first button shown under the path, or null.
+		private static string ButtonPath(string screen, string under)
+		{
+			string line = screen.Split('\n').FirstOrDefault(l => l.StartsWith(under) && l.Contains(" [button]"));
+			return line?.Substring(0, line.IndexOf(" [button]"));
 		}
 
 		private bool Logged(string start, string part = "")
@@ -94,6 +109,98 @@ namespace Mirage.Tests
 				Assert.Contains("UI/QuestWindow/Quests/Quest/Active/Title \"Champion\"", game.Screen());
 				Assert.Contains("UI/QuestWindow/Quests/Quest#2/Active/Title \"Card player\"", game.Screen());
 			}
+		}
+
+		[Fact]
+		public void J35_TheGoldOfAMatchIsUpgradedAfterARewardedAd()
+		{
+			using (GameHarness game = new GameHarness())
+			{
+				int gold = (int)JObject.Parse(File.ReadAllText(game.Server.PlayerFile))["resources"]["soft"] + 5 + 5;
+				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)"), game.Screen());
+				game.Tap("UI/MainMenuWindow/PlayButton");
+				game.Tap("UI/BattleModeStartWindow/CasualButton");
+				Assert.True(game.RunUntilScreenShows("UI/BattleModeStartWindow/DeckSelect/Deck/DeckButton(Clone)"), game.Screen());
+				game.Tap("UI/BattleModeStartWindow/DeckSelect/StartButton/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows("UI/GameplayWindow/DoneButton [button] \"End turn\"", 30f), game.Screen());
+				game.Tap("UI/GameplayWindow/ConcedeButton/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows(Popup + "Button1/TextButton(Clone)"), game.Screen());
+				game.Tap(Popup + "Button1/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Defeat/Animation/DefeatAnimation(Clone)/Title \"Defeat\""), game.Screen());
+				game.RunUntil(() => false, 1.5f);
+				game.Tap("UI/RewardDisplayWindow/Continue");
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Gold/Amount \"5\""), game.Screen());
+				Assert.True(game.RunUntil(() => ButtonPath(game.Screen(), "UI/RewardDisplayWindow/UpgradeButton/") != null, 1f), game.Screen());
+
+				game.Tap(ButtonPath(game.Screen(), "UI/RewardDisplayWindow/UpgradeButton/"));
+				Assert.True(game.RunUntilScreenShows("Watch an ad to double your gold?", 3f), game.Screen());
+				game.Tap(Popup + "Button1/TextButton(Clone)");
+				Assert.True(game.RunUntil(() => Logged("[AdNetwork] showing rewarded video for coin-bonus-reward"), 3f), "no ad shown");
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Gold/Amount \"10\"", 10f), game.Screen());
+				Assert.DoesNotContain("UI/RewardDisplayWindow/UpgradeButton", game.Screen());
+
+				game.Tap("UI/RewardDisplayWindow/Continue");
+				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Gold/Amount \"" + gold + "\""), game.Screen());
+			}
+		}
+
+		[Fact]
+		public void J35_ThePackOfAWonMatchIsUpgradedAfterARewardedAd()
+		{
+			string strength = "[{\"type\":\"TileObjectStrengthChangedResult\",\"values\":{\"tileObjectId\":\"$unit\",\"strength\":10}}]";
+			using (GameHarness game = new GameHarness(settings => settings["playResults"] = JArray.Parse(strength)))
+			{
+				int copies = JObject.Parse(File.ReadAllText(game.Server.PlayerFile))["cards"].Sum(card => (int)card["exp"] + 1) + 3 + 3;
+				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)"), game.Screen());
+				game.Tap("UI/MainMenuWindow/PlayButton");
+				game.Tap("UI/BattleModeStartWindow/CasualButton");
+				Assert.True(game.RunUntilScreenShows("UI/BattleModeStartWindow/DeckSelect/Deck/DeckButton(Clone)"), game.Screen());
+				game.Tap("UI/BattleModeStartWindow/DeckSelect/StartButton/TextButton(Clone)");
+				Assert.True(game.RunUntilScreenShows("UI/GameplayWindow/DoneButton [button] \"End turn\"", 30f), game.Screen());
+				IGameService gameService = GameHarness.Service<IGameService>();
+				Tile front = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 0);
+				CardVisuals unit = UnityEngine.Object.FindObjectsOfType<CardVisuals>().First(v => v.transform.parent?.name == "HandAnchor" && ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
+				game.Drag(PathOf(unit.transform), PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(front).transform));
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Victory/Animation/VictoryAnimation(Clone)/Title \"Victory\""), game.Screen());
+				for (int i = 0; i < 20 && !game.RunUntil(() => ButtonPath(game.Screen(), "UI/RewardDisplayWindow/UpgradeButton/") != null, 1f); i++)
+				{
+					game.Tap("UI/RewardDisplayWindow/Continue");
+				}
+
+				game.Tap(ButtonPath(game.Screen(), "UI/RewardDisplayWindow/UpgradeButton/"));
+				Assert.True(game.RunUntilScreenShows("Watch an ad to upgrade your pack?", 3f), game.Screen());
+				game.Tap(Popup + "Button1/TextButton(Clone)");
+				Assert.True(game.RunUntil(() => Logged("[AdNetwork] showing rewarded video for pack-bonus-reward"), 3f), "no ad shown");
+				Assert.True(game.RunUntil(() => Logged("Kongregate analytics: ad_end"), 10f), "no ad reward");
+				int shown = 0;
+				for (int i = 0; i < 20 && !game.RunUntil(() => game.Screen().Contains("UI/RewardDisplayWindow/Gold/Amount \"30\""), 1.5f); i++)
+				{
+					shown += game.Screen().Contains("UI/RewardDisplayWindow/Pack/PackCardHolder") ? 1 : 0;
+					game.Tap("UI/RewardDisplayWindow/Continue");
+				}
+				Assert.True(shown >= 3, game.Screen());
+				Assert.NotNull(ButtonPath(game.Screen(), "UI/RewardDisplayWindow/UpgradeButton/"));
+
+				game.RestartGame();
+				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)", 30f), game.Screen());
+				Assert.Equal(copies, GameHarness.Service<ICardCollectionManager>().GetAllCards().Sum(card => card.CurrentExperience + 1));
+			}
+		}
+
+		// The device's path of an object: names from the root, the Nth active sibling of one name as NAME#N.
+		private static string PathOf(Transform target)
+		{
+			if (target.parent == null)
+			{
+				return target.name;
+			}
+			int n = 1;
+			for (int i = 0; target.parent.GetChild(i) != target; i++)
+			{
+				GameObject sibling = target.parent.GetChild(i).gameObject;
+				n += sibling.name == target.name && sibling.activeInHierarchy ? 1 : 0;
+			}
+			return PathOf(target.parent) + "/" + target.name + "#" + n;
 		}
 
 		[Fact]

@@ -1,10 +1,11 @@
-// Stand-in for the device (touch screen, keys and display): runs command lines (tap, drag, key, wait, screen, quit), sends the pointer events and prints the visible UI.
+// Stand-in for the device (touch screen, keys and display): runs command lines (tap, drag, type, key, wait, screen, quit), sends the pointer events and prints the visible UI.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -65,6 +66,8 @@ namespace UnityEngine
 					return argument.Length > 0 ? Tap(Unquote(argument)) : Usage("tap PATH");
 				case "drag":
 					return Drag(argument);
+				case "type":
+					return Type(argument);
 				case "key":
 					return words.Length == 1 ? Key(words[0]) : Usage("key NAME");
 				case "wait":
@@ -76,7 +79,7 @@ namespace UnityEngine
 					EngineLoop.QuitRequested = true;
 					return true;
 				default:
-					return Error("unknown command '" + name + "' (tap PATH, drag PATH PATH, key NAME, wait SECONDS, screen, quit)");
+					return Error("unknown command '" + name + "' (tap PATH, drag PATH PATH, type PATH TEXT, key NAME, wait SECONDS, screen, quit)");
 			}
 		}
 
@@ -206,10 +209,15 @@ namespace UnityEngine
 					data.dragging = true;
 					SendTo<IBeginDragHandler>(data.pointerDrag, data, (h, d) => h.OnBeginDrag(d));
 				}
-				if (step == DragSteps && to != from)
+				// The pointer enters and leaves the UI under it as it moves; at the end a UI target is under it.
+				GameObject hovered = step == DragSteps && to != from && IsUI(to) ? to : PointerTargetAt(position);
+				if (hovered != data.pointerEnter)
 				{
-					data.pointerCurrentRaycast = Raycast(to, position);
-					MoveHover(data, to);
+					if (hovered != null || to != null)
+					{
+						data.pointerCurrentRaycast = Raycast(hovered ?? to, position);
+					}
+					MoveHover(data, hovered);
 				}
 				if (data.pointerDrag != null)
 				{
@@ -224,9 +232,49 @@ namespace UnityEngine
 				}
 			}
 			data.delta = Vector2.zero;
-			Release(data, to);
+			Release(data, data.pointerEnter != null ? data.pointerEnter : to);
 			Settle();
 			return true;
+		}
+
+		// The topmost UI object under the screen point that takes pointer enter, exit or drop (the engine's UI raycast, kept to those).
+		private static GameObject PointerTargetAt(Vector2 position)
+		{
+			GameObject found = null;
+			foreach (KeyValuePair<string, GameObject> entry in ActiveObjects())
+			{
+				GameObject g = entry.Value;
+				if (!IsUI(g) || !BlocksRaycasts(g) || (Handlers<IPointerEnterHandler>(g).Length == 0 && Handlers<IPointerExitHandler>(g).Length == 0 && Handlers<IDropHandler>(g).Length == 0))
+				{
+					continue;
+				}
+				if (ScreenRect(g).Contains(position))
+				{
+					found = g;
+				}
+			}
+			return found;
+		}
+
+		private static bool IsUI(GameObject target)
+		{
+			return target != null && target.transform is RectTransform && RootCanvas(target) != null;
+		}
+
+		private static Rect ScreenRect(GameObject target)
+		{
+			Vector3[] corners = new Vector3[4];
+			((RectTransform)target.transform).GetWorldCorners(corners);
+			Camera camera = EventCamera(target);
+			Vector2 min = RectTransformUtility.WorldToScreenPoint(camera, corners[0]);
+			Vector2 max = min;
+			for (int i = 1; i < 4; i++)
+			{
+				Vector2 corner = RectTransformUtility.WorldToScreenPoint(camera, corners[i]);
+				min = Vector2.Min(min, corner);
+				max = Vector2.Max(max, corner);
+			}
+			return Rect.MinMaxRect(min.x, min.y, max.x, max.y);
 		}
 
 		private static void SetPointer(TouchPhase phase, Vector2 position, Vector2 delta)
@@ -398,7 +446,8 @@ namespace UnityEngine
 
 		private static Vector2 ScreenPosition(GameObject target)
 		{
-			Vector3 world = target.transform.position;
+			RectTransform rect = target.transform as RectTransform;
+			Vector3 world = rect != null ? rect.TransformPoint(rect.rect.center) : target.transform.position;
 			Camera camera = EventCamera(target);
 			if (camera == null)
 			{
@@ -425,6 +474,74 @@ namespace UnityEngine
 					}
 				}
 			}
+			return true;
+		}
+
+		#endregion
+
+		#region Keyboard
+
+		// Taps the field, types the text into it a character a frame (replacing what it held) and ends the edit, as the on-screen keyboard does.
+		private static bool Type(string argument)
+		{
+			string path = argument;
+			string text = null;
+			if (argument.StartsWith("\""))
+			{
+				int close = argument.IndexOf('"', 1);
+				if (close > 0)
+				{
+					path = argument.Substring(1, close - 1);
+					text = argument.Substring(close + 1).Trim();
+				}
+			}
+			else
+			{
+				int space = argument.IndexOfAny(new[] { ' ', '\t' });
+				if (space > 0)
+				{
+					path = argument.Substring(0, space);
+					text = argument.Substring(space + 1).Trim();
+				}
+			}
+			if (string.IsNullOrEmpty(text))
+			{
+				return Usage("type PATH TEXT (quote a path that holds spaces; \"\" types nothing)");
+			}
+			text = Unquote(text);
+			GameObject target = FindTarget(path);
+			if (target == null)
+			{
+				return false;
+			}
+			InputField inputField = Ancestors(target).Select(g => g.GetComponent<InputField>()).FirstOrDefault(f => f != null && f.enabled);
+			TMP_InputField tmpInputField = Ancestors(target).Select(g => g.GetComponent<TMP_InputField>()).FirstOrDefault(f => f != null && f.enabled);
+			Selectable field = (Selectable)inputField ?? tmpInputField;
+			if (field == null)
+			{
+				return Error(path + " is no input field");
+			}
+			if (!field.IsInteractable())
+			{
+				return Error(path + " is not interactable");
+			}
+			PointerEventData data = Press(field.gameObject);
+			Frames(1);
+			Release(data, field.gameObject);
+			for (int length = 0; length <= text.Length; length++)
+			{
+				if (inputField != null)
+				{
+					inputField.text = text.Substring(0, length);
+				}
+				else
+				{
+					tmpInputField.text = text.Substring(0, length);
+				}
+				Frames(1);
+			}
+			(inputField != null ? (Events.UnityEvent<string>)inputField.onEndEdit : tmpInputField.onEndEdit).Invoke(text);
+			Settle();
 			return true;
 		}
 
@@ -467,9 +584,10 @@ namespace UnityEngine
 			}
 		}
 
+		// Of several siblings of one name, the Nth is NAME#N (the first is NAME or NAME#1).
 		public static GameObject Find(string path)
 		{
-			string trimmed = path.Trim('/');
+			string trimmed = Regex.Replace(path.Trim('/'), "#1(?=/|$)", string.Empty);
 			List<KeyValuePair<string, GameObject>> objects = ActiveObjects();
 			foreach (KeyValuePair<string, GameObject> entry in objects)
 			{

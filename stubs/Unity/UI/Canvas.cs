@@ -1,4 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.Canvas, CanvasGroup, RenderMode): keeps what is set.
+// Stand-in for the Unity engine (UnityEngine.Canvas, CanvasGroup, RenderMode): keeps what is set; a root canvas on the screen covers it,
+// its centre at the screen's centre, so that UI world positions are screen pixels as the UI camera and the device see them.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public enum RenderMode
@@ -10,9 +13,27 @@ namespace UnityEngine
 
 	public class Canvas : Behaviour
 	{
+		private static readonly List<Canvas> canvases = new List<Canvas>();
+
 		public Canvas()
 		{
+			canvases.Add(this);
 			scaleFactor = 1f;
+		}
+
+		internal static void PlaceRootCanvases()
+		{
+			canvases.RemoveAll(canvas => canvas == null);
+			foreach (Canvas canvas in canvases)
+			{
+				RectTransform rect = canvas.transform as RectTransform;
+				if (rect == null || !canvas.gameObject.isLive || canvas.rootCanvas != canvas || canvas.renderMode == RenderMode.WorldSpace || (canvas.renderMode == RenderMode.ScreenSpaceCamera && canvas.worldCamera != null))
+				{
+					continue;
+				}
+				rect.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+				rect.sizeDelta = new Vector2(Screen.width, Screen.height) / canvas.scaleFactor;
+			}
 		}
 
 		public int sortingOrder { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.UI.InputField): keeps its text; a change fires onValueChanged.
+// Stand-in for the Unity engine (UnityEngine.UI.InputField): keeps its text; a change fires onValueChanged, the device's typing ends with onEndEdit.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -10,9 +10,16 @@ namespace UnityEngine.UI
 		{
 		}
 
+		[System.Serializable]
+		public class SubmitEvent : UnityEvent<string>
+		{
+		}
+
 		private string fieldText = string.Empty;
 
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
+
+		public SubmitEvent onEndEdit = new SubmitEvent();
 
 		public string text
 		{

@@ -9,7 +9,8 @@ namespace Pelsara.Mirage.Client.Data
 	{
 		private const string SelectedDeckKey = "SelectedDeckID";
 
-		private GameType gameType;
+		// Until the user chooses, as for a match resumed after a restart (offered only once the tutorial campaign is done): not a campaign stage.
+		private GameType gameType = GameType.Casual;
 
 		public GameType GameType
 		{
