@@ -212,7 +212,8 @@ namespace Mirage.GameServer
 						["deck"] = new JObject(deck.GroupBy(c => c).Select(g => new JProperty(g.Key, g.Count()))),
 						["rank"] = player["rank"],
 						["trophies"] = trophies
-					}
+					},
+					[CPU_ID] = new JObject { ["deck"] = new JObject(), ["rank"] = player["rank"], ["trophies"] = 0 }
 				},
 				["quests"] = new JArray(((JArray)player["quests"]).Select(q => int.Parse((string)q[3])))
 			};

@@ -58,9 +58,10 @@ namespace UnityEngine
 			return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
 		}
 
+		// Unity promises no order; the scene loaded last comes first here, so that the game scene's objects are found before the boot scene's.
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
-			List<Object> result = Object.FindObjectsIncludingInactive(type).ToList();
+			List<Object> result = Object.FindObjectsIncludingInactive(type).Reverse().ToList();
 			result.AddRange(ResourceLoader.LoadedObjects(type).Where(o => !result.Contains(o)));
 			return result.ToArray();
 		}

@@ -11,13 +11,10 @@ using Pelsara.Mirage.Multiplayer.Trials;
 using Pelsara.Mirage.Quest;
 using Pelsara.Mirage.Resources;
 using Pelsara.Mirage.UI.Windows.Options;
-using Pelsara.Mirage.Camera;
 using Pelsara.Mirage.Client.Board;
+using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.UI.Visualizers;
-using Pelsara.Mirage.UI.Widgets.Generic;
 using Pelsara.Mirage.UI.Windows.Gameplay;
-using UnityEngine.EventSystems;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -191,14 +188,14 @@ namespace Mirage.Tests
 				Assert.True(game.RunUntilScreenShows(Stage1 + "EndTurn/Text \"Tap here to end your turn.\""), game.Screen());
 				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button, not interactable] \"Your turn\""), game.Screen());
 				Play(game, "u102", 1);
-				Play(game, "s101");
+				Play(game, "s101", 2);
 				EndTurn(game);
 
 				// On the next turn the units move up to the front row, and from there attack the enemy base the turn after.
 				Continue(game, Stage1 + "AutoMovement/Text \"At the start of your turn, your units move forward on their own.\"");
 				Continue(game, Stage1 + "Movement/CardPosition/CardVisuals(Clone)/Name \"Bolt\"");
 				Continue(game, Stage1 + "Strength/Text \"When units fight, the stronger one survives with the difference.\"");
-				Play(game, "s001");
+				Play(game, "s001", 2);
 				EndTurn(game);
 				Continue(game, Tutorial + "ContinueBalloon/TextBalloon(Clone)/Title \"Combat\"");
 				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Victory/Animation/VictoryAnimation(Clone)/Title \"Victory\""), game.Screen());
@@ -206,6 +203,11 @@ namespace Mirage.Tests
 
 				Assert.True(game.RunUntilScreenShows(Stages + "CampaignStageButton [button] \"First steps\" \"✓\" \"10 gold\""), game.Screen());
 				Assert.True(game.RunUntilScreenShows(Stages + "CampaignStageButton#2 [button] \"Counting mana\" \"100 gold\""), game.Screen());
+
+				// The tutorial chapter unfinished, the game opens on it again.
+				game.RestartGame();
+				Assert.True(game.RunUntilScreenShows(Stages + "CampaignStageButton#2 [button] \"Counting mana\" \"100 gold\""), game.Screen());
+				Assert.Contains(Stages + "CampaignStageButton [button] \"First steps\" \"✓\"", game.Screen());
 			}
 		}
 
@@ -437,32 +439,33 @@ namespace Mirage.Tests
 			}
 		}
 
-		// Once the hand is active and holds it, drags the hand's card of that template onto the first free tile of that row (0 is the enemy's front row) with a free tile in front, or a spell onto the field.
-		private static void Play(GameHarness game, string templateId, int row = -1)
+		// Once the hand is active and holds it, drags the hand's card of that template onto the first free tile of that row (0 is the enemy's front row) with a free tile in front.
+		private static void Play(GameHarness game, string templateId, int row)
 		{
 			IGameService gameService = GameHarness.Service<IGameService>();
 			Assert.True(game.RunUntil(() => GameHarness.Service<PlayerCardVisualsController>().HandVisualsController.IsHandActive && HandCards().Any(v => ((Card)v.Item).TemplateID == templateId)), game.Screen());
 			CardVisuals visuals = HandCards().First(v => ((Card)v.Item).TemplateID == templateId);
 			int mana = gameService.LocalPlayer.CurrentMana;
 			GameBoard board = gameService.GameBoard;
-			Tile tile = Enumerable.Range(0, board.Count).Select(i => board[i]).FirstOrDefault(t => t.TileObject == null && t.Coordinates.y == row && (row == 0 || board[(row - 1) * board.Width + t.Coordinates.x].TileObject == null));
-			UnityEngine.Camera camera = GameHarness.Service<CameraController>().ActiveCamera;
-			DragToField(visuals, tile == null ? Vector3.zero : camera.WorldToScreenPoint(GameHarness.Service<IGrid>().CoordinatesToWorldPosition(tile.Coordinates)) - Vector3.up * 20f);
-			Assert.True(game.RunUntil(() => gameService.LocalPlayer.CurrentMana < mana && (tile == null || tile.TileObject != null)), game.Screen());
+			Tile tile = Enumerable.Range(0, board.Count).Select(i => board[i]).First(t => t.TileObject == null && t.Coordinates.y == row && (row == 0 || board[(row - 1) * board.Width + t.Coordinates.x].TileObject == null));
+			game.Drag(PathOf(visuals.transform), PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(tile).transform));
+			Assert.True(game.RunUntil(() => gameService.LocalPlayer.CurrentMana < mana), game.Screen());
 		}
 
-		// The pointer events of a drag from the hand onto the field, released at that screen position (as MatchJobTests.DragToField).
-		private static void DragToField(CardVisuals visuals, Vector3 position)
+		// The device's path of an object: names from the root, the Nth active sibling of one name as NAME#N.
+		private static string PathOf(Transform target)
 		{
-			Input.mousePosition = position;
-			PointerEventData pointer = new PointerEventData(EventSystem.current) { pointerId = 1, pointerDrag = visuals.gameObject, position = position };
-			visuals.OnPointerDown(pointer);
-			pointer.dragging = true;
-			CardVisualsDropbox field = UnityEngine.Object.FindObjectsOfType<CardVisualsDropbox>().Single(d => d != UnityEngine.Object.FindObjectOfType<BinController>().Dropbox && d.gameObject.activeInHierarchy);
-			field.OnPointerEnter(pointer);
-			visuals.OnDrag(pointer);
-			visuals.OnPointerUp(pointer);
-			visuals.OnEndDrag(pointer);
+			if (target.parent == null)
+			{
+				return target.name;
+			}
+			int n = 1;
+			for (int i = 0; target.parent.GetChild(i) != target; i++)
+			{
+				GameObject sibling = target.parent.GetChild(i).gameObject;
+				n += sibling.name == target.name && sibling.activeInHierarchy ? 1 : 0;
+			}
+			return PathOf(target.parent) + "/" + target.name + "#" + n;
 		}
 
 		private static CardVisuals[] HandCards()
@@ -547,12 +550,9 @@ namespace Mirage.Tests
 			game.Tap(dropdownPath + "/Dropdown List/Item " + option);
 		}
 
-		// What the device's keyboard does to the deck's name field: new text, then the end of the edit.
 		private static void Rename(GameHarness game, string name)
 		{
-			TMP_InputField field = GameObject.Find("UI/DeckEditWindow/NameField").GetComponent<TMP_InputField>();
-			field.text = name;
-			field.onEndEdit.Invoke(name);
+			game.Type("UI/DeckEditWindow/NameField", name);
 			game.RunUntil(() => false, 0.1f);
 		}
 
