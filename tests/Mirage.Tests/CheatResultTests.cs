@@ -128,7 +128,7 @@ namespace Mirage.Tests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				InMatch(game);
+				game.StartCasualMatch();
 				IGameService gameService = GameHarness.Service<IGameService>();
 				List<string> exceptions = new List<string>();
 				Action<string, string, LogType> onLog = (message, stackTrace, type) =>
@@ -265,17 +265,6 @@ namespace Mirage.Tests
 			IEnumerable<string> tiles = affected.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
 				.Select(t => "{'tileId':'tile-" + t.Split(':')[0] + "','amount':" + t.Split(':')[1] + "}");
 			return "{'sourceTileIds':['tile-" + source + "'],'affectedTileData':[" + string.Join(",", tiles) + "],'genericAmount':" + genericAmount + ",'genericValue':'" + genericValue + "'}";
-		}
-
-		// Runs from the main menu into a casual match until the player's turn has started.
-		private static void InMatch(GameHarness game)
-		{
-			Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)"), game.Screen());
-			game.Tap("UI/MainMenuWindow/PlayButton");
-			game.Tap("UI/BattleModeStartWindow/CasualButton");
-			Assert.True(game.RunUntilScreenShows("UI/BattleModeStartWindow/DeckSelect/Deck/DeckButton(Clone)"), game.Screen());
-			game.Tap("UI/BattleModeStartWindow/DeckSelect/StartButton/TextButton(Clone)");
-			Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\"", 30f), game.Screen());
 		}
 	}
 }

@@ -7,6 +7,7 @@ using Pelsara.Framework.Core.ServiceLocator;
 using Pelsara.Mirage.Multiplayer;
 using Pelsara.Pangaea.Client;
 using UnityEngine;
+using Xunit;
 
 namespace Mirage.Tests
 {
@@ -80,6 +81,34 @@ namespace Mirage.Tests
 		public string Screen()
 		{
 			return Execute("screen");
+		}
+
+		// Runs from the main menu into a casual match until the player's turn has started; returns the screen then.
+		public string StartCasualMatch()
+		{
+			Assert.True(RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)"), Screen());
+			Tap("UI/MainMenuWindow/PlayButton");
+			Tap("UI/BattleModeStartWindow/CasualButton");
+			Assert.True(RunUntilScreenShows("UI/BattleModeStartWindow/DeckSelect/Deck/DeckButton(Clone)"), Screen());
+			Tap("UI/BattleModeStartWindow/DeckSelect/StartButton/TextButton(Clone)");
+			Assert.True(RunUntilScreenShows("UI/GameplayWindow/DoneButton [button] \"End turn\"", 30f), Screen());
+			return Screen();
+		}
+
+		// The device's path of an object: names from the root, the Nth active sibling of one name as NAME#N.
+		public static string PathOf(Transform target)
+		{
+			if (target.parent == null)
+			{
+				return target.name;
+			}
+			int n = 1;
+			for (int i = 0; target.parent.GetChild(i) != target; i++)
+			{
+				GameObject sibling = target.parent.GetChild(i).gameObject;
+				n += sibling.name == target.name && sibling.activeInHierarchy ? 1 : 0;
+			}
+			return PathOf(target.parent) + "/" + target.name + "#" + n;
 		}
 
 		public void StopServer()

@@ -25,7 +25,7 @@ namespace Mirage.Tests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				string screen = InMatch(game);
+				string screen = game.StartCasualMatch();
 				IGameService gameService = GameHarness.Service<IGameService>();
 				Assert.NotNull(gameService.MatchState);
 				Assert.Equal(4, gameService.GameBoard.Width);
@@ -47,7 +47,7 @@ namespace Mirage.Tests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				InMatch(game);
+				game.StartCasualMatch();
 				IGameService gameService = GameHarness.Service<IGameService>();
 				bool turnEnded = false;
 				gameService.OnLocalPlayerEndTurnEvent += () => turnEnded = true;
@@ -72,7 +72,7 @@ namespace Mirage.Tests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				InMatch(game);
+				game.StartCasualMatch();
 				int gold = (int)JObject.Parse(File.ReadAllText(game.Server.PlayerFile))["resources"]["soft"] + 5;
 				bool terminated = false;
 				GameHarness.Service<IGameService>().OnGameTerminatedEvent += () => terminated = true;
@@ -96,7 +96,7 @@ namespace Mirage.Tests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				InMatch(game);
+				game.StartCasualMatch();
 				IGameService gameService = GameHarness.Service<IGameService>();
 				CardVisuals visuals = HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
 				Tile tile = PlayOnAnEmptyTile(game, visuals);
@@ -126,13 +126,13 @@ namespace Mirage.Tests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				InMatch(game);
+				game.StartCasualMatch();
 				Tile tile = PlayOnAnEmptyTile(game, HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget()));
 				Assert.True(game.RunUntil(() => tile.Unit != null), game.Screen());
 				UnitVisuals unitVisuals = GameHarness.Service<VisualsManager>().GetUnitVisuals(tile.Unit);
 				Assert.True(game.RunUntil(() => unitVisuals.GetComponentsInChildren<Pawn>().Length > 0), game.Screen());
 
-				game.Tap(PathOf(unitVisuals.GetComponentInChildren<Pawn>().transform));
+				game.Tap(GameHarness.PathOf(unitVisuals.GetComponentInChildren<Pawn>().transform));
 				const string Card = "UI/DetailedCardPopupWindow/CardRoot/CardVisuals(Clone)/";
 				Assert.True(game.RunUntilScreenShows(Card + "Power \"" + tile.Unit.Strength + "\""), game.Screen());
 				Assert.Contains(Card + "Cost \"1\"", game.Screen());
@@ -146,24 +146,8 @@ namespace Mirage.Tests
 		{
 			IGameService gameService = GameHarness.Service<IGameService>();
 			Tile tile = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 1);
-			game.Drag(PathOf(visuals.transform), PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(tile).transform));
+			game.Drag(GameHarness.PathOf(visuals.transform), GameHarness.PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(tile).transform));
 			return tile;
-		}
-
-		// The device's path of an object: names from the root, the Nth active sibling of one name as NAME#N.
-		private static string PathOf(Transform target)
-		{
-			if (target.parent == null)
-			{
-				return target.name;
-			}
-			int n = 1;
-			for (int i = 0; target.parent.GetChild(i) != target; i++)
-			{
-				GameObject sibling = target.parent.GetChild(i).gameObject;
-				n += sibling.name == target.name && sibling.activeInHierarchy ? 1 : 0;
-			}
-			return PathOf(target.parent) + "/" + target.name + "#" + n;
 		}
 
 		[Fact]
@@ -171,7 +155,7 @@ namespace Mirage.Tests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				InMatch(game);
+				game.StartCasualMatch();
 				game.RestartGame();
 				Assert.True(game.RunUntilScreenShows(Popup + "Message \"You have a match in progress. Continue it?\"", 30f), game.Screen());
 				game.Tap(ButtonPath(game.Screen(), "Continue"));
@@ -197,7 +181,7 @@ namespace Mirage.Tests
 			string results = "[{\"type\":\"TileObjectStrengthChangedResult\",\"values\":{\"tileObjectId\":\"$unit\",\"strength\":7}},{\"type\":\"TileObjectFrozeResult\",\"values\":{\"tileObjectId\":\"$unit\"}}]";
 			using (GameHarness game = new GameHarness(settings => settings["playResults"] = JArray.Parse(results)))
 			{
-				InMatch(game);
+				game.StartCasualMatch();
 				IGameService gameService = GameHarness.Service<IGameService>();
 				CardVisuals visuals = HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
 				Tile tile = PlayOnAnEmptyTile(game, visuals);
@@ -214,14 +198,14 @@ namespace Mirage.Tests
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				InMatch(game);
+				game.StartCasualMatch();
 				IGameService gameService = GameHarness.Service<IGameService>();
 				bool recycledShown = false;
 				gameService.GameResultQueue.AddResultListener<CardRecycled>(r => recycledShown = true);
 				CardVisuals visuals = HandCards().First();
 				Card card = (Card)visuals.Item;
 
-				game.Drag(PathOf(visuals.transform), Gameplay + "PlayerCards/Bin/BinDropbox");
+				game.Drag(GameHarness.PathOf(visuals.transform), Gameplay + "PlayerCards/Bin/BinDropbox");
 
 				Assert.True(game.RunUntil(() => recycledShown && !gameService.LocalPlayer.Hand.Contains(card) && gameService.LocalPlayer.Hand.Count == 4), game.Screen());
 				// Nothing in the first commit shows a drawn card in the hand, so the hand shows the three cards left.
@@ -240,18 +224,6 @@ namespace Mirage.Tests
 			game.Tap(Gameplay + "ConcedeButton/TextButton(Clone)");
 			Assert.True(game.RunUntilScreenShows(Popup + "Button1/TextButton(Clone)"), game.Screen());
 			game.Tap(Popup + "Button1/TextButton(Clone)");
-		}
-
-		// Runs from the main menu into a casual match until the player's turn has started.
-		private static string InMatch(GameHarness game)
-		{
-			Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)"), game.Screen());
-			game.Tap("UI/MainMenuWindow/PlayButton");
-			game.Tap("UI/BattleModeStartWindow/CasualButton");
-			Assert.True(game.RunUntilScreenShows("UI/BattleModeStartWindow/DeckSelect/Deck/DeckButton(Clone)"), game.Screen());
-			game.Tap("UI/BattleModeStartWindow/DeckSelect/StartButton/TextButton(Clone)");
-			Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\"", 30f), game.Screen());
-			return game.Screen();
 		}
 	}
 }

@@ -448,24 +448,8 @@ namespace Mirage.Tests
 			int mana = gameService.LocalPlayer.CurrentMana;
 			GameBoard board = gameService.GameBoard;
 			Tile tile = Enumerable.Range(0, board.Count).Select(i => board[i]).First(t => t.TileObject == null && t.Coordinates.y == row && (row == 0 || board[(row - 1) * board.Width + t.Coordinates.x].TileObject == null));
-			game.Drag(PathOf(visuals.transform), PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(tile).transform));
+			game.Drag(GameHarness.PathOf(visuals.transform), GameHarness.PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(tile).transform));
 			Assert.True(game.RunUntil(() => gameService.LocalPlayer.CurrentMana < mana), game.Screen());
-		}
-
-		// The device's path of an object: names from the root, the Nth active sibling of one name as NAME#N.
-		private static string PathOf(Transform target)
-		{
-			if (target.parent == null)
-			{
-				return target.name;
-			}
-			int n = 1;
-			for (int i = 0; target.parent.GetChild(i) != target; i++)
-			{
-				GameObject sibling = target.parent.GetChild(i).gameObject;
-				n += sibling.name == target.name && sibling.activeInHierarchy ? 1 : 0;
-			}
-			return PathOf(target.parent) + "/" + target.name + "#" + n;
 		}
 
 		private static CardVisuals[] HandCards()

@@ -117,12 +117,7 @@ namespace Mirage.Tests
 			using (GameHarness game = new GameHarness())
 			{
 				int gold = (int)JObject.Parse(File.ReadAllText(game.Server.PlayerFile))["resources"]["soft"] + 5 + 5;
-				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)"), game.Screen());
-				game.Tap("UI/MainMenuWindow/PlayButton");
-				game.Tap("UI/BattleModeStartWindow/CasualButton");
-				Assert.True(game.RunUntilScreenShows("UI/BattleModeStartWindow/DeckSelect/Deck/DeckButton(Clone)"), game.Screen());
-				game.Tap("UI/BattleModeStartWindow/DeckSelect/StartButton/TextButton(Clone)");
-				Assert.True(game.RunUntilScreenShows("UI/GameplayWindow/DoneButton [button] \"End turn\"", 30f), game.Screen());
+				game.StartCasualMatch();
 				game.Tap("UI/GameplayWindow/ConcedeButton/TextButton(Clone)");
 				Assert.True(game.RunUntilScreenShows(Popup + "Button1/TextButton(Clone)"), game.Screen());
 				game.Tap(Popup + "Button1/TextButton(Clone)");
@@ -151,16 +146,11 @@ namespace Mirage.Tests
 			using (GameHarness game = new GameHarness(settings => settings["playResults"] = JArray.Parse(strength)))
 			{
 				int copies = JObject.Parse(File.ReadAllText(game.Server.PlayerFile))["cards"].Sum(card => (int)card["exp"] + 1) + 3 + 3;
-				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)"), game.Screen());
-				game.Tap("UI/MainMenuWindow/PlayButton");
-				game.Tap("UI/BattleModeStartWindow/CasualButton");
-				Assert.True(game.RunUntilScreenShows("UI/BattleModeStartWindow/DeckSelect/Deck/DeckButton(Clone)"), game.Screen());
-				game.Tap("UI/BattleModeStartWindow/DeckSelect/StartButton/TextButton(Clone)");
-				Assert.True(game.RunUntilScreenShows("UI/GameplayWindow/DoneButton [button] \"End turn\"", 30f), game.Screen());
+				game.StartCasualMatch();
 				IGameService gameService = GameHarness.Service<IGameService>();
 				Tile front = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 0);
 				CardVisuals unit = UnityEngine.Object.FindObjectsOfType<CardVisuals>().First(v => v.transform.parent?.name == "HandAnchor" && ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
-				game.Drag(PathOf(unit.transform), PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(front).transform));
+				game.Drag(GameHarness.PathOf(unit.transform), GameHarness.PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(front).transform));
 				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Victory/Animation/VictoryAnimation(Clone)/Title \"Victory\""), game.Screen());
 				for (int i = 0; i < 20 && !game.RunUntil(() => ButtonPath(game.Screen(), "UI/RewardDisplayWindow/UpgradeButton/") != null, 1f); i++)
 				{
@@ -185,22 +175,6 @@ namespace Mirage.Tests
 				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/Deck/DeckButton(Clone)", 30f), game.Screen());
 				Assert.Equal(copies, GameHarness.Service<ICardCollectionManager>().GetAllCards().Sum(card => card.CurrentExperience + 1));
 			}
-		}
-
-		// The device's path of an object: names from the root, the Nth active sibling of one name as NAME#N.
-		private static string PathOf(Transform target)
-		{
-			if (target.parent == null)
-			{
-				return target.name;
-			}
-			int n = 1;
-			for (int i = 0; target.parent.GetChild(i) != target; i++)
-			{
-				GameObject sibling = target.parent.GetChild(i).gameObject;
-				n += sibling.name == target.name && sibling.activeInHierarchy ? 1 : 0;
-			}
-			return PathOf(target.parent) + "/" + target.name + "#" + n;
 		}
 
 		[Fact]
