@@ -151,6 +151,8 @@ namespace Mirage.Tests
 				};
 				Action<string> play = batch =>
 				{
+					// A batch still playing (the match's first results) would otherwise count as this one's end.
+					Assert.True(game.RunUntil(() => !gameService.GameResultQueue.IsPlaying), game.Screen());
 					int before = finished;
 					Assert.True(send(batch, () => finished > before && !gameService.GameResultQueue.IsPlaying), batch);
 					Assert.Empty(exceptions);
