@@ -168,6 +168,8 @@ namespace Mirage.Tests
 		private static void ClearStatics()
 		{
 			DG.Tweening.DOTween.Clear();
+			// A new process knows no match models; a match left unfinished would otherwise lend its cards and players to the next.
+			Pelsara.Mirage.Client.ClientModel.ClearAll();
 			typeof(ServiceLocator).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			FieldInfo subscriptions = typeof(MessageTypeListenerRegistry).GetField("subscriptions", BindingFlags.Static | BindingFlags.NonPublic);
 			((System.Collections.IDictionary)subscriptions.GetValue(null)).Clear();
