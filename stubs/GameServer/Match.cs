@@ -75,7 +75,6 @@ namespace Mirage.GameServer
 			};
 		}
 
-		/// <summary>No card is drawn after a play: the client shows only the hand it started with, and cards it can't show would count as moves left.</summary>
 		public JObject PlayCard(int cardIndex, int targetIndex)
 		{
 			JObject option = cardIndex >= 0 && cardIndex < playOptions.Count ? playOptions[cardIndex] : null;
@@ -93,6 +92,7 @@ namespace Mirage.GameServer
 			mana -= (int)card["mc"];
 			results.Add(Result("CardPlayedResult", "cardId", card["id"], "tileId", tileId));
 			results.Add(Result("ManaChangedResult", "playerId", LocalId, "newValue", mana));
+			Draw(results);
 
 			string cardType = CardType((string)card["tId"]);
 			if (tileId != null && cardType != "spells")
@@ -126,12 +126,16 @@ namespace Mirage.GameServer
 			JArray results = new JArray();
 			hand.Remove(card);
 			results.Add(Result("CardRecycledResult", "cardId", cardId));
+			Draw(results);
+			recycled = true;
+			return Reply(results);
+		}
 
+		private void Draw(JArray results)
+		{
 			JObject drawn = NewCard();
 			hand.Add(drawn);
 			results.Add(Result("CardDrawnResult", "playerId", LocalId, "templateId", drawn["tId"], "cardId", drawn["id"], "level", drawn["lvl"]));
-			recycled = true;
-			return Reply(results);
 		}
 
 		public JObject EndTurn()

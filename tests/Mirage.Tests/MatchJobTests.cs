@@ -201,15 +201,16 @@ namespace Mirage.Tests
 				game.StartCasualMatch();
 				IGameService gameService = GameHarness.Service<IGameService>();
 				bool recycledShown = false;
+				Card drawn = null;
 				gameService.GameResultQueue.AddResultListener<CardRecycled>(r => recycledShown = true);
+				gameService.GameResultQueue.AddResultListener<CardDrawn>(r => drawn = r.Card);
 				CardVisuals visuals = HandCards().First();
 				Card card = (Card)visuals.Item;
 
 				game.Drag(GameHarness.PathOf(visuals.transform), Gameplay + "PlayerCards/Bin/BinDropbox");
 
 				Assert.True(game.RunUntil(() => recycledShown && !gameService.LocalPlayer.Hand.Contains(card) && gameService.LocalPlayer.Hand.Count == 4), game.Screen());
-				// Nothing in the first commit shows a drawn card in the hand, so the hand shows the three cards left.
-				Assert.True(game.RunUntil(() => HandCards().Count() == 3 && HandCards().All(v => v.Item != card)), game.Screen());
+				Assert.True(game.RunUntil(() => HandCards().Count() == 4 && HandCards().All(v => v.Item != card) && HandCards().Any(v => v.Item == drawn)), game.Screen());
 				Assert.False(gameService.Options.HasRecycleOptions);
 			}
 		}

@@ -1,7 +1,10 @@
 namespace Pelsara.Mirage.UI.Windows.Gameplay
 {
+    using System;
     using Pelsara.Framework.Core.ServiceLocator;
     using Pelsara.Framework.UserInterface;
+    using Pelsara.Mirage.Client;
+    using Pelsara.Mirage.Client.Results;
     using Pelsara.Mirage.Graphics;
     using Pelsara.Mirage.UI.Visualizers;
     using UnityEngine;
@@ -21,6 +24,7 @@ namespace Pelsara.Mirage.UI.Windows.Gameplay
         private BinController binController;
 
         private ServiceReference<VisualsManager> visualsManager;
+        private ServiceReference<IGameService> gameService;
 
         public HandVisualsController HandVisualsController
         {
@@ -42,8 +46,27 @@ namespace Pelsara.Mirage.UI.Windows.Gameplay
             this.handVisualsController.Controller = this;
             this.cardDragPointer.Controller = this;
             this.binController.Controller = this;
+            this.gameService.Reference.OnGameInitializedEvent += this.OnGameInitialized;
 
             ServiceLocator.Instance.RegisterInstance(this);
+        }
+
+        private void OnGameInitialized()
+        {
+            var gameResultQueue = this.gameService.Reference.GameResultQueue;
+            gameResultQueue.AddResultListener<CardDrawn>(this.OnCardAdded, this.IsOwnedByMe);
+            gameResultQueue.AddResultListener<CardReturned>(this.OnCardAdded, this.IsOwnedByMe);
+        }
+
+        private Boolean IsOwnedByMe(ICardResult gameResult)
+        {
+            return gameResult.Owner == this.gameService.Reference.LocalPlayer;
+        }
+
+        private void OnCardAdded(ICardResult gameResult, Action finishTask)
+        {
+            this.handVisualsController.AddNewCardFromDeck(this.visualsManager.Reference.GetPersistentCardVisuals(gameResult.Card));
+            finishTask();
         }
 
         public void RemoveCard(CardVisuals visuals)
