@@ -417,13 +417,14 @@ namespace UnityEngine
 
 		private static void DestroyGameObject(GameObject root)
 		{
-			GameObject[] subtree = Subtree(root).ToArray();
+			List<GameObject> subtree = new List<GameObject>();
 			if (root.isLive)
 			{
 				Deactivate(root);
 			}
-			foreach (GameObject g in subtree)
+			foreach (GameObject g in Subtree(root))
 			{
+				subtree.Add(g);
 				foreach (MonoBehaviour behaviour in g.components.OfType<MonoBehaviour>().ToArray())
 				{
 					StopCoroutines(behaviour);

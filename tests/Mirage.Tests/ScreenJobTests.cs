@@ -291,9 +291,25 @@ namespace Mirage.Tests
 				Assert.True(GameHarness.Service<ICardCollectionManager>().Contains("u004"));
 				ContinueFromRewards(game);
 
+				for (int i = 0; i < 2; i++)
+				{
+					game.Tap("UI/ShopWindow/BackButton/TextButton(Clone)");
+					InMenu(game);
+					game.Tap(MainMenu + "ShopButton");
+					Assert.True(game.RunUntilScreenShows(CardsPage + "Packs/Product/Buy/BuyButton(Clone) [button] \"300\""), game.Screen());
+					Assert.Contains("PageViewRenderer/View/Pages/SoftCurrencyPage(Clone)/BestOffer/Product/Buy/BuyButton(Clone) [button] \"50\"", game.Screen());
+					Assert.Contains("PageViewRenderer/View/Pages/HardCurrencyPage(Clone)/BestOffer/Product/Buy/BuyButton(Clone) [button] \"n/a\"", game.Screen());
+				}
+
 				game.Tap(CardsPage + "Packs/Product/Buy/BuyButton(Clone)");
 				Assert.True(game.RunUntilScreenShows(Popup + "Message \"Not enough gold.\""), game.Screen());
 				Assert.Equal(100, GameHarness.Service<IResourceService>().GetAmount<Gold>());
+
+				game.Tap(Popup + "Window/PopupWindow(Clone)/CloseButton");
+				game.Tap("UI/ShopWindow/BackButton/TextButton(Clone)");
+				string match = game.StartCasualMatch();
+				Assert.Equal(4, match.Split('\n').Count(l => l.StartsWith(Gameplay + "PlayerCards/Hand/HandAnchor/CardVisuals(Clone)") && l.Contains("/Name ")));
+				Assert.Contains(Gameplay + "LocalMana/Label \"3\"", match);
 			}
 		}
 
