@@ -196,6 +196,8 @@ namespace Mirage.Tests
 				Continue(game, Stage1 + "Movement/CardPosition/CardVisuals(Clone)/Name \"Bolt\"");
 				Continue(game, Stage1 + "Strength/Text \"When units fight, the stronger one survives with the difference.\"");
 				Play(game, "s001", 2);
+				// The stage's tutorial shows the end-turn button once no card can be played: the Knight drawn after a play costs the mana left.
+				Play(game, "u001", 2);
 				EndTurn(game);
 				Continue(game, Tutorial + "ContinueBalloon/TextBalloon(Clone)/Title \"Combat\"");
 				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Victory/Animation/VictoryAnimation(Clone)/Title \"Victory\""), game.Screen());
