@@ -10,6 +10,7 @@ using Pelsara.Mirage.Audio;
 using Pelsara.Mirage.Camera;
 using Pelsara.Mirage.Campaign;
 using Pelsara.Mirage.Client;
+using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Cards;
 using Pelsara.Mirage.Client.Data;
 using Pelsara.Mirage.Configs;
@@ -27,6 +28,7 @@ using Pelsara.Mirage.Shop;
 using Pelsara.Mirage.StateMachine.Game;
 using Pelsara.Mirage.Timers;
 using Pelsara.Mirage.UI.Windows;
+using Pelsara.Mirage.UI.Windows.Gameplay;
 using Pelsara.Pangaea.Client;
 using Pelsara.Primus;
 using UnityEngine;
@@ -140,6 +142,22 @@ namespace Mirage.Tests
 				Assert.True(game.RunUntilScreenShows("MainMenuWindow"), game.Screen());
 				game.RunUntil(() => false, 1f); // the answer to TimerService's own request for the time
 				Assert.InRange((GameHarness.Service<TimerService>().CurrentServerTime - (DateTime.UtcNow + serverAhead)).TotalSeconds, -3, 3);
+			}
+		}
+
+		[Fact]
+		public void J4_AfterAPlayInTheFirstTurnTheLocalTurnStillRunsOut()
+		{
+			using (GameHarness game = new GameHarness(settings => settings["turnSeconds"] = 20))
+			{
+				game.StartCasualMatch();
+				IGameService gameService = GameHarness.Service<IGameService>();
+				Tile tile = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.TileObject == null && t.Coordinates.y == 1);
+				gameService.PlayCard(gameService.LocalPlayer.Hand.First(c => c.ManaCost == 1 && c.NeedsTarget()), tile);
+				Assert.True(game.RunUntil(() => tile.Unit != null) && game.RunUntilScreenShows("UI/GameplayWindow/DoneButton [button] \"End turn\""), game.Screen());
+				Assert.InRange(GameHarness.Service<TimerService>().RemainingTurnTime.TotalSeconds, 2, 20);
+				HandVisualsController hand = UnityEngine.Object.FindObjectOfType<HandVisualsController>();
+				Assert.True(game.RunUntil(() => !hand.IsHandActive && game.Screen().Contains("UI/GameplayWindow/DoneButton [button, not interactable]")), game.Screen());
 			}
 		}
 

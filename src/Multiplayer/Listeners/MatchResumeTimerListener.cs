@@ -11,7 +11,7 @@ namespace Pelsara.Mirage.Multiplayer
         protected override bool ParseMessage(MessageReceiveMatchStart message, out DateTime turnEndsAt, out string activePlayerId)
         {
             turnEndsAt = message.turnEndsAt == 0 ? default(DateTime) : message.turnEndsAt.FromUnixTimestamp();
-            activePlayerId = message.matchState != null ? message.matchState.players.Find(p => p.isActive)?.uid : message.state?.activePlayerUserid;
+            activePlayerId = MatchTimerListener.ActivePlayerId = message.matchState != null ? message.matchState.players.Find(p => p.isActive)?.uid : message.state?.activePlayerUserid;
             return true;
         }
     }
@@ -23,7 +23,7 @@ namespace Pelsara.Mirage.Multiplayer
         protected override bool ParseMessage(MessageReceiveMatchResume message, out DateTime turnEndsAt, out string activePlayerId)
         {
             turnEndsAt = message.turnEndsAt == 0 ? default(DateTime) : message.turnEndsAt.FromUnixTimestamp();
-            activePlayerId = message.matchState.players.Find(p => p.isActive)?.uid;
+            activePlayerId = MatchTimerListener.ActivePlayerId = message.matchState.players.Find(p => p.isActive)?.uid;
             return true;
         }
     }

@@ -15,13 +15,12 @@ namespace Pelsara.Mirage.Multiplayer
 			}
 		}
 
-		private string activePlayerId;
+		internal static string ActivePlayerId;
 
 		protected override bool ParseMessage(MessageReceiveMatchResult message, out DateTime turnEndsAt, out string activePlayerId)
 		{
 			turnEndsAt = message.turnEndsAt == 0 ? default(DateTime) : message.turnEndsAt.FromUnixTimestamp();
-			this.activePlayerId = FindTurnStartedPlayerId(message.gameResults) ?? this.activePlayerId;
-			activePlayerId = this.activePlayerId;
+			activePlayerId = ActivePlayerId = FindTurnStartedPlayerId(message.gameResults) ?? ActivePlayerId;
 			return true;
 		}
 
