@@ -2,11 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Pelsara.Mirage.Campaign;
 
 namespace Mirage.GameServer
 {
+	[JsonObject(MemberSerialization.Fields)]
 	public class Match
 	{
 		private const string CPU_ID = "cpu";
@@ -15,6 +17,7 @@ namespace Mirage.GameServer
 		private const int HAND_SIZE = 4;
 		private const int BASE_STRENGTH = 10;
 
+		[JsonIgnore]
 		private readonly PlayerStore store;
 		private readonly string[] deck;
 		private readonly string stageId;

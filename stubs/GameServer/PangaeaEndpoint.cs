@@ -1,4 +1,4 @@
-// Stand-in for the Pangaea login service: any device login is the one player; the socket at /primus carries the game.
+// Stand-in for the Pangaea login service: each device user is a player of its own; the socket at /primus carries the game.
 using System;
 using System.IO;
 using System.Net;
@@ -47,7 +47,7 @@ namespace Mirage.GameServer
 						Respond(context, 200, Authenticate(JObject.Parse(body)).ToString());
 						break;
 					case "/pangaea/services":
-						if (!IsKnownToken(context.Request.Headers["Authorization"]?.Replace("Bearer ", string.Empty)))
+						if (UserOf(context.Request.Headers["Authorization"]?.Replace("Bearer ", string.Empty)) == null)
 						{
 							Respond(context, 401, "AUTH_FAILED");
 							break;
@@ -74,11 +74,13 @@ namespace Mirage.GameServer
 
 		private JObject Authenticate(JObject credentials)
 		{
-			string session = Guid.NewGuid().ToString("N");
-			string token = session + "." + Signature(session);
-
-			Console.WriteLine("[GameServer] login of device user {0}", credentials["userId"]);
-			return new JObject { ["userId"] = store.Uid, ["token"] = token };
+			string user = (string)credentials["userId"];
+			Console.WriteLine("[GameServer] login of device user {0}", user);
+			lock (store.Sync)
+			{
+				store.Load(user);
+				return new JObject { ["userId"] = store.Uid, ["token"] = user + "." + Signature(user) };
+			}
 		}
 
 		private JObject AuthenticateService(JObject credentials)
@@ -91,6 +93,7 @@ namespace Mirage.GameServer
 				{
 					store.Player["kongLinked"] = true;
 					store.Session.Send((int)SocketReceiveMessageType.KONG_LOGIN_REWARD, store.GrantRewards(store.Config["kongLoginReward"]));
+					store.Save();
 				}
 			}
 
@@ -99,7 +102,8 @@ namespace Mirage.GameServer
 
 		private async Task AcceptSocket(HttpListenerContext context)
 		{
-			if (!IsKnownToken(context.Request.QueryString["token"]))
+			string user = UserOf(context.Request.QueryString["token"]);
+			if (user == null)
 			{
 				Respond(context, 401, "AUTH_FAILED");
 				return;
@@ -109,6 +113,7 @@ namespace Mirage.GameServer
 			SocketSession session = new SocketSession(store, socketContext.WebSocket);
 			lock (store.Sync)
 			{
+				store.Load(user);
 				store.Session = session;
 			}
 
@@ -117,11 +122,11 @@ namespace Mirage.GameServer
 			Console.WriteLine("[GameServer] socket closed");
 		}
 
-		// A session token carries its own signature, so it stays good when the server restarts, as a client reconnecting expects.
-		private static bool IsKnownToken(string token)
+		// A session token is the device user and its signature, so it stays good when the server restarts, as a client reconnecting expects; null when it isn't one.
+		private static string UserOf(string token)
 		{
-			int dot = token == null ? -1 : token.IndexOf('.');
-			return dot > 0 && token.Substring(dot + 1) == Signature(token.Substring(0, dot));
+			int dot = token == null ? -1 : token.LastIndexOf('.');
+			return dot > 0 && token.Substring(dot + 1) == Signature(token.Substring(0, dot)) ? token.Substring(0, dot) : null;
 		}
 
 		private static string Signature(string session)

@@ -1,9 +1,11 @@
-// Stand-in for the game server's storage: the one player's state and the game config, held in memory from Data/*.json.
+// Stand-in for the game server's storage: the game config from Data/config.json, and the state of the device user signed in last,
+// kept with its match in progress in files of its own in the state folder (a user not seen yet starts from Data/player.json).
 using System;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Mirage.GameServer
@@ -29,14 +31,18 @@ namespace Mirage.GameServer
 
 		private readonly string playerText;
 		private readonly string dataFolder;
+		private readonly string stateFolder;
+		private string userId;
 
 		// The resources and chests of the last rewards granted that were offered an ad upgrade ({resources, chests}): watching the ad grants them again.
 		private JObject adUpgrade;
 		private readonly Random random = new Random();
 
-		public PlayerStore(string configFile, string playerFile, int turnSeconds, JArray playResults)
+		public PlayerStore(string configFile, string playerFile, string stateFolder, int turnSeconds, JArray playResults)
 		{
 			dataFolder = Path.GetDirectoryName(configFile);
+			this.stateFolder = stateFolder;
+			Directory.CreateDirectory(stateFolder);
 			string configText = File.ReadAllText(configFile);
 			Config = JObject.Parse(configText);
 			ConfigHash = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(configText))).ToLowerInvariant();
@@ -52,6 +58,42 @@ namespace Mirage.GameServer
 		public static long ClockOffset { get; set; }
 
 		public static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + ClockOffset;
+
+		/// <summary>Makes the device user's state the one answered, as its files keep it; a user not seen yet is a new player.</summary>
+		public void Load(string user)
+		{
+			if (user == userId)
+			{
+				return;
+			}
+
+			userId = user;
+			string playerFile = Path.Combine(stateFolder, user + ".json");
+			string matchFile = Path.Combine(stateFolder, user + ".match.json");
+			Player = JObject.Parse(File.Exists(playerFile) ? File.ReadAllText(playerFile) : playerText);
+			Match = null;
+			adUpgrade = null;
+			if (File.Exists(matchFile))
+			{
+				Match = new Match(this, new string[0], null);
+				JsonConvert.PopulateObject(File.ReadAllText(matchFile), Match, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
+			}
+		}
+
+		/// <summary>Writes the state of the user signed in last to its files: the player, and its match while one is in progress.</summary>
+		public void Save()
+		{
+			File.WriteAllText(Path.Combine(stateFolder, userId + ".json"), Player.ToString());
+			string matchFile = Path.Combine(stateFolder, userId + ".match.json");
+			if (Match == null)
+			{
+				File.Delete(matchFile);
+			}
+			else
+			{
+				File.WriteAllText(matchFile, JsonConvert.SerializeObject(Match));
+			}
+		}
 
 		public void Reset()
 		{

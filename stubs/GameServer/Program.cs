@@ -1,4 +1,4 @@
-// Stand-in for the game's server and the Pangaea login in front of it: one player, answered plainly from Data/*.json.
+// Stand-in for the game's server and the Pangaea login in front of it: each device user a player of its own, answered plainly from Data/*.json and the state folder.
 using System;
 using System.IO;
 using System.Net;
@@ -20,6 +20,7 @@ namespace Mirage.GameServer
 			PlayerStore store = new PlayerStore(
 				Path.Combine(baseDirectory, (string)settings["configFile"]),
 				Path.Combine(baseDirectory, (string)settings["playerFile"]),
+				Path.Combine(baseDirectory, (string)settings["stateFolder"]),
 				(int)settings["turnSeconds"],
 				settings["playResults"] as JArray);
 

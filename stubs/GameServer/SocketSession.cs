@@ -56,6 +56,7 @@ namespace Mirage.GameServer
 						lock (store.Sync)
 						{
 							Handle((int)frame["type"], frame["data"] as JObject ?? new JObject());
+							store.Save();
 						}
 					}
 				}
@@ -317,6 +318,7 @@ namespace Mirage.GameServer
 					if (!search.IsCancellationRequested && socket.State == WebSocketState.Open)
 					{
 						StartMatch(deckId, null);
+						store.Save();
 					}
 				}
 			});

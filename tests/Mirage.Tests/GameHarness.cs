@@ -13,12 +13,13 @@ namespace Mirage.Tests
 {
 	/// <summary>
 	/// The game as the start runs it: the stand-in server on a free port, a new device (an empty player data folder),
-	/// the scenes booted by the host's code and frames run in real time. Disposing quits the game and stops the server.
+	/// the scenes booted by the host's code and frames run in real time. Disposing quits the game and stops the server; its state folder goes too.
 	/// </summary>
 	public sealed class GameHarness : IDisposable
 	{
 		private readonly string previousDataPath = Application.persistentDataPath;
 		private readonly string dataPath = Path.Combine(Path.GetTempPath(), "mirage-game-" + Guid.NewGuid().ToString("N"));
+		private readonly string stateFolder = Path.Combine(Path.GetTempPath(), "mirage-state-" + Guid.NewGuid().ToString("N"));
 		private readonly int previousPort;
 
 		// The changes, if any, go to the server's settings (server.json) and its game config (Data/config.json).
@@ -28,7 +29,7 @@ namespace Mirage.Tests
 			ClearStatics();
 			Application.persistentDataPath = dataPath;
 			previousPort = Resources.Load<PangaeaSettings>(PangaeaSettings.RESOURCE_PATH).GetCurrentEnvironment().Port;
-			Server = GameServerProcess.Start(0, changeSettings, changeConfig);
+			Server = GameServerProcess.Start(0, changeSettings, changeConfig, stateFolder);
 			Program.UseServerPort(Server.Port);
 			Program.Boot();
 		}
@@ -116,18 +117,24 @@ namespace Mirage.Tests
 			Server.Dispose();
 		}
 
-		// A server again on the same port, as after a restart: it knows nothing of the earlier sessions.
+		// A server again on the same port and state folder, as after a restart: it knows only what it keeps of the players.
 		public void RestartServer()
 		{
-			Server = GameServerProcess.Start(Server.Port);
+			Server = GameServerProcess.Start(Server.Port, stateFolder: stateFolder);
 		}
 
-		// Quits the game and starts it again on the same device against the same server, as a player reopening the app.
-		public void RestartGame()
+		// Quits the game and starts it again on the same device against the same server, as a player reopening the app;
+		// with restartServer, the server is stopped and started again in between, as ./start does.
+		public void RestartGame(bool restartServer = false)
 		{
 			Program.Stop();
 			EngineLoop.Reset();
 			ClearStatics();
+			if (restartServer)
+			{
+				StopServer();
+				RestartServer();
+			}
 			Program.Boot();
 		}
 
@@ -157,6 +164,7 @@ namespace Mirage.Tests
 			try
 			{
 				Directory.Delete(dataPath, true);
+				Directory.Delete(stateFolder, true);
 			}
 			catch (IOException)
 			{

@@ -10,7 +10,7 @@ namespace Mirage.Tests
 {
 	/// <summary>
 	/// The stand-in game server (stubs/GameServer, built beside the tests) run as a child process on a free port,
-	/// with the settings of its server.json otherwise.
+	/// with the settings of its server.json otherwise; its players' state goes to the state folder given, else to one of its own removed when it stops.
 	/// </summary>
 	public sealed class GameServerProcess : IDisposable
 	{
@@ -18,12 +18,14 @@ namespace Mirage.Tests
 		private bool disposed;
 		private readonly string settingsFile;
 		private readonly string configFile;
+		private readonly string ownStateFolder;
 
-		private GameServerProcess(int port, Action<JObject> changeSettings, Action<JObject> changeConfig)
+		private GameServerProcess(int port, Action<JObject> changeSettings, Action<JObject> changeConfig, string stateFolder)
 		{
 			Port = port;
 			JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "server.json")));
 			settings["port"] = port;
+			settings["stateFolder"] = stateFolder ?? (ownStateFolder = Path.Combine(Path.GetTempPath(), "mirage-state-" + Guid.NewGuid().ToString("N")));
 			settings["configFile"] = Path.Combine(AppContext.BaseDirectory, (string)settings["configFile"]);
 			if (changeConfig != null)
 			{
@@ -61,9 +63,9 @@ namespace Mirage.Tests
 
 		public string PlayerFile { get; }
 
-		public static GameServerProcess Start(int port = 0, Action<JObject> changeSettings = null, Action<JObject> changeConfig = null)
+		public static GameServerProcess Start(int port = 0, Action<JObject> changeSettings = null, Action<JObject> changeConfig = null, string stateFolder = null)
 		{
-			return new GameServerProcess(port == 0 ? FreePort() : port, changeSettings, changeConfig);
+			return new GameServerProcess(port == 0 ? FreePort() : port, changeSettings, changeConfig, stateFolder);
 		}
 
 		public static int FreePort()
@@ -92,6 +94,10 @@ namespace Mirage.Tests
 			if (configFile != null)
 			{
 				File.Delete(configFile);
+			}
+			if (ownStateFolder != null && Directory.Exists(ownStateFolder))
+			{
+				Directory.Delete(ownStateFolder, true);
 			}
 		}
 	}

@@ -156,13 +156,13 @@ namespace Mirage.Tests
 			using (GameHarness game = new GameHarness())
 			{
 				game.StartCasualMatch();
-				game.RestartGame();
+				game.RestartGame(restartServer: true);
 				Assert.True(game.RunUntilScreenShows(Popup + "Message \"You have a match in progress. Continue it?\"", 30f), game.Screen());
 				game.Tap(ButtonPath(game.Screen(), "Continue"));
 				Assert.True(game.RunUntil(() => game.Screen().Contains(Gameplay + "LocalMana/Label \"3\"") && HandCards().Length == 4, 30f), game.Screen());
 				Assert.Equal(GameHarness.Service<IGameService>().LocalPlayer, GameHarness.Service<IGameService>().ActivePlayer);
 
-				game.RestartGame();
+				game.RestartGame(restartServer: true);
 				Assert.True(game.RunUntilScreenShows(Popup + "Message \"You have a match in progress. Continue it?\"", 30f), game.Screen());
 				game.Tap(ButtonPath(game.Screen(), "Concede"));
 				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Defeat/Animation/DefeatAnimation(Clone)/Title \"Defeat\""), game.Screen());
