@@ -1,4 +1,5 @@
-// Stand-in for Google Play Games (GooglePlayGames.PlayGamesPlatform): the service is absent; sign-in answers not authenticated and the other calls are logged.
+// Stand-in for Google Play Games (GooglePlayGames.PlayGamesPlatform): no service; it signs in the social platform's local user
+// (UnityEngine.Social), which keeps the reports, and logs its screens, the achievements with the progress reported so far.
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -29,7 +30,7 @@ namespace GooglePlayGames
 
 		public bool IsAuthenticated()
 		{
-			return false;
+			return localUser.authenticated;
 		}
 
 		public void LoadAchievements(Action<IAchievement[]> callback)
@@ -44,7 +45,7 @@ namespace GooglePlayGames
 
 		public void ShowAchievementsUI()
 		{
-			Debug.Log("Google Play Games: show achievements");
+			Debug.Log("Google Play Games: show achievements: " + Social.ReportedAchievements);
 		}
 
 		public void ReportScore(long score, string board, Action<bool> callback)

@@ -7,6 +7,8 @@ namespace UnityEngine.SocialPlatforms
 	{
 		string id { get; }
 
+		bool authenticated { get; }
+
 		void Authenticate(Action<bool> callback);
 	}
 }

@@ -1,5 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.AndroidJavaObject, AndroidJavaClass): there is no Java VM; calls are logged and answer default values.
+// Stand-in for the Unity engine (UnityEngine.AndroidJavaObject, AndroidJavaClass): there is no Java VM; calls are logged and answer default values,
+// but an activity started with an intent to view an address parsed by android.net.Uri opens it (Application.OpenURL), as the device does.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -7,9 +9,15 @@ namespace UnityEngine
 	{
 		private readonly string className;
 
+		private string address;
+
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			this.className = className;
+			foreach (AndroidJavaObject data in args.OfType<AndroidJavaObject>())
+			{
+				address = data.address;
+			}
 		}
 
 		private static T Answer<T>()
@@ -24,6 +32,10 @@ namespace UnityEngine
 		public void Call(string methodName, params object[] args)
 		{
 			Debug.Log("AndroidJavaObject " + className + "." + methodName + " (no Java VM)");
+			if (methodName == "startActivity")
+			{
+				Application.OpenURL(((AndroidJavaObject)args[0]).address);
+			}
 		}
 
 		public T Call<T>(string methodName, params object[] args)
@@ -40,6 +52,10 @@ namespace UnityEngine
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
 			Call(methodName, args);
+			if (methodName == "parse")
+			{
+				return (T)(object)new AndroidJavaObject(className) { address = (string)args[0] };
+			}
 			return Answer<T>();
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Application): the player's settings; the host sets persistentDataPath.
+// Stand-in for the Unity engine (UnityEngine.Application): the player's settings, those of the game's Android build; the host sets persistentDataPath.
 using System;
 using System.IO;
 
@@ -31,7 +31,7 @@ namespace UnityEngine
 
 		public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
 		public static bool isPlaying
 		{

@@ -139,7 +139,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J10_J19_AStageWonFromTheCampaignScreenUnlocksTheNextOnTheServer_BackInTheMenuTheGameAsksForARating()
+		public void J10_J19_AStageWonFromTheCampaignScreenUnlocksTheNextOnTheServer_BackInTheMenuTheGameAsksForARatingInTheStore()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -164,6 +164,7 @@ namespace Mirage.Tests
 				Assert.Contains(Feedback + "Buttons/TextButton(Clone) [button] \"Rate\"", game.Screen());
 				game.Tap(Feedback + "Buttons/TextButton(Clone)");
 				Assert.True(game.RunUntil(() => !game.Screen().Contains(Feedback)), game.Screen());
+				Assert.Equal("market://details?id=com.pelsara.mirage", Application.lastOpenedUrl);
 
 				game.RestartGame();
 				OpenChapter2(game);

@@ -76,18 +76,32 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J31_TheSceneAchievementsTakeTheirProgressFromTheCampaignAndReportItToTheEditorProvider()
+		public void J31_TheSceneAchievementsTakeTheirProgressFromTheCampaignAndReportItToGooglePlayGames_TheButtonsShowThemAndTheLeaderboard()
 		{
 			using (GameHarness game = new GameHarness())
 			{
-				Assert.True(game.RunUntil(() => Logged("Can't report Achievement finish_chapter_1 progress: 1 on Editor")), "no progress reported");
+				Assert.True(game.RunUntil(() => Logged("Social platform: report progress 100 of finish_chapter_1")), "no progress reported");
 
 				MirageGameActivitiesService service = GameHarness.Service<MirageGameActivitiesService>();
-				Assert.IsType<EditorGameActivitiesProvider>(service.Provider);
+				Assert.IsType<AndroidGameActivitiesProvider>(service.Provider);
 				Assert.Equal(1.0, service.GetComponentInChildren<FinishCampaignGroupAchievement>().Data.percentCompleted);
 				Assert.Equal(1.0, service.GetComponentInChildren<FinishCampaignAchievement>().Data.percentCompleted);
 				Assert.Equal(0.0, service.GetComponentInChildren<ReachRankAchievement>().Data.percentCompleted);
 				Assert.Contains("\"internalPercentCompleted\": 1.0", PlayerPrefs.GetString("Achievement_finish_chapter_1"));
+
+				Assert.True(game.RunUntilScreenShows("UI/MainMenuWindow/AchievementsButton"), game.Screen());
+				game.Tap("UI/MainMenuWindow/AchievementsButton");
+				Assert.True(Logged("Google Play Games: show achievements: ", "finish_chapter_1 100%"));
+				Assert.True(Logged("Google Play Games: show achievements: ", "reach_rank_5 0%"));
+				game.Tap("UI/MainMenuWindow/LeaderboardButton");
+				Assert.True(Logged("Google Play Games: show leaderboard"));
+				lock (log)
+				{
+					log.Clear();
+				}
+				game.Tap("UI/MainMenuWindow/SettingsButton");
+				game.Tap("UI/OptionsWindow/Content/AchievementsButton");
+				Assert.True(Logged("Google Play Games: show achievements: ", "finish_tutorial 100%"));
 			}
 		}
 

@@ -88,13 +88,16 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J2_LogsInAndConnects_WithTheServerDownTheNoNetworkPopupRetries()
+		public void J2_LogsInAsTheSignedInPlayerAndConnects_WithTheServerDownTheNoNetworkPopupRetries()
 		{
 			using (GameHarness game = new GameHarness())
 			{
 				int connections = 0;
 				Action<bool, string> onConnected = (success, message) => connections += success ? 1 : 0;
 				PrimusClientEventManager.ConnectedEvent += onConnected;
+				bool signedIn = false;
+				Action<string, string, LogType> onLog = (message, stackTrace, type) => signedIn |= message.StartsWith("[SOCIAL] Login succesfull");
+				Debug.OnLogEvent += onLog;
 				try
 				{
 					game.StopServer();
@@ -106,10 +109,12 @@ namespace Mirage.Tests
 					Assert.True(game.RunUntil(() => connections == 1), "no ConnectedEvent after the retry");
 					Assert.Equal((string)JObject.Parse(File.ReadAllText(game.Server.PlayerFile))["profile"]["uid"], GameHarness.Service<IPangaeaClient>().User.userId);
 					Assert.True(game.RunUntilScreenShows("MainMenuWindow"), game.Screen());
+					Assert.True(signedIn, "the login did not add the signed-in player's service credentials");
 				}
 				finally
 				{
 					PrimusClientEventManager.ConnectedEvent -= onConnected;
+					Debug.OnLogEvent -= onLog;
 				}
 			}
 		}
