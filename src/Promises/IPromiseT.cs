@@ -4,7 +4,7 @@ namespace Promises
 {
 	/// <summary>
 	/// A value that is resolved or rejected later.
-	/// A rejection skips every Then until a Catch, which handles it and resolves with the default value.
+	/// A rejection skips every Then; a Catch runs its handler and passes the rejection on (or the handler's own exception).
 	/// </summary>
 	public interface IPromise<T>
 	{

@@ -218,7 +218,7 @@ namespace Promises
 					result.Reject(handlerException);
 					return;
 				}
-				result.Resolve();
+				result.Reject(exception);
 			});
 			return result;
 		}

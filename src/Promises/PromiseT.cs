@@ -148,7 +148,7 @@ namespace Promises
 					result.Reject(handlerException);
 					return;
 				}
-				result.Resolve(default(T));
+				result.Reject(exception);
 			});
 			return result;
 		}

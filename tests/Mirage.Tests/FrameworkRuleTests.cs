@@ -23,22 +23,27 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void ARejectionSkipsThenUntilACatchWhichResolves()
+		public void ARejectionSkipsEveryThenAndACatchPassesItOn()
 		{
 			Promise promise = new Promise();
 			Exception caught = null;
-			bool skippedThenRan = false;
-			bool afterCatchRan = false;
+			Exception passedOn = null;
+			bool thenRan = false;
 
-			promise.Then(() => { skippedThenRan = true; })
+			promise.Then(() => { thenRan = true; })
 				.Catch(exception => { caught = exception; })
-				.Then(() => { afterCatchRan = true; });
+				.Then(() => { thenRan = true; })
+				.Catch(exception => { passedOn = exception; });
 			InvalidOperationException rejection = new InvalidOperationException();
 			promise.Reject(rejection);
 
-			Assert.False(skippedThenRan);
+			Assert.False(thenRan);
 			Assert.Same(rejection, caught);
-			Assert.True(afterCatchRan);
+			Assert.Same(rejection, passedOn);
+
+			Exception handlerException = new Exception();
+			Promise<int>.Rejected(rejection).Catch(exception => { throw handlerException; }).Catch(exception => { passedOn = exception; });
+			Assert.Same(handlerException, passedOn);
 		}
 
 		[Fact]

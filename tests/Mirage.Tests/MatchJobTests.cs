@@ -92,7 +92,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J23_ACardDroppedOnATileSpawnsItsUnit_ACardCostingTooMuchReturnsToTheHand()
+		public void J23_ACardDroppedOnATileSpawnsItsUnit_OnATakenTileOrCostingTooMuchItReturnsToTheHand()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -105,9 +105,21 @@ namespace Mirage.Tests
 				Assert.True(game.RunUntil(() => !HandCards().Contains(visuals) && GameHarness.Service<VisualsManager>().GetUnitVisuals(tile.Unit).gameObject.activeInHierarchy), game.Screen());
 				Assert.True(game.RunUntilScreenShows(Gameplay + "LocalMana/Label \"2\""), game.Screen());
 
+				// A card dropped on the unit's tile or on the enemy base's tile goes back to the hand; the next drag plays it.
 				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\""), game.Screen());
-				Tile secondTile = PlayOnAnEmptyTile(game, HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget()));
-				Assert.True(game.RunUntil(() => secondTile.TileObject != null && gameService.LocalPlayer.CurrentMana == 1), game.Screen());
+				CardVisuals again = HandCards().First(v => ((Card)v.Item).ManaCost == 1 && ((Card)v.Item).NeedsTarget());
+				Card card = (Card)again.Item;
+				Tile enemyBase = Enumerable.Range(0, gameService.GameBoard.Count).Select(i => gameService.GameBoard[i]).First(t => t.Base != null && t.Base.Controller != gameService.LocalPlayer);
+				foreach (Tile taken in new[] { tile, enemyBase })
+				{
+					game.Drag(GameHarness.PathOf(again.transform), GameHarness.PathOf(GameHarness.Service<VisualsManager>().GetTileVisuals(taken).transform));
+					Assert.True(game.RunUntil(() => HandCards().Contains(again), 3f), game.Screen());
+					Assert.Contains(card, gameService.LocalPlayer.Hand);
+					Assert.Equal(2, gameService.LocalPlayer.CurrentMana);
+				}
+				Tile secondTile = PlayOnAnEmptyTile(game, again);
+				Assert.True(game.RunUntil(() => secondTile.TileObject != null && gameService.LocalPlayer.CurrentMana == 1 && HandCards().All(v => v.Item != card)), game.Screen());
+				Assert.DoesNotContain(card, gameService.LocalPlayer.Hand);
 
 				// A card costing more than the mana left is refused and goes back to the hand.
 				Assert.True(game.RunUntilScreenShows(Gameplay + "DoneButton [button] \"End turn\""), game.Screen());
