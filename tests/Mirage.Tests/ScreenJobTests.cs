@@ -107,16 +107,15 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J9_AnEditedDeckIsSavedToTheServerAndComesBack_AnIncompleteDeckOrEmptyNameIsRefused()
+		public void J9_AnEditedDeckIsSavedToTheServerAndComesBack_AnIncompleteDeckOrEmptyNameIsRefused_ADeckIsDeleted()
 		{
-			using (GameHarness game = new GameHarness())
+			using (GameHarness game = new GameHarness(PlayerWith(player => ((JArray)player["decks"]).Add(new JObject { ["deckId"] = "deck-2", ["name"] = "Spare", ["kingdom"] = 1, ["cards"] = player["decks"][0]["cards"] }))))
 			{
 				InMenu(game);
 				game.Tap(MainMenu + "Deck/DeckButton(Clone)");
 				Assert.True(game.RunUntilScreenShows("UI/DeckEditWindow/DeckPanel/CardAmount \"12 / 12\""), game.Screen());
 
-				game.Drag(ObjectPath(game.Screen(), "/Name \"TOAD\""), "UI/DeckEditWindow/CollectionPanel/Cards");
-				Assert.True(game.RunUntilScreenShows("UI/DeckEditWindow/DeckPanel/CardAmount \"11 / 12\""), game.Screen());
+				DragOutOfDeck(game, "SATYR");
 				game.Tap("UI/DeckEditWindow/CancelButton/TextButton(Clone)");
 				Assert.True(game.RunUntilScreenShows(Popup + "Message \"This deck can't be saved.\""), game.Screen());
 				game.Tap(Popup + "Button2/TextButton(Clone)");
@@ -124,17 +123,26 @@ namespace Mirage.Tests
 				Assert.True(game.RunUntilScreenShows("\"Blessing\""), game.Screen());
 				game.Drag(CardPath(game.Screen(), "Blessing"), "UI/DeckEditWindow/DeckPanel");
 				Assert.True(game.RunUntilScreenShows("UI/DeckEditWindow/DeckPanel/CardAmount \"12 / 12\""), game.Screen());
+				DragOutOfDeck(game, "GEARS");
+				game.Drag(CardPath(game.Screen(), "Satyr"), "UI/DeckEditWindow/DeckPanel");
+				Assert.True(game.RunUntilScreenShows("UI/DeckEditWindow/DeckPanel/CardAmount \"12 / 12\""), game.Screen());
 				Rename(game, string.Empty);
 				Assert.Contains("UI/DeckEditWindow/NameField [input \"Starter\"]", game.Screen());
 				Rename(game, "Blessed");
 				game.Tap("UI/DeckEditWindow/CancelButton/TextButton(Clone)");
 				Assert.True(game.RunUntilScreenShows(MainMenu + "Deck/DeckButton(Clone) [button] \"Blessed\""), game.Screen());
 
+				game.Tap(MainMenu + "DeckSelectButton");
+				Assert.True(game.RunUntilScreenShows("UI/DeckManagementWindow/Decks/DeckButton#2 [button] \"Spare\""), game.Screen());
+				game.Tap("UI/DeckManagementWindow/Decks/DeckButton#2/RemoveButton");
+				Assert.True(game.RunUntil(() => !game.Screen().Contains("\"Spare\"")), game.Screen());
+
 				game.RestartGame();
 				Assert.True(game.RunUntilScreenShows(MainMenu + "Deck/DeckButton(Clone) [button] \"Blessed\""), game.Screen());
 				DeckTemplate deck = GameHarness.Service<IDeckManager>().GetAllDecks().Single();
 				Assert.Contains("s002", deck.CardIds);
-				Assert.DoesNotContain("u005", deck.CardIds);
+				Assert.Contains("u002", deck.CardIds);
+				Assert.DoesNotContain("s101", deck.CardIds);
 			}
 		}
 
@@ -511,6 +519,22 @@ namespace Mirage.Tests
 		{
 			return screen.Split('\n')
 				.Where(line => line.StartsWith(Collection + "Cards/") && line.Contains("/CardVisuals(Clone)/Name \""))
+				.Select(line => line.Substring(line.IndexOf('"')).Trim().Trim('"'))
+				.ToArray();
+		}
+
+		// Drags the deck card of that name out to the collection: the deck keeps every other card.
+		private static void DragOutOfDeck(GameHarness game, string name)
+		{
+			string[] others = DeckCardNames(game.Screen()).Where(n => n != name).ToArray();
+			game.Drag(ObjectPath(game.Screen(), "/Name \"" + name + "\""), "UI/DeckEditWindow/CollectionPanel/Cards");
+			Assert.True(game.RunUntil(() => DeckCardNames(game.Screen()).SequenceEqual(others)), game.Screen());
+		}
+
+		private static string[] DeckCardNames(string screen)
+		{
+			return screen.Split('\n')
+				.Where(line => line.StartsWith("UI/DeckEditWindow/DeckPanel/DeckCards/") && line.Contains("/Name \"") && !line.Contains("CardVisuals"))
 				.Select(line => line.Substring(line.IndexOf('"')).Trim().Trim('"'))
 				.ToArray();
 		}
