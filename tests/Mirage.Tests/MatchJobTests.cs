@@ -18,6 +18,7 @@ namespace Mirage.Tests
 	{
 		private const string Gameplay = "UI/GameplayWindow/";
 		private const string Popup = "UI/InfoPopupWindow/InfoPopup/InfoPopup(Clone)/";
+		private const string Menu = "UI/IngameMenuWindow/";
 		private const string Hand = Gameplay + "PlayerCards/Hand/HandAnchor/";
 
 		[Fact]
@@ -43,7 +44,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J25_EndingTheTurnPassesItToTheOpponentAndBack_ConcedingEndsTheGame()
+		public void J25_EndingTheTurnPassesItToTheOpponentAndBack_TheInGameMenuConcedesTheGame()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -59,10 +60,21 @@ namespace Mirage.Tests
 
 				game.Tap(Gameplay + "ConcedeButton/TextButton(Clone)");
 				Assert.True(game.RunUntilScreenShows(Popup + "Message \"Do you want to concede this match?\""), game.Screen());
+				game.Tap(Popup + "Window/PopupWindow(Clone)/CloseButton");
+
+				// The in-game menu: Cancel closes it, Concede ends the match.
+				game.Tap(Gameplay + "MenuButton");
+				Assert.True(game.RunUntilScreenShows(Menu + "CancelButton/TextButton(Clone) [button] \"Cancel\""), game.Screen());
+				game.Tap(Menu + "CancelButton/TextButton(Clone)");
+				Assert.True(game.RunUntil(() => !game.Screen().Contains(Menu) && !game.Screen().Contains(Popup)), game.Screen());
+				Assert.Contains(Gameplay + "DoneButton [button] \"End turn\"", game.Screen());
+				game.Tap(Gameplay + "MenuButton");
+				Assert.True(game.RunUntilScreenShows(Menu + "ConcedeButton/TextButton(Clone) [button] \"Concede\""), game.Screen());
 				bool ended = false;
 				gameService.GameResultQueue.AddResultListener<GameEnded>(r => ended = r.WinningPlayer == gameService.RemotePlayer);
-				game.Tap(Popup + "Button1/TextButton(Clone)");
+				game.Tap(Menu + "ConcedeButton/TextButton(Clone)");
 				Assert.True(game.RunUntil(() => ended), game.Screen());
+				Assert.True(game.RunUntilScreenShows("UI/RewardDisplayWindow/Defeat/Animation/DefeatAnimation(Clone)/Title \"Defeat\""), game.Screen());
 				Assert.True(game.RunUntil(() => !game.Screen().Contains(Gameplay)), game.Screen());
 			}
 		}
