@@ -178,6 +178,8 @@ namespace Mirage.Tests
 			DG.Tweening.DOTween.Clear();
 			// A new process knows no match models; a match left unfinished would otherwise lend its cards and players to the next.
 			Pelsara.Mirage.Client.ClientModel.ClearAll();
+			// Nor the ambient handlers of earlier games' music managers, which would start their own ambient in the next match.
+			Pelsara.Mirage.SceneManagement.EnvironmentLoader.onLoadedCallBack = null;
 			typeof(ServiceLocator).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			FieldInfo subscriptions = typeof(MessageTypeListenerRegistry).GetField("subscriptions", BindingFlags.Static | BindingFlags.NonPublic);
 			((System.Collections.IDictionary)subscriptions.GetValue(null)).Clear();
