@@ -37,6 +37,9 @@ namespace Mirage.GameServer
 		public string Id { get; private set; }
 		public bool Finished { get; private set; }
 
+		/// <summary>When the local player's turn runs out, or 0 while it isn't theirs.</summary>
+		public long LocalTurnEndsAt => Finished || activePlayerId != LocalId ? 0 : turnEndsAt;
+
 		private string LocalId => store.Uid;
 
 		public Match(PlayerStore store, string[] deck, string stageId)
@@ -146,6 +149,12 @@ namespace Mirage.GameServer
 			activePlayerId = CPU_ID;
 			turnEndsAt = PlayerStore.Now + store.TurnSeconds * 1000L;
 			return Reply(new JArray(Result("TurnEndedResult", "playerId", LocalId), Result("TurnStartedResult", "playerId", CPU_ID)));
+		}
+
+		/// <summary>A local turn whose time has run out ends as at End turn, with the CPU's turn after it: their two results, or null while the turn has time left.</summary>
+		public JObject[] EndTimedOutTurn()
+		{
+			return LocalTurnEndsAt == 0 || LocalTurnEndsAt > PlayerStore.Now ? null : new[] { EndTurn(), OpponentTurn() };
 		}
 
 		/// <summary>The CPU passes; at the start of the player's turn each of the player's units moves one row forward, or attacks the enemy base from the front row.</summary>

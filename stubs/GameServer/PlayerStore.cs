@@ -77,6 +77,10 @@ namespace Mirage.GameServer
 			{
 				Match = new Match(this, new string[0], null);
 				JsonConvert.PopulateObject(File.ReadAllText(matchFile), Match, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
+				if (Match.EndTimedOutTurn() != null && Match.Finished)
+				{
+					Match = null;
+				}
 			}
 		}
 

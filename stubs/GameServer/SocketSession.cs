@@ -25,6 +25,9 @@ namespace Mirage.GameServer
 		private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
 		private CancellationTokenSource matchmaking;
 
+		// The one player the server holds has one turn timer, set again after each message.
+		private static Timer turnTimer;
+
 		public static double MatchmakingSeconds { get; set; }
 
 		public SocketSession(PlayerStore store, WebSocket socket)
@@ -57,6 +60,7 @@ namespace Mirage.GameServer
 						{
 							Handle((int)frame["type"], frame["data"] as JObject ?? new JObject());
 							store.Save();
+							SetTurnTimer();
 						}
 					}
 				}
@@ -319,6 +323,7 @@ namespace Mirage.GameServer
 					{
 						StartMatch(deckId, null);
 						store.Save();
+						SetTurnTimer();
 					}
 				}
 			});
@@ -374,6 +379,38 @@ namespace Mirage.GameServer
 			if (match.Finished)
 			{
 				store.Match = null;
+			}
+		}
+
+		private void SetTurnTimer()
+		{
+			long endsAt = store.Match?.LocalTurnEndsAt ?? 0;
+			turnTimer?.Dispose();
+			turnTimer = endsAt == 0 ? null : new Timer(_ => EndTimedOutTurn(), null, Math.Max(0, endsAt - PlayerStore.Now), Timeout.Infinite);
+		}
+
+		// When the local turn's time runs out, the server ends it as at End turn and sends both results unasked.
+		private void EndTimedOutTurn()
+		{
+			lock (store.Sync)
+			{
+				Match match = store.Match;
+				JObject[] results = match?.EndTimedOutTurn();
+				if (results == null)
+				{
+					return;
+				}
+
+				foreach (JObject result in results)
+				{
+					Send(SocketReceiveMessageType.MATCH_RESULT, result);
+				}
+				if (match.Finished)
+				{
+					store.Match = null;
+				}
+				store.Save();
+				SetTurnTimer();
 			}
 		}
 

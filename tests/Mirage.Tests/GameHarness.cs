@@ -21,6 +21,7 @@ namespace Mirage.Tests
 		private readonly string dataPath = Path.Combine(Path.GetTempPath(), "mirage-game-" + Guid.NewGuid().ToString("N"));
 		private readonly string stateFolder = Path.Combine(Path.GetTempPath(), "mirage-state-" + Guid.NewGuid().ToString("N"));
 		private readonly int previousPort;
+		private readonly Action<JObject> changeSettings;
 
 		// The changes, if any, go to the server's settings (server.json) and its game config (Data/config.json).
 		public GameHarness(Action<JObject> changeSettings = null, Action<JObject> changeConfig = null)
@@ -29,6 +30,7 @@ namespace Mirage.Tests
 			ClearStatics();
 			Application.persistentDataPath = dataPath;
 			previousPort = Resources.Load<PangaeaSettings>(PangaeaSettings.RESOURCE_PATH).GetCurrentEnvironment().Port;
+			this.changeSettings = changeSettings;
 			Server = GameServerProcess.Start(0, changeSettings, changeConfig, stateFolder);
 			Program.UseServerPort(Server.Port);
 			Program.Boot();
@@ -117,10 +119,10 @@ namespace Mirage.Tests
 			Server.Dispose();
 		}
 
-		// A server again on the same port and state folder, as after a restart: it knows only what it keeps of the players.
+		// A server again on the same port, settings and state folder, as after a restart: it knows only what it keeps of the players.
 		public void RestartServer()
 		{
-			Server = GameServerProcess.Start(Server.Port, stateFolder: stateFolder);
+			Server = GameServerProcess.Start(Server.Port, changeSettings, stateFolder: stateFolder);
 		}
 
 		// Quits the game and starts it again on the same device against the same server, as a player reopening the app;

@@ -151,7 +151,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J4_AfterAPlayInTheFirstTurnTheLocalTurnStillRunsOut()
+		public void J4_AfterAPlayInTheFirstTurnTheLocalTurnStillRunsOut_TheServerThenEndsIt()
 		{
 			using (GameHarness game = new GameHarness(settings => settings["turnSeconds"] = 20))
 			{
@@ -163,6 +163,16 @@ namespace Mirage.Tests
 				Assert.InRange(GameHarness.Service<TimerService>().RemainingTurnTime.TotalSeconds, 2, 20);
 				HandVisualsController hand = UnityEngine.Object.FindObjectOfType<HandVisualsController>();
 				Assert.True(game.RunUntil(() => !hand.IsHandActive && game.Screen().Contains("UI/GameplayWindow/DoneButton [button, not interactable]")), game.Screen());
+				Assert.True(game.RunUntil(() => hand.IsHandActive && game.Screen().Contains("UI/GameplayWindow/LocalMana/Label \"4\"") && game.Screen().Contains("UI/GameplayWindow/DoneButton [button] \"End turn\"")), game.Screen());
+
+				// A turn that runs out while the server is down has ended when the match is continued.
+				DateTime deadline = DateTime.UtcNow + GameHarness.Service<TimerService>().RemainingTurnTime + TimeSpan.FromSeconds(2);
+				game.StopServer();
+				game.RunUntil(() => DateTime.UtcNow > deadline, 25f);
+				game.RestartGame(restartServer: true);
+				Assert.True(game.RunUntilScreenShows("Continue it?", 30f), game.Screen());
+				game.Tap("UI/InfoPopupWindow/InfoPopup/InfoPopup(Clone)/Button1/TextButton(Clone)");
+				Assert.True(game.RunUntil(() => game.Screen().Contains("UI/GameplayWindow/LocalMana/Label \"5\"") && game.Screen().Contains("UI/GameplayWindow/DoneButton [button] \"End turn\""), 30f), game.Screen());
 			}
 		}
 
