@@ -119,12 +119,15 @@ namespace Pelsara.Pangaea.Client
 			return text;
 		}
 
+		// As with the engine's web requests, the answer comes in a later frame, never within the call that sent it
+		// (SplashWindow keeps its login routine only once the call returns, and its failure handler stops it).
 		private static IEnumerator WaitForResponse<T>(Task<string> request, Promise<T> promise)
 		{
-			while (!request.IsCompleted)
+			do
 			{
 				yield return null;
 			}
+			while (!request.IsCompleted);
 
 			if (request.IsFaulted)
 			{
