@@ -112,18 +112,16 @@ namespace Pelsara.Framework.UserInterface
 
         public void Initialize()
         {
-            if (dynamicChildContent)
+            if (!dynamicChildContent)
             {
-                return;
+                onInitializeInterfaceImplementation = LoadInterfaceImplementations<IOnWindowInitialized>();
+                onShowInterfaceImplementation = LoadInterfaceImplementations<IOnWindowShow>();
+                onShownInterfaceImplementation = LoadInterfaceImplementations<IOnWindowShown>();
+                onHideInterfaceImplementation = LoadInterfaceImplementations<IOnWindowHide>();
+                onHiddenInterfaceImplementation = LoadInterfaceImplementations<IOnWindowHidden>();
+                onFocusInterfaceImplementation = LoadInterfaceImplementations<IOnWindowFocus>();
+                onUnfocusInterfaceImplementation = LoadInterfaceImplementations<IOnWindowUnfocus>();
             }
-            
-            onInitializeInterfaceImplementation = LoadInterfaceImplementations<IOnWindowInitialized>();
-            onShowInterfaceImplementation = LoadInterfaceImplementations<IOnWindowShow>();
-            onShownInterfaceImplementation = LoadInterfaceImplementations<IOnWindowShown>();
-            onHideInterfaceImplementation = LoadInterfaceImplementations<IOnWindowHide>();
-            onHiddenInterfaceImplementation = LoadInterfaceImplementations<IOnWindowHidden>();
-            onFocusInterfaceImplementation = LoadInterfaceImplementations<IOnWindowFocus>();
-            onUnfocusInterfaceImplementation = LoadInterfaceImplementations<IOnWindowUnfocus>();
 
             animationController = GetComponent<WidgetAnimationController>();
             SetCanvasSortOrder();
@@ -253,6 +251,8 @@ namespace Pelsara.Framework.UserInterface
             {
                 return;
             }
+
+            windowStateInternal = WindowStateInternal.Hiding;
 
             DispatchOnHideEvent();
             
