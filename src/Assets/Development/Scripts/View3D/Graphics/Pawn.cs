@@ -94,6 +94,7 @@ namespace Pelsara.Mirage.Graphics
             else
             {
                 yield return movementSequence.WaitForCompletion();
+                movementSequence = DOTween.Sequence();
             }
 
             if (playRunAnimation)
@@ -137,6 +138,7 @@ namespace Pelsara.Mirage.Graphics
             else
             {
                 yield return movementSequence.WaitForCompletion();
+                movementSequence = DOTween.Sequence();
             }
 
             Vector3 movement = (targetPosition - transform.position);
