@@ -11,6 +11,7 @@ using Pelsara.Mirage.GameActivities;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Multiplayer;
 using Pelsara.Mirage.UI.Visualizers;
+using Pelsara.Mirage.UI.Windows;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -115,6 +116,9 @@ namespace Mirage.Tests
 				Assert.True(game.RunUntilScreenShows("QuestWindow", 3f), game.Screen());
 				game.Tap("UI/QuestWindow/Quests/Quest/Active/CancelButton");
 				Assert.True(game.RunUntilScreenShows("Watch an ad to replace this quest?", 3f), game.Screen());
+				InfoPopupWindow.ShowMessage("Quests", "A popup asked for meanwhile waits");
+				game.RunUntil(() => false, 1f);
+				Assert.DoesNotContain("waits", game.Screen());
 				game.Tap("UI/InfoPopupWindow/InfoPopup/InfoPopup(Clone)/Button1/TextButton(Clone)");
 				Assert.True(game.RunUntil(() => Logged("[AdNetwork] showing rewarded video for quest-reroll"), 3f), "no ad shown");
 				Assert.True(Logged("Kongregate analytics: ad_start", "\"context_of_offer\":\"Quest Window\""));
@@ -122,6 +126,7 @@ namespace Mirage.Tests
 				Assert.True(Logged("Kongregate analytics: ad_end"));
 				Assert.Contains("UI/QuestWindow/Quests/Quest/Active/Title \"Champion\"", game.Screen());
 				Assert.Contains("UI/QuestWindow/Quests/Quest#2/Active/Title \"Card player\"", game.Screen());
+				Assert.True(game.RunUntilScreenShows("A popup asked for meanwhile waits"), game.Screen());
 			}
 		}
 

@@ -100,6 +100,7 @@ namespace Pelsara.Mirage.UI.Windows
 
             if (!isShowingData)
 			{
+				isShowingData = true;
 				Display(displayDataQueue.Dequeue());
 			}
 		}
