@@ -29,6 +29,8 @@ namespace UnityEngine
 		public float speed { get; set; }
 
 		public float time { get; set; }
+
+		public bool enabled { get; set; }
 	}
 
 	public class Animation : Behaviour
@@ -54,6 +56,10 @@ namespace UnityEngine
 		public bool Play()
 		{
 			return clip != null;
+		}
+
+		public void Sample()
+		{
 		}
 	}
 }

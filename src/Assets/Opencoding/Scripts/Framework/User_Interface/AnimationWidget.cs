@@ -53,7 +53,10 @@ namespace Pelsara.Framework.UserInterface
         private void SetHiddenState()
         {
             var animationState = animation[clip.name];
-            animationState.time = animationState.length;
+            animationState.time = 0f;
+            animationState.enabled = true;
+            animation.Sample();
+            animationState.enabled = false;
             InvokeOnCompleteCallback();
         }
 
