@@ -63,6 +63,7 @@ namespace Pelsara.Framework.UserInterface
 
         private void SetHiddenState()
         {
+            animator.SetBool(isShownAnimatorParameter, false);
             InvokeOnCompleteCallback();
         }
 
