@@ -38,14 +38,15 @@ namespace Pelsara.Framework.UserInterface
 
         public override void Show(Action onCompleteCallback)
         {
-            this.onCompleteCallback = onCompleteCallback;
             if (!inTransition)
             {
+                inTransition = true;
+                this.onCompleteCallback = onCompleteCallback;
                 StartShowAnimation();
             }
-            else
+            else if (onCompleteCallback != null)
             {
-                InvokeOnCompleteCallback();
+                onCompleteCallback.Invoke();
             }
         }
 
@@ -66,6 +67,11 @@ namespace Pelsara.Framework.UserInterface
         {
             Array.Sort(showAnimations);
             Array.Sort(hideAnimations);
+        }
+
+        protected virtual void OnDisable()
+        {
+            inTransition = false;
         }
 
         private IEnumerator OpenAllElements()
@@ -118,15 +124,16 @@ namespace Pelsara.Framework.UserInterface
         /// <inheritdoc />
         public override void Hide(bool instant, Action onCompleteCallback)
         {
-            this.onCompleteCallback = onCompleteCallback;
             if (!inTransition)
             {
+                inTransition = true;
+                this.onCompleteCallback = onCompleteCallback;
                 this.instant = instant;
                 StartHideAnimation();
             }
-            else
+            else if (onCompleteCallback != null)
             {
-                InvokeOnCompleteCallback();
+                onCompleteCallback.Invoke();
             }
         }
 
@@ -139,6 +146,10 @@ namespace Pelsara.Framework.UserInterface
             else if (gameObject.activeInHierarchy)
             {
                 StartCoroutine(HideAllElements());
+            }
+            else
+            {
+                InvokeOnCompleteCallback();
             }
         }
 
@@ -191,6 +202,7 @@ namespace Pelsara.Framework.UserInterface
 
         private void InvokeOnCompleteCallback()
         {
+            inTransition = false;
             if (onCompleteCallback != null)
             {
                 onCompleteCallback.Invoke();
