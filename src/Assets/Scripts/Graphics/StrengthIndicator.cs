@@ -88,7 +88,12 @@ namespace Pelsara.Mirage.Graphics
             minStrength = newValue;
 
             if (isActiveAndEnabled)
-                SetStrengthValue (currentStrength);
+            {
+                if (!spawned && currentStrength >= minStrength)
+                    Spawn ();
+                else if (spawned && currentStrength < minStrength)
+                    Despawn ();
+            }
         }
 
         public void SetStrengthValue(int newValue)
