@@ -54,7 +54,6 @@ namespace Pelsara.Mirage.Client.Tasks
                     break;
             }
             label.gameObject.SetActive(true);
-            label.color = startColor;
             label.transform.localPosition = startPosition;
             label.text = text;
             Animate();
@@ -67,7 +66,7 @@ namespace Pelsara.Mirage.Client.Tasks
             animationSequence.Append(label.transform.DOLocalMoveY(startPosition.y + popHeight, popTimeInSeconds));
             animationSequence.AppendInterval(popStayTimeInSeconds);
             animationSequence.Append(
-                DOTween.To(() => startColor, x => label.color = x, new Color(startColor.r, startColor.g, startColor.b, 0), fadeTimeInSeconds));
+                DOTween.To(() => label.color, x => label.color = x, new Color(label.color.r, label.color.g, label.color.b, 0), fadeTimeInSeconds));
 
             animationSequence.OnComplete(() => {
                 HidePopupText();
