@@ -59,22 +59,22 @@ namespace Pelsara.Mirage.UI.Scene.Feedforward
 
 		private bool IsForward(IntVector2 direction)
 		{
-			return direction == IntVector2.Forward ^ IsInversed();
+			return direction == (IsInversed() ? IntVector2.Back : IntVector2.Forward);
 		}
 
 		private bool IsBackward(IntVector2 direction)
 		{
-			return direction == IntVector2.Back ^ IsInversed();
+			return direction == (IsInversed() ? IntVector2.Forward : IntVector2.Back);
 		}
 
 		private bool IsLeft(IntVector2 direction)
 		{
-			return direction == IntVector2.Left ^ IsInversed();
+			return direction == (IsInversed() ? IntVector2.Right : IntVector2.Left);
 		}
 
 		private bool IsRight(IntVector2 direction)
 		{
-			return direction == IntVector2.Right ^ IsInversed();
+			return direction == (IsInversed() ? IntVector2.Left : IntVector2.Right);
 		}
 
 		private void VisualizeMovementStep(MovementStep step)
