@@ -38,6 +38,7 @@ namespace Pelsara.Mirage.UI.Widgets.Generic
 
 			if (eventData.dragging)
 			{
+				draggedObject = null;
 				DispatchOnItemDragExit(eventData);
 			}
 		}
