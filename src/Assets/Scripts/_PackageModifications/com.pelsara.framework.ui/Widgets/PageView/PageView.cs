@@ -92,6 +92,7 @@ namespace Pelsara.Mirage.UI.Widgets.Generic
 		public void Cleanup()
 		{
 			pageViewRenderer.CurrentPage.Hide();
+			pageViewRenderer.OnSelectedPageChanged -= UpdatePageTicks;
 			SimplePool.Despawn(pageViewRenderer.gameObject);
 			pageViewRenderer = null;
 		}
