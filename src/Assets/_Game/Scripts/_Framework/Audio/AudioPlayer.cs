@@ -58,7 +58,7 @@ namespace Pelsara.Framework.Audio
 					this.transform.position = sourceObject.transform.position;
 			}
 
-			this.defaultVolume = 1;
+			this.defaultVolume = context.Volume;
 			this.Volume = context.Volume;
 			this.source.pitch = Random.Range(context.PitchRangeMinMax.x, context.PitchRangeMinMax.y);
 			this.source.outputAudioMixerGroup = context.MixGroup;
