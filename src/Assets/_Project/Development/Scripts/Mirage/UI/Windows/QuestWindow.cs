@@ -123,6 +123,11 @@ namespace Pelsara.Mirage.UI.Windows
 					isRefreshing = false;
 				});
 
+				promise.Catch(_ =>
+				{
+					isRefreshing = false;
+				});
+
 				StatusWindow.Show(promise);
 			}
 		}
