@@ -138,6 +138,11 @@ namespace Pelsara.Mirage.Client.Results
                     affectedTiles.Add(displaySpawnTileResult);
                     affectedTileData.Add(abilityEffectData[r].affectedTileData);
                 }
+                else
+                {
+                    affectedTiles.Add(new Tile[0]);
+                    affectedTileData.Add(new TileEffectData[0]);
+                }
 
                 var spawnAmount = abilityEffectData[r].genericAmount;
                 genericAmount.Add(spawnAmount);
