@@ -27,6 +27,7 @@ namespace Pelsara.Mirage.Client.Tasks
         private Tween currentTween;
         private bool isEffectActive;
         private bool isReset;
+        private bool isResetPending;
 
         protected UnitVisuals unitVisuals;
         protected HeroVisuals heroVisuals;
@@ -73,12 +74,14 @@ namespace Pelsara.Mirage.Client.Tasks
             if (!HasVisuals() || !HasRelatedEffect())
                 return;
 
+            isResetPending = true;
             ResetEffect();
         }
         #endregion
 
         private void StartEffect()
         {
+            isResetPending = false;
             float angle = 0;
             if(unitVisuals != null)
                 angle = unitVisuals.Item.Controller == gameService.Reference.LocalPlayer ? 0f : 180f;
@@ -194,7 +197,7 @@ namespace Pelsara.Mirage.Client.Tasks
                 Routine.WaitForSeconds(visualDuration, () =>
                 {
                     isEffectActive = false;
-                    if (IsLooping)
+                    if (IsLooping && !isResetPending)
                     {
                         LoopEffect();
                     }
