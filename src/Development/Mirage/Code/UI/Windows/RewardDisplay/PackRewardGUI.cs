@@ -313,7 +313,11 @@ namespace Pelsara.Mirage.UI.Windows.RewardDisplay
 
             for (int i = 0; i < cachedCardVisuals.Length; i++)
             {
-                visualsManager.Reference.ReleaseCardVisuals(cachedCardVisuals[i]);
+                if (cachedCardVisuals[i] != null)
+                {
+                    visualsManager.Reference.ReleaseCardVisuals(cachedCardVisuals[i]);
+                    cachedCardVisuals[i] = null;
+                }
             }
 
             for (int i = 0; i < animationHolders.Length; i++)
