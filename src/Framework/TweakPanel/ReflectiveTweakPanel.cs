@@ -291,6 +291,10 @@ namespace Pelsara.Framework.TweakPanel
 				{
 					savedValues[key] = boolValue;
 				}
+				else
+				{
+					savedValues[key] = valueString;
+				}
 			}
 
 			valuesLoaded.Clear();
@@ -477,6 +481,7 @@ namespace Pelsara.Framework.TweakPanel
 		{
 			GameObject uiElement = Instantiate(actionButtonPrototype);
 			uiElement.GetComponentInChildren<Text>().text = name.GetHumanReadableText();
+			uiElement.GetComponentInChildren<Button>().onClick.AddListener(this.SavePanelValues);
 			uiElement.GetComponentInChildren<Button>().onClick.AddListener(callback);
 
 			// destroy panel in case the action changes values in the panel
@@ -681,7 +686,7 @@ namespace Pelsara.Framework.TweakPanel
 
 				Array values = Enum.GetValues(field.FieldType);
 
-				element.value = Array.IndexOf(values, valueToInit);
+				element.value = Array.IndexOf(values, valueToInit is string ? Enum.Parse(field.FieldType, (string)valueToInit) : valueToInit);
 
 				saveAction = delegate ()
 				{
