@@ -122,7 +122,9 @@ namespace Pelsara.Mirage.UI.Windows.RewardDisplay
 
 			for (int i = 0; i < this.cachedCardVisuals.Length; i++)
 			{
+				if (this.cachedCardVisuals[i] == null) continue;
 				visualsManager.Reference.ReleaseCardVisuals(this.cachedCardVisuals[i]);
+				this.cachedCardVisuals[i] = null;
 			}
 
 			for (int i = 0; i < animationHolders.Length; i++)
