@@ -24,7 +24,7 @@ namespace Pelsara.Mirage.UI
         void Update()
         {
             timeSpan -= new TimeSpan(0, 0, 0, 0, Mathf.RoundToInt(Time.deltaTime * 1000f));
-            timerText.text = string.Format("{0}:{1}:{2}", timeSpan.Hours.ToString("D2"), timeSpan.Minutes.ToString("D2"),
+            timerText.text = string.Format("{0}:{1}:{2}", ((int)timeSpan.TotalHours).ToString("D2"), timeSpan.Minutes.ToString("D2"),
                                            timeSpan.Seconds.ToString("D2"));
             if (timeSpan.Seconds < 0)
                 gameObject.SetActive(false);
