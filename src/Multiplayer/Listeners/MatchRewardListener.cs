@@ -84,10 +84,12 @@ namespace Pelsara.Mirage.Multiplayer
         private Dictionary<string, DataUpdate> resourceChanges;
         private Dictionary<string, DataUpdate> cardChanges;
         private List<Rewards.Reward> rewards;
+        private List<ChestData> chestData;
 
         public UserDataUpdate(DataUpdate trophyChange, UserLevelData userLevelData, Dictionary<string, DataUpdate> resourceChanges, Dictionary<string, DataUpdate> cardChanges, List<ChestData> chestData)
         {
             this.trophyChange = trophyChange;
+            this.chestData = chestData;
             this.userLevel = userLevelData;
             this.resourceChanges = resourceChanges;
             this.cardChanges = cardChanges;
@@ -131,7 +133,6 @@ namespace Pelsara.Mirage.Multiplayer
                                 {
                                     thisChest.Content[cardId] = 0;
                                 }
-                                chestCards[cardId]++;
                                 thisChest.Content[cardId]++;
                             }
                         }
@@ -230,7 +231,7 @@ namespace Pelsara.Mirage.Multiplayer
             {
                 cardChanges[cardPair.Key] = cardPair.Value.Copy();
             }
-            return new UserDataUpdate(trophyChangeCopy, userLevel, resourceChanges, cardChanges, null);
+            return new UserDataUpdate(trophyChangeCopy, userLevel, resourceChanges, cardChanges, chestData);
         }
 
         /// <summary>
