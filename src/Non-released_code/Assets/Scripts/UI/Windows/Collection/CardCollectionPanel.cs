@@ -439,7 +439,7 @@ namespace Pelsara.Mirage.UI.Windows.Collection
 		public void ApplyFilter(params Filter[] filters)
 		{
 			this.filters = filters;
-			SoftDisplay();
+			Display();
 		}
 
 		private void OnCardDisplayCreated(T collectionVisualizer)
