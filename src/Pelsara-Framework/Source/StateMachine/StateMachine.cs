@@ -69,10 +69,17 @@ namespace Pelsara.Mirage.StateMachine
 
 		private void SetInitialState()
 		{
+			if(currentState != null)
+			{
+				currentState.Exit();
+				currentState.IsCurrentState = false;
+			}
+
 			var state = GetState<TState>(InitialState);
 			previousState = state;
 			currentState = state;
 			currentState.Enter ();
+			currentState.IsCurrentState = true;
 		}
 		
 		public T GetState<T>() where T : TState
