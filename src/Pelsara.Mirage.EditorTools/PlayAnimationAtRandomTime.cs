@@ -14,7 +14,7 @@ namespace Pelsara.Mirage.EditorTools
 
         float defaultSpeed = -1.0f;
 
-        void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
         {
             if (defaultSpeed == -1f)
             {

@@ -140,5 +140,8 @@ namespace UnityEngine
 
 	public class StateMachineBehaviour : ScriptableObject
 	{
+		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+		}
 	}
 }
