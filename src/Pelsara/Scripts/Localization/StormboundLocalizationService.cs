@@ -165,7 +165,7 @@ namespace Pelsara.Framework.Localization
 
             if (!string.IsNullOrEmpty(request.error))
             {
-                OnLoadComplete(defaultLanguage);
+                OnLoadComplete(language);
             }
             else
             {
