@@ -81,8 +81,8 @@ namespace Pelsara.Mirage.UI.Visualizers
 
         protected override void OnReset()
         {
-            while(visualsParent.childCount > 0) {
-                Destroy(visualsParent.GetChild(0).gameObject);
+            for (int i = visualsParent.childCount - 1; i >= 0; i--) {
+                Destroy(visualsParent.GetChild(i).gameObject);
             }
         }
     }
