@@ -19,9 +19,13 @@ namespace Pelsara.Mirage.UI.Visualizers
         [SerializeField]
         private Text costText;
 
+        private float? baseHeight;
+
         protected override void OnDisplay()
         {
-            barImage.rectTransform.sizeDelta = new Vector2(barImage.rectTransform.sizeDelta.x, barImage.rectTransform.sizeDelta.y * Item.size);
+            if (!baseHeight.HasValue)
+                baseHeight = barImage.rectTransform.sizeDelta.y;
+            barImage.rectTransform.sizeDelta = new Vector2(barImage.rectTransform.sizeDelta.x, baseHeight.Value * Item.size);
             amountText.text = Item.amount.ToString();
             costText.text = Item.cost.ToString();
         }
