@@ -42,7 +42,18 @@ namespace Pelsara.Mirage.Data
                 return defaultValue;
             }
 
-            var result = (new List<object> { target }).OfType<TData>().FirstOrDefault();
+            if (!(target is TData) && target is System.IConvertible)
+            {
+                try
+                {
+                    return (TData)System.Convert.ChangeType(target, typeof(TData), System.Globalization.CultureInfo.InvariantCulture);
+                }
+                catch (System.Exception)
+                {
+                }
+            }
+
+            var result = (new List<object> { target }).OfType<TData>().DefaultIfEmpty(defaultValue).First();
             return result;
         }
     }
