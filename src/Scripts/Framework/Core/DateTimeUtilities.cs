@@ -17,7 +17,8 @@ namespace System
 
     public static ulong ToUnixTimestamp(this DateTime time)
     {
-      TimeSpan span = time - new DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime();
+      DateTime utc = time.Kind == DateTimeKind.Local ? time.ToUniversalTime() : time;
+      TimeSpan span = utc - new DateTime(1970, 1, 1, 0, 0, 0, 0);
       return (ulong)(span.TotalMilliseconds);
     }
   }
