@@ -38,5 +38,23 @@ namespace UnityEngine
 		{
 			globals[name] = value;
 		}
+
+		public static float GetGlobalFloat(string name)
+		{
+			object value;
+			return globals.TryGetValue(name, out value) && value is float ? (float)value : 0f;
+		}
+
+		public static Color GetGlobalColor(string name)
+		{
+			object value;
+			return globals.TryGetValue(name, out value) && value is Color ? (Color)value : default(Color);
+		}
+
+		public static Texture GetGlobalTexture(string name)
+		{
+			object value;
+			return globals.TryGetValue(name, out value) ? value as Texture : null;
+		}
 	}
 }

@@ -60,13 +60,13 @@ namespace Pelsara.Framework.UserInterface
 
         protected override void SaveSettings()
         {
-            this.prevFogStart = material.GetFloat("_FOG_START");
-            this.prevFogEnd = material.GetFloat("_FOG_END");
-            this.prevAoColor = material.GetColor("_AO_COLOR");
-            this.prevUnitLightColor = material.GetColor("_UNIT_LIGHT_COLOR");
-            this.prevNoiseColor = material.GetColor("_NOISE_COLOR");
-            this.prevAminNoise = (Texture2D)material.GetTexture("_NOISE_TEXTURE");
-            this.prevFogTexture = (Texture2D)material.GetTexture("_FOG_TEXTURE");
+            this.prevFogStart = Shader.GetGlobalFloat("_FOG_START");
+            this.prevFogEnd = Shader.GetGlobalFloat("_FOG_END");
+            this.prevAoColor = Shader.GetGlobalColor("_AO_COLOR");
+            this.prevUnitLightColor = Shader.GetGlobalColor("_UNIT_LIGHT_COLOR");
+            this.prevNoiseColor = Shader.GetGlobalColor("_NOISE_COLOR");
+            this.prevAminNoise = Shader.GetGlobalTexture("_NOISE_TEXTURE") as Texture2D;
+            this.prevFogTexture = Shader.GetGlobalTexture("_FOG_TEXTURE") as Texture2D;
             this.prevAmbientColor = RenderSettings.ambientLight;
             this.prevFogColor = RenderSettings.fogColor;
         }
