@@ -83,6 +83,11 @@ namespace Pelsara.Mirage.Gameplay
             break;
         }
 
+        if (result == 0 && i < sortedOn.Length - 1)
+        {
+          continue;
+        }
+
         if (result == 0)
         {
           result = c1.CardName.CompareTo(c2.CardName);
