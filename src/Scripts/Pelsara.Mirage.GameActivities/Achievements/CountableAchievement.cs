@@ -19,7 +19,7 @@ namespace Pelsara.Mirage.GameActivities
 
             if (data.Count == 0 && data.percentCompleted > 0)
             {
-                int value = (int) (targetValue/data.percentCompleted);
+                int value = (int) (targetValue*data.percentCompleted);
                 if (value > data.Count)
                     data.Count = value;
             }
