@@ -170,6 +170,11 @@ namespace Pelsara.Framework.Localization.UI
 
 		private void OnDestroy()
 		{
+			if (updatingContinuously)
+			{
+				updateContinuouslyRoutine.Stop();
+				updatingContinuously = false;
+			}
 			if (localizationService.CachedReference != null)
 			{
 			    localizationService.CachedReference.OnLanguageChangeEvent -= LocalizeText;
