@@ -35,6 +35,7 @@ namespace Mirage.Tests
 				Assert.Equal(gameService.LocalPlayer, gameService.ActivePlayer);
 				Assert.Equal(4, gameService.LocalPlayer.Hand.Count);
 				Assert.Equal(4, screen.Split('\n').Count(l => l.StartsWith(Hand + "CardVisuals(Clone)") && l.Contains("/Name ")));
+				Assert.All(HandCards(), v => Assert.Equal(Color.white, v.transform.Find("Art").GetComponent<UnityEngine.UI.Image>().color));
 				Assert.Contains(Gameplay + "LocalMana/Label \"3\"", screen);
 				Assert.Contains("Board/LocalBase/Offset/Label \"10\"", screen);
 				Assert.Contains("Board/RemoteBase/Offset/Label \"10\"", screen);

@@ -21,7 +21,7 @@ namespace Pelsara.Mirage.UI.CardVisualization
 			LoadArt();
 			if (Item == null) return;
 			
-			cardArtImage.color = cardVisuals.AvailableGraphics ? Color.black : unavailableColor;
+			cardArtImage.color = cardVisuals.AvailableGraphics ? Color.white : unavailableColor;
 		}
 
 		protected override void OnDisplay()
