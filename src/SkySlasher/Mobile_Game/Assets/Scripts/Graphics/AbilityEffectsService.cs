@@ -65,6 +65,8 @@ namespace Pelsara.Mirage.Graphics
         private void OnDestroy()
         {
             ServiceLocator.Instance.Remove<AbilityEffectsService>();
+            gameService.Reference.OnGameInitializedEvent -= OnGameInitialized;
+            gameService.Reference.GameResultQueue.RemoveResultListener<GenericAbilityEffectResult>(OnAbilityActivated);
         }
 
         public Vector3 GetPlayerBasePosition(PlayerType playerType)
