@@ -181,6 +181,9 @@ namespace Pelsara.Mirage.Quest
                     resetTime = q.ResetTime;
                 }
 
+                if(!questInfo.ContainsKey(q.QuestId))
+                    continue;
+
                 var qdata = new QuestData(questInfo[q.QuestId], new QuestUserData());
                 qdata.Progress      = q.QuestProgress;
                 qdata.CanCancel     = q.CanCancel;
