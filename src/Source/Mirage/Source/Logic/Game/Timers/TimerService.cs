@@ -87,6 +87,11 @@ namespace Pelsara.Mirage.Timers
 			Debug.Log("<color=#ff0000>TIMER ROUTINE STOPPED</color>");
 			turnTimerUpdateRoutine.Stop ();
 			turnTimerUpdateRoutine = null;
+			if(turnTimeEndingRoutine != null)
+			{
+				turnTimeEndingRoutine.Stop();
+				turnTimeEndingRoutine = null;
+			}
 			TurnTimerUpdated = null;
 			turnExpirationTime = default(DateTime);
 		}
