@@ -42,6 +42,12 @@ namespace Pelsara.Mirage.UI.Gameplay
 			gameService.Reference.OnGameTerminatedEvent += OnGameTerminated;
 		}
 
+		private void OnDestroy()
+		{
+			gameService.Reference.OnGameInitializedEvent -= OnGameInitialized;
+			gameService.Reference.OnGameTerminatedEvent -= OnGameTerminated;
+		}
+
 		private void OnGameInitialized()
 		{
 			GameResultQueue queue = gameService.Reference.GameResultQueue;

@@ -59,6 +59,11 @@ namespace Pelsara.Mirage.UI.Windows
 
             gameService.Reference.OnGameInitializedEvent += OnGameInitialized;
         }
+
+        private void OnDestroy()
+        {
+            gameService.Reference.OnGameInitializedEvent -= OnGameInitialized;
+        }
         private void OnGameInitialized()
         {
             Screen.sleepTimeout = SleepTimeout.NeverSleep;

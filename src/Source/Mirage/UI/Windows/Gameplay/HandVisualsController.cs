@@ -79,6 +79,12 @@ namespace Pelsara.Mirage.UI.Windows.Gameplay
             this.handPosition = this.handAnchor.transform.localPosition;
         }
 
+        private void OnDestroy()
+        {
+            this.gameService.Reference.OnGameInitializedEvent -= this.OnGameInitialized;
+            this.gameService.Reference.OnGameTerminatedEvent -= this.OnGameTerminated;
+        }
+
         private void OnGameInitialized()
         {
             this.gameService.Reference.OnLocalPlayerEndTurnEvent += this.OnLocalPlayerEndTurn;

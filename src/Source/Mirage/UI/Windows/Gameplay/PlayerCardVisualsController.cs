@@ -76,6 +76,7 @@ namespace Pelsara.Mirage.UI.Windows.Gameplay
 
         private void OnDestroy()
         {
+            this.gameService.Reference.OnGameInitializedEvent -= this.OnGameInitialized;
             ServiceLocator.Instance.Remove<PlayerCardVisualsController>();
         }
     }

@@ -28,6 +28,12 @@ namespace Pelsara.Mirage.UI.Windows.Gameplay
             this.gameService.Reference.OnGameTerminatedEvent += this.OnGameTerminated;
         }
 
+        private void OnDestroy()
+        {
+            this.gameService.Reference.OnGameInitializedEvent -= this.OnGameInitialized;
+            this.gameService.Reference.OnGameTerminatedEvent -= this.OnGameTerminated;
+        }
+
         protected virtual void OnGameInitialized()
         {
             this.resultQueue = this.gameService.Reference.GameResultQueue;

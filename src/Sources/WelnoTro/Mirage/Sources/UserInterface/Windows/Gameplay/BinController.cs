@@ -107,6 +107,12 @@ namespace Pelsara.Mirage.UI.Windows.Gameplay
 			dropboxRectTransform = dropbox.GetComponent<RectTransform>();
 			originalDropboxWidth = dropboxRectTransform.sizeDelta.x;
 		}
+
+		private void OnDestroy()
+		{
+			gameService.Reference.OnGameInitializedEvent -= OnGameInitialized;
+			gameService.Reference.OnGameTerminatedEvent -= OnGameTerminated;
+		}
 		
 		private void OnGameInitialized()
 		{

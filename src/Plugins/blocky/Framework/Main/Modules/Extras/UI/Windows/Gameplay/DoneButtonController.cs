@@ -81,6 +81,12 @@ namespace Pelsara.Mirage.UI.Windows.Gameplay
 			gameService.Reference.OnGameTerminatedEvent += OnGameTerminated;
 			button.onClick.AddListener(OnButtonClick);
 		}
+
+		private void OnDestroy()
+		{
+			gameService.Reference.OnGameInitializedEvent -= OnGameInitialized;
+			gameService.Reference.OnGameTerminatedEvent -= OnGameTerminated;
+		}
 		
 		private void OnGameInitialized()
 		{
