@@ -81,6 +81,7 @@ namespace Pelsara.Mirage.UI.Windows
             var deckManagerWindow = window.Reference.GetWindow<DeckEditWindow>();
             deckManagerWindow.selectedDeck = deckTemplate;
             deckManagerWindow.cardIdsForChangeCheck = new List<string>(deckTemplate.CardIds);
+            deckManagerWindow.oldDeckName = string.Empty;
             deckManagerWindow.Open();
         }
 
@@ -136,6 +137,7 @@ namespace Pelsara.Mirage.UI.Windows
 
                 selectedDeck = deckManager.Reference.GetDeck(deckId);
                 cardIdsForChangeCheck = new List<string>(selectedDeck.CardIds);
+                oldDeckName = string.Empty;
             }
 
             nameField.text = selectedDeck.Name;
