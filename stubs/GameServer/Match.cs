@@ -242,13 +242,13 @@ namespace Mirage.GameServer
 			return id == null ? null : store.Config["game"]["campaign"]["stages"].Children<JObject>().FirstOrDefault(s => (string)s["id"] == id);
 		}
 
-		/// <summary>A won stage is completed, and the stage after it in its group, if locked, becomes available.</summary>
+		/// <summary>A won stage is completed, and the stage after it in the campaign (the next group's first after a group's last), if locked, becomes available.</summary>
 		private void CompleteStage(JObject stage)
 		{
 			JObject progress = (JObject)store.Player["campaign"];
 			progress[(string)stage["id"]] = (int)Progress.Completed;
 
-			JObject next = stage.Parent.Children<JObject>().SkipWhile(s => s != stage).Skip(1).FirstOrDefault(s => (string)s["group"] == (string)stage["group"]);
+			JObject next = stage.Parent.Children<JObject>().SkipWhile(s => s != stage).Skip(1).FirstOrDefault();
 			if (next != null && ((int?)progress[(string)next["id"]] ?? (int)Progress.Locked) == (int)Progress.Locked)
 			{
 				progress[(string)next["id"]] = (int)Progress.Available;

@@ -143,7 +143,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void CompletingAStageUnlocksTheNextOnceAndSwitchesToTheRepeatReward()
+		public void CompletingAStageUnlocksTheNextOnceAndSwitchesToTheRepeatReward_AGroupsLastStageCompletesTheGroupAndUnlocksTheNextGroup()
 		{
 			CampaignService campaign = services.AddComponent<CampaignService>();
 			int completed = 0;
@@ -152,10 +152,10 @@ namespace Mirage.Tests
 			{
 				CampaignConfig = new CampaignConfigData
 				{
-					groups = new[] { new CampaignGroupData { id = "north" } },
-					stages = new[] { Stage("north-1"), Stage("north-2") }
+					groups = new[] { new CampaignGroupData { id = "north" }, new CampaignGroupData { id = "south" } },
+					stages = new[] { Stage("north-1"), Stage("north-2"), Stage("south-1", "south") }
 				},
-				UserCampaign = new Dictionary<string, int> { { "north-1", (int)Progress.Available }, { "north-2", (int)Progress.Locked } }
+				UserCampaign = new Dictionary<string, int> { { "north-1", (int)Progress.Available }, { "north-2", (int)Progress.Locked }, { "south-1", (int)Progress.Locked } }
 			});
 			Assert.Equal(Progress.Locked, campaign.SelectedGroup.Progress);
 
@@ -168,6 +168,15 @@ namespace Mirage.Tests
 			Assert.Equal(Progress.Completed, first.Progress);
 			Assert.Equal(Progress.Available, campaign.GetStageByID("north-2").Progress);
 			Assert.Same(first.RepeatReward, first.Reward);
+
+			campaign.SelectStage("north-2");
+			campaign.CompleteSelectedStage();
+			Assert.Equal(Progress.Completed, campaign.GetGroupByID("north").Progress);
+			Assert.Equal(Progress.Available, campaign.GetStageByID("south-1").Progress);
+			campaign.SelectGroup("south");
+			campaign.SelectStage("south-1");
+			campaign.CompleteSelectedStage();
+			Assert.Equal(Progress.Completed, campaign.GetGroupByID("south").Progress);
 		}
 
 		[Fact]
@@ -203,9 +212,9 @@ namespace Mirage.Tests
 			return new QuestConfigData { id = id, amount = amount, type = QuestType.DAILY };
 		}
 
-		private static CampaignStageData Stage(string id)
+		private static CampaignStageData Stage(string id, string group = "north")
 		{
-			return new CampaignStageData { id = id, group = "north", rewardsFirstTime = new RewardConfigData(), rewardsRepeat = new RewardConfigData() };
+			return new CampaignStageData { id = id, group = group, rewardsFirstTime = new RewardConfigData(), rewardsRepeat = new RewardConfigData() };
 		}
 	}
 }

@@ -117,9 +117,10 @@ namespace Pelsara.Mirage.Campaign
             {
                 int groupIndex = groups.IndexOf(selectedGroup);
                 int nextGroupIndex = groupIndex + 1;
-                if (nextGroupIndex < groups.Count)
+                selectedGroup.Progress = Progress.Completed;
+                if (nextGroupIndex < groups.Count && groups[nextGroupIndex].Stages.Count > 0)
                 {
-                    selectedGroup.Progress = Progress.Completed;
+                    groups[nextGroupIndex].Stages[0].Progress = Progress.Available;
                 }
             }
 			OnStageCompletedEvent.Dispatch();
