@@ -47,7 +47,7 @@ namespace Pelsara.Mirage.UI.Windows
                 OnSelectDeckButtonClick();
             }
             
-            transform.DOLocalMove(transform.position + (Vector3.up * -15f), .5f).From().SetEase(Ease.OutBack);
+            transform.DOLocalMove(transform.localPosition + (Vector3.up * -15f), .5f).From().SetEase(Ease.OutBack);
             canvasGroup.DOFade(0f, .3f).From();
         }
 
