@@ -9,7 +9,7 @@ using Pelsara.Mirage.Multiplayer.Socket;
 
 namespace Pelsara.Mirage.UI.Windows
 {
-    public class ΝetworkStatusWindow : MonoBehaviour, IOnGameSceneStart
+    public class NetworkStatusWindow : MonoBehaviour, IOnGameSceneStart
     {
         [SerializeField] private GameObject connected;
         [SerializeField] private GameObject disconnected;
