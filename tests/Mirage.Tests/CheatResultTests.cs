@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Mirage.Tests
 {
-	// J27: every result kind and every card ability effect, sent back by the stand-in server's cheat message, plays to the end.
+	// Every result kind and every card ability effect, sent back by the stand-in server's cheat message, plays to the end.
 	public class CheatResultTests
 	{
 		private const string Gameplay = "UI/GameplayWindow/";
@@ -124,7 +124,7 @@ namespace Mirage.Tests
 		};
 
 		[Fact]
-		public void J27_EveryResultKindAndEveryAbilityEffectSentAsACheatPlaysToTheEndWithoutAnException()
+		public void EveryResultKindAndEveryAbilityEffectSentAsACheatPlaysToTheEndWithoutAnException()
 		{
 			using (GameHarness game = new GameHarness())
 			{

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Mirage.Tests
 {
-	// J22–J29: a casual match against the stand-in server's CPU, driven through the gameplay window.
+	// A casual match against the stand-in server's CPU, driven through the gameplay window.
 	public class MatchJobTests
 	{
 		private const string Gameplay = "UI/GameplayWindow/";
@@ -22,7 +22,7 @@ namespace Mirage.Tests
 		private const string Hand = Gameplay + "PlayerCards/Hand/HandAnchor/";
 
 		[Fact]
-		public void J22_AMatchStartsWithTheBoardTheHandAndTheBases()
+		public void AMatchStartsWithTheBoardTheHandAndTheBases()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -45,7 +45,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J25_EndingTheTurnPassesItToTheOpponentAndBack_TheInGameMenuConcedesTheGame()
+		public void EndingTheTurnPassesItToTheOpponentAndBack_TheInGameMenuConcedesTheGame()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -81,7 +81,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J28_AtTheEndOfTheMatchTheRewardsShowAndTheMenuComesBack()
+		public void AtTheEndOfTheMatchTheRewardsShowAndTheMenuComesBack()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -105,7 +105,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J23_ACardDroppedOnATileSpawnsItsUnit_OnATakenTileOrCostingTooMuchItReturnsToTheHand()
+		public void ACardDroppedOnATileSpawnsItsUnit_OnATakenTileOrCostingTooMuchItReturnsToTheHand()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -147,7 +147,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J29_TappingAUnitOnTheBoardShowsItsCardUntilTappedAway()
+		public void TappingAUnitOnTheBoardShowsItsCardUntilTappedAway()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -176,7 +176,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J26_AfterARestartTheMatchInProgressCanBeContinuedOrConceded()
+		public void AfterARestartTheMatchInProgressCanBeContinuedOrConceded()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -201,7 +201,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J27_TheServersResultsChangeTheUnitsStrengthAndFreezeIt()
+		public void TheServersResultsChangeTheUnitsStrengthAndFreezeIt()
 		{
 			string results = "[{\"type\":\"TileObjectStrengthChangedResult\",\"values\":{\"tileObjectId\":\"$unit\",\"strength\":7}},{\"type\":\"TileObjectFrozeResult\",\"values\":{\"tileObjectId\":\"$unit\"}}]";
 			using (GameHarness game = new GameHarness(settings => settings["playResults"] = JArray.Parse(results)))
@@ -219,7 +219,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J24_ACardDroppedInTheBinIsRecycledAndANewOneDrawn()
+		public void ACardDroppedInTheBinIsRecycledAndANewOneDrawn()
 		{
 			using (GameHarness game = new GameHarness())
 			{

@@ -20,7 +20,7 @@ using Xunit;
 
 namespace Mirage.Tests
 {
-	// J6–J21: each screen driven from the main menu with taps and drags on the real windows, against the stand-in server.
+	// Each screen driven from the main menu with taps and drags on the real windows, against the stand-in server.
 	public class ScreenJobTests
 	{
 		private const string MainMenu = "UI/MainMenuWindow/";
@@ -34,7 +34,7 @@ namespace Mirage.Tests
 		private const string Feedback = "UI/FeedbackWindow/";
 
 		[Fact]
-		public void J6_TheMainMenuShowsThePlayersDataAndOpensTheScreens()
+		public void TheMainMenuShowsThePlayersDataAndOpensTheScreens()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -54,7 +54,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J7_TheCollectionFiltersByKingdomSortsAndPages()
+		public void TheCollectionFiltersByKingdomSortsAndPages()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -76,7 +76,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J8_UpgradingACardSpendsGoldAndRaisesItsLevel_WithoutCopiesItAsksForMore()
+		public void UpgradingACardSpendsGoldAndRaisesItsLevel_WithoutCopiesItAsksForMore()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -107,7 +107,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J9_AnEditedDeckIsSavedToTheServerAndComesBack_AnIncompleteDeckOrEmptyNameIsRefused_ADeckIsDeleted()
+		public void AnEditedDeckIsSavedToTheServerAndComesBack_AnIncompleteDeckOrEmptyNameIsRefused_ADeckIsDeleted()
 		{
 			using (GameHarness game = new GameHarness(PlayerWith(player => ((JArray)player["decks"]).Add(new JObject { ["deckId"] = "deck-2", ["name"] = "Spare", ["kingdom"] = 1, ["cards"] = player["decks"][0]["cards"] }))))
 			{
@@ -147,7 +147,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J10_J19_AStageWonFromTheCampaignScreenUnlocksTheNextOnTheServer_BackInTheMenuTheGameAsksForARatingInTheStore()
+		public void AStageWonFromTheCampaignScreenUnlocksTheNextOnTheServer_BackInTheMenuTheGameAsksForARatingInTheStore()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -184,7 +184,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J10_J21_ANewPlayersFirstStageShowsItsTutorialStepAfterStep_ItsWinCompletesItAndUnlocksTheNext()
+		public void ANewPlayersFirstStageShowsItsTutorialStepAfterStep_ItsWinCompletesItAndUnlocksTheNext()
 		{
 			using (GameHarness game = new GameHarness(PlayerWith(player => player["campaign"] = JObject.Parse("{\"stage-1\": 1, \"stage-2\": 0, \"stage-3\": 0, \"stage-4\": 0}"))))
 			{
@@ -223,7 +223,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J11_MatchmakingSearchesWithTheChosenDeckAndCancelReturnsToTheMenu()
+		public void MatchmakingSearchesWithTheChosenDeckAndCancelReturnsToTheMenu()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -244,7 +244,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J12_TrialsUnlockWithGoldAndStartMatchmaking()
+		public void TrialsUnlockWithGoldAndStartMatchmaking()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -263,7 +263,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J12_WithTooLittleGoldTrialsStayLocked()
+		public void WithTooLittleGoldTrialsStayLocked()
 		{
 			using (GameHarness game = new GameHarness(PlayerWith(player => player["resources"]["soft"] = 99)))
 			{
@@ -279,7 +279,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J13_ShopOffersAndPacksAreBoughtWithGoldAndShowTheirCards_WithoutGoldItRefuses()
+		public void ShopOffersAndPacksAreBoughtWithGoldAndShowTheirCards_WithoutGoldItRefuses()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -325,7 +325,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J14_AnUnpaidStorePurchaseFailsAndGivesNothing()
+		public void AnUnpaidStorePurchaseFailsAndGivesNothing()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -354,7 +354,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J15_J16_ACompletedQuestIsClaimedAndItsRewardShownThenTheQuestsAgain_AnUnfinishedOneCannotBe()
+		public void ACompletedQuestIsClaimedAndItsRewardShownThenTheQuestsAgain_AnUnfinishedOneCannotBe()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -375,7 +375,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J17_TheRankRewardsLadderListsEveryRanksReward()
+		public void TheRankRewardsLadderListsEveryRanksReward()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -396,7 +396,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J18_OptionsSwitchSoundAndLanguageAndKeepThem()
+		public void OptionsSwitchSoundAndLanguageAndKeepThem()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -419,7 +419,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J20_PopupsShowTheirMessageAndButtons_TheBusyWindowCoversAWait()
+		public void PopupsShowTheirMessageAndButtons_TheBusyWindowCoversAWait()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -443,7 +443,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J21_AWindowsTutorialShowsItsStepsOnceAndTapsContinue()
+		public void AWindowsTutorialShowsItsStepsOnceAndTapsContinue()
 		{
 			using (GameHarness game = new GameHarness())
 			{

@@ -36,11 +36,11 @@ using Xunit;
 
 namespace Mirage.Tests
 {
-	// J1–J5: the first commit's code run as the start runs it, against the stand-in server.
+	// The first commit's code run as the start runs it, against the stand-in server.
 	public class StartJobTests
 	{
 		[Fact]
-		public void J1_BootRegistersTheRealServicesAndTheWindowManagerHoldsTheScenesWindows()
+		public void BootRegistersTheRealServicesAndTheWindowManagerHoldsTheScenesWindows()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -90,7 +90,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J2_LogsInAsTheSignedInPlayerAndConnects_WithTheServerDownTheNoNetworkPopupRetries()
+		public void LogsInAsTheSignedInPlayerAndConnects_WithTheServerDownTheNoNetworkPopupRetries()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -122,7 +122,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J3_StartupDataReachesTheServicesAndTheMainMenuShowsThePlayersData()
+		public void StartupDataReachesTheServicesAndTheMainMenuShowsThePlayersData()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -139,7 +139,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J4_TimerServiceKeepsTheServersClockNotTheDevices()
+		public void TimerServiceKeepsTheServersClockNotTheDevices()
 		{
 			TimeSpan serverAhead = TimeSpan.FromHours(1);
 			using (GameHarness game = new GameHarness(settings => settings["clockOffsetSeconds"] = serverAhead.TotalSeconds))
@@ -151,7 +151,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J4_AfterAPlayInTheFirstTurnTheLocalTurnStillRunsOut_TheServerThenEndsIt()
+		public void AfterAPlayInTheFirstTurnTheLocalTurnStillRunsOut_TheServerThenEndsIt()
 		{
 			using (GameHarness game = new GameHarness(settings => settings["turnSeconds"] = 20))
 			{
@@ -177,7 +177,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J5_ADisconnectShowsTheReconnectPopupAndReconnectWorksAfterAServerRestart()
+		public void ADisconnectShowsTheReconnectPopupAndReconnectWorksAfterAServerRestart()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -199,7 +199,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J5_TheServersMaintenanceErrorShowsTheMaintenancePopup()
+		public void TheServersMaintenanceErrorShowsTheMaintenancePopup()
 		{
 			DateTimeOffset start = DateTimeOffset.UtcNow.AddSeconds(8);
 			using (GameHarness game = new GameHarness(null, config => config["maintenance"] = new JArray(

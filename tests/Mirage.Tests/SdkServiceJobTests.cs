@@ -18,14 +18,14 @@ using Xunit;
 
 namespace Mirage.Tests
 {
-	// J30, J31, J35, J36: the services' jobs as the start runs them (the scenes' objects, the stand-in server and the SDK stand-ins).
-	public class ServiceJobTests1 : IDisposable
+	// The services' jobs as the start runs them (the scenes' objects, the stand-in server and the SDK stand-ins).
+	public class SdkServiceJobTests : IDisposable
 	{
 		private const string Popup = "UI/InfoPopupWindow/InfoPopup/InfoPopup(Clone)/";
 
 		private readonly List<string> log = new List<string>();
 
-		public ServiceJobTests1()
+		public SdkServiceJobTests()
 		{
 			Debug.OnLogEvent += OnLog;
 		}
@@ -59,7 +59,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J30_TheGameSceneReportsItsStartLatencyAndNavigationAndAPromoAwardOpensItsInstallPage()
+		public void TheGameSceneReportsItsStartLatencyAndNavigationAndAPromoAwardOpensItsInstallPage()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -77,7 +77,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J31_TheSceneAchievementsTakeTheirProgressFromTheCampaignAndReportItToGooglePlayGames_TheButtonsShowThemAndTheLeaderboard()
+		public void TheSceneAchievementsTakeTheirProgressFromTheCampaignAndReportItToGooglePlayGames_TheButtonsShowThemAndTheLeaderboard()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -107,7 +107,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J35_AQuestIsCancelledAfterARewardedAd()
+		public void AQuestIsCancelledAfterARewardedAd()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -131,7 +131,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J35_TheGoldOfAMatchIsUpgradedAfterARewardedAd()
+		public void TheGoldOfAMatchIsUpgradedAfterARewardedAd()
 		{
 			using (GameHarness game = new GameHarness())
 			{
@@ -159,7 +159,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J35_ThePackOfAWonMatchIsUpgradedAfterARewardedAd()
+		public void ThePackOfAWonMatchIsUpgradedAfterARewardedAd()
 		{
 			string strength = "[{\"type\":\"TileObjectStrengthChangedResult\",\"values\":{\"tileObjectId\":\"$unit\",\"strength\":10}}]";
 			using (GameHarness game = new GameHarness(settings => settings["playResults"] = JArray.Parse(strength)))
@@ -197,7 +197,7 @@ namespace Mirage.Tests
 		}
 
 		[Fact]
-		public void J36_ATweakSavedInTheTweakPanelIsReadBackAfterARestart()
+		public void ATweakSavedInTheTweakPanelIsReadBackAfterARestart()
 		{
 			string device = Path.Combine(Path.GetTempPath(), "mirage-tweaks-" + Guid.NewGuid().ToString("N"));
 			try
