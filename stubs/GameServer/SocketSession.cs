@@ -1,4 +1,4 @@
-// Stand-in for the game server's socket: answers each request of the client (notes/multiplayer.md §2) from the one player's state.
+// Stand-in for the game server's socket: answers each request of the client from the one player's state.
 using System;
 using System.IO;
 using System.Linq;

@@ -264,7 +264,7 @@ namespace UnityEngine
 			if (unityObject != null || value is Object)
 			{
 				Object mapped;
-				return map.TryGetValue((Object)value, out mapped) ? mapped : value;
+				return map.TryGetValue(unityObject, out mapped) ? mapped : value;
 			}
 			Type type = value.GetType();
 			if (type.IsPrimitive || type.IsEnum || value is string)

@@ -56,7 +56,7 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		public static void Run(float seconds, float frameSeconds = 1f / 30f)
+		public static void Run(float seconds, float frameSeconds = DeviceInput.FrameSeconds)
 		{
 			float elapsed = 0f;
 			while (elapsed < seconds - frameSeconds * 0.001f && !QuitRequested)

@@ -92,7 +92,7 @@ namespace Mirage.Tests
 			Stopwatch clock = Stopwatch.StartNew();
 			while (!done() && clock.Elapsed < TimeSpan.FromSeconds(10))
 			{
-				EngineLoop.Tick(1f / 30f);
+				EngineLoop.Tick(DeviceInput.FrameSeconds);
 				Thread.Sleep(5);
 			}
 		}
