@@ -170,11 +170,7 @@ namespace Pelsara.Framework.Localization.UI
 
 		private void OnDestroy()
 		{
-			if (updatingContinuously)
-			{
-				updateContinuouslyRoutine.Stop();
-				updatingContinuously = false;
-			}
+			SetUpdateContinuously(false);
 			if (localizationService.CachedReference != null)
 			{
 			    localizationService.CachedReference.OnLanguageChangeEvent -= LocalizeText;
