@@ -9,7 +9,7 @@ public class ReflectiveStringFormatter
 
     }
 
-    public void Format(string str, object target)
+    public string Format(string str, object target)
     {
         Type targetType = target.GetType();
         FieldInfo[] fields = targetType.GetFields();
@@ -34,5 +34,6 @@ public class ReflectiveStringFormatter
                 break;
             }
         }
+        return str;
     }
 }

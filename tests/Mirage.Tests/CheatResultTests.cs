@@ -7,6 +7,7 @@ using Pelsara.Mirage.Client;
 using Pelsara.Mirage.Client.Board;
 using Pelsara.Mirage.Client.Results;
 using Pelsara.Mirage.Client.Tasks;
+using Pelsara.Mirage.Configs.Players;
 using Pelsara.Mirage.Graphics;
 using Pelsara.Mirage.Multiplayer;
 using Pelsara.Mirage.Multiplayer.Socket.Messages;
@@ -192,6 +193,24 @@ namespace Mirage.Tests
 						}
 						play("[" + string.Join(",", results) + "]");
 					}
+
+					// Damage and destroy effects that hit the opponent's base (tile-1) show their icons at that base.
+					string[] baseHits = { "GenericShapeDamageListener", "DestroyDamageBoltListener", "GenericDestroyBoltListener" };
+					List<Vector3> icons = new List<Vector3>();
+					for (int i = 0; i < baseHits.Length; i++)
+					{
+						cards[i].AbilityEffectTypes[0] = effects.First(e => e.name == baseHits[i]);
+					}
+					Assert.True(game.RunUntil(() => !gameService.GameResultQueue.IsPlaying));
+					int beforeBaseHits = finished;
+					Assert.True(send("[" + string.Join(",", baseHits.Select((e, i) => "{'type':'AbilityActivatedResult','values':{'cardId':'" + cards[i].name + "'," + Values(1, "$me", Entry(12, "1:7")))) + "]", () =>
+					{
+						icons.AddRange(UnityEngine.Object.FindObjectsOfType<EffectIcon>().Select(icon => icon.transform.position));
+						return finished > beforeBaseHits && !gameService.GameResultQueue.IsPlaying;
+					}));
+					Assert.Empty(exceptions);
+					Assert.NotEmpty(icons);
+					Assert.All(icons, position => Assert.Equal(GameHarness.Service<AbilityEffectsService>().GetPlayerBasePosition(PlayerType.RemotePlayer), position));
 
 					play("[{'type':'GameEndedResult','values':{'winningPlayerId':'$me'}}]");
 					cards[0].AbilityEffectTypes[0] = effects[effects.Count - 1];

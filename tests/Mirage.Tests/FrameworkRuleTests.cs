@@ -115,9 +115,20 @@ namespace Mirage.Tests
 			Routine owned = Routine.WaitForSeconds(owner.AddComponent<RoutineOwner>(), 0.5f, () => { ownedCalled = true; });
 			UnityEngine.Object.DestroyImmediate(owner);
 
+			// A routine waiting on another coroutine (a nested enumerator) stops that one too.
+			int frames = 0;
+			IEnumerator CountFrames() { while (true) { frames++; yield return null; } }
+			IEnumerator WaitOnCounting() { yield return CountFrames(); }
+			Routine waiting = Routine.Start(WaitOnCounting());
+			EngineLoop.Run(0.1f);
+			waiting.Stop();
+			int framesAtStop = frames;
+
 			EngineLoop.Run(1f);
 			Assert.False(stoppedCalled);
 			Assert.False(ownedCalled);
+			Assert.True(framesAtStop > 0);
+			Assert.Equal(framesAtStop, frames);
 			Assert.True(stopped.Ended);
 			Assert.True(owned.Ended);
 		}

@@ -142,11 +142,11 @@ namespace Pelsara.Framework.Routines
 			{
 				return;
 			}
-			End();
 			if (coroutine != null && runner != null)
 			{
 				runner.StopCoroutine(coroutine);
 			}
+			End();
 		}
 
 		private static RoutineRunner Runner

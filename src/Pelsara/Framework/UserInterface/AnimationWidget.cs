@@ -25,6 +25,7 @@ namespace Pelsara.Framework.UserInterface
             if (routine != null)
             {
                 StopCoroutine(routine);
+                InvokeOnCompleteCallback();
             }
 
             this.onCompleteCallback = onCompleteCallback;
@@ -66,6 +67,7 @@ namespace Pelsara.Framework.UserInterface
             if (routine != null)
             {
                 StopCoroutine(routine);
+                InvokeOnCompleteCallback();
             }
 
             this.onCompleteCallback = onCompleteCallback;
@@ -89,7 +91,9 @@ namespace Pelsara.Framework.UserInterface
         {
             if (onCompleteCallback != null)
             {
-                onCompleteCallback.Invoke();
+                var callback = onCompleteCallback;
+                onCompleteCallback = null;
+                callback.Invoke();
             }
         }
     }

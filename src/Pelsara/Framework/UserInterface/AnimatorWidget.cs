@@ -42,6 +42,7 @@ namespace Pelsara.Framework.UserInterface
             if (routine != null)
             {
                 StopCoroutine(routine);
+                InvokeOnCompleteCallback();
             }
 
             this.onCompleteCallback = onCompleteCallback;
@@ -73,6 +74,7 @@ namespace Pelsara.Framework.UserInterface
             if (routine != null)
             {
                 StopCoroutine(routine);
+                InvokeOnCompleteCallback();
             }
 
             this.onCompleteCallback = onCompleteCallback;
@@ -107,7 +109,9 @@ namespace Pelsara.Framework.UserInterface
         {
             if (onCompleteCallback != null)
             {
-                onCompleteCallback.Invoke();
+                var callback = onCompleteCallback;
+                onCompleteCallback = null;
+                callback.Invoke();
             }
         }
     }

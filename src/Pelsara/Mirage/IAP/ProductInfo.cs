@@ -39,6 +39,11 @@ namespace Pelsara.Mirage.IAP
 			get { return iosProductId; }
 		}
 
+		public string AndroidProductId
+		{
+			get { return androidProductId; }
+		}
+
         public string Title
 		{
 			get { return title; }

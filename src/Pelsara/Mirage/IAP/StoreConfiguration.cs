@@ -56,7 +56,7 @@ namespace Pelsara.Mirage.IAP
             string[] bundleIDs = new string[bundles.Length];
             for (int i = 0; i < bundleIDs.Length; i++)
             {
-                bundleIDs[i] = bundles[i].ProductId;
+                bundleIDs[i] = bundles[i].AndroidProductId;
             }
             return bundleIDs;
         }

@@ -55,7 +55,7 @@ namespace Pelsara.Mirage.Client.Tasks
                 var startPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 if (gameResult.AffectedTiles[i].Base != null)
                 {
-                    startPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+                    startPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.AffectedTiles[i].Base.Controller.GetPlayerType());
                 }
 
                 var endPosition = targetPosition + Vector3.up * 0.5f;

@@ -47,7 +47,7 @@ namespace Pelsara.Mirage.Client.Tasks
                 Vector3 targetPosition = visualsService.Reference.GetTileVisuals(gameResult.AffectedTiles[i]).transform.position;
                 if (gameResult.AffectedTiles[i].Base != null)
                 {
-                    targetPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+                    targetPosition = abilityService.Reference.GetPlayerBasePosition(gameResult.AffectedTiles[i].Base.Controller.GetPlayerType());
                 }
 
                 Vector3 bolStartPosition = startPosition + Vector3.up * 0.5f;

@@ -46,7 +46,7 @@ namespace Pelsara.Mirage.Client.Tasks
 				if (gameResult.AffectedTiles[i].Base != null)
 				{
 					targetPosition =
-						abilityService.Reference.GetPlayerBasePosition(gameResult.Player.GetPlayerType());
+						abilityService.Reference.GetPlayerBasePosition(gameResult.AffectedTiles[i].Base.Controller.GetPlayerType());
 				}
 				
 				int damage = gameResult.AffectedTileData[i].amount;

@@ -217,9 +217,9 @@ namespace Pelsara.Mirage.UI.Windows
             continueButton.gameObject.SetActive(true);
             continueButton.onClick.AddListener(() =>
             {
-                callback();
                 continueButton.gameObject.SetActive(false);
                 continueButton.onClick.RemoveAllListeners();
+                callback();
             });
         }
 

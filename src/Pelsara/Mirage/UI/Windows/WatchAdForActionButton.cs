@@ -81,6 +81,9 @@ namespace Pelsara.Mirage.UI.Windows
         private void OnClickButton()
         {
             OnClickedEvent.Dispatch();
+            RewardedVideoManager.Instance.ShowRewardedVideo(adPlacement)
+                .Then(() => OnRewardVideoCallback(true, AdUnavailabilityReason.None))
+                .Catch(exception => OnRewardVideoCallback(false, AdUnavailabilityReason.NotCompleted));
         }
 
         private void OnRewardVideoCallback(bool isSuccessfull, AdUnavailabilityReason feedback)
